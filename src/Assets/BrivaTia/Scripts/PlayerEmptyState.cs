@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace VALLARIA
+{
+    public class PlayerEmptyState : PlayerStates
+    {
+        public override void OnEnter()
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace VALLARIA
+{
+    public class RikiCombProjectile : BulletProjectiles
+    {
+        void Start()
+        {
+
+        }
+
+        void Update()
+        {
+
+        }
+    }
+}

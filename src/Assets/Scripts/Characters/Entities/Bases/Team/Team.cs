@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Team : MonoBehaviour
+{
+    public TeamType TeamType;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Helper_DestroyOnDisable : MonoBehaviour
+{
+    //----------------------------------------------------------------------------------------
+    private void OnDisable()
+    {
+        Destroy(gameObject, 0.25f);
+    }
+}

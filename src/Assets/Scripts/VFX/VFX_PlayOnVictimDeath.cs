@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class VFX_PlayOnVictimDeath : MonoBehaviour
+{
+	public GameObject _VfxToPlay;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class VFX_ReplaceHitspek : MonoBehaviour
+{
+	public GameObject _VfxToPlay;
+}

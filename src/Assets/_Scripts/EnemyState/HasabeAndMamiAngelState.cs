@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VALLARIA
+{
+  public class HasabeAndMamiAngelState : EnemyStates
+  {
+    protected HasabeAndMamiAngel Enemy { get { return Owner as HasabeAndMamiAngel; } }
+  }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.AI;
+
+namespace VALLARIA
+{
+    public abstract class AboboState : EnemyStates
+    {
+        protected AboboEntity Enemy { get { return Owner as AboboEntity; } }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VALLARIA
+{
+public class InteractableEntityCollider_EnemyWeapon : InteractableEntityCollider
+{
+
+}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class GameState_StartStateSetter : MonoBehaviour
+{
+    public GameStates State;
+    protected void Start()
+    {
+        GameState.CurrentState = State;
+    }
+}

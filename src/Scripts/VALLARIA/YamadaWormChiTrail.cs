@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace VALLARIA
+{
+    public class YamadaWormChiTrail : MonoBehaviour
+    {
+    }
+}

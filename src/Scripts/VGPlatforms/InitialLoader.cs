@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class InitialLoader : Singleton<InitialLoader>
+{
+    private void Start()
+    {
+        SceneManager.LoadScene("MainMenu");
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class XboxOneDataPlatform : Singleton<XboxOneDataPlatform>
+{
+    private void Awake()
+    {
+        Destroy(gameObject);
+    }
+}

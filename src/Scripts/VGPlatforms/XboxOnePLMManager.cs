@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class XboxOnePLMManager : Singleton<XboxOnePLMManager>
+{
+    private void Awake()
+    {
+        Destroy(gameObject);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class XboxOneRichPresence : Singleton<XboxOneRichPresence>
+{
+    private void Awake()
+    {
+        Destroy(gameObject);
+    }
+}

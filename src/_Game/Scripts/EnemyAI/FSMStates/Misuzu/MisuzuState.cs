@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VALLARIA
+{
+    public abstract class MisuzuState : EnemyStates
+    {
+        protected MisuzuEntity Enemy { get { return Owner as MisuzuEntity; } }
+    }
+}

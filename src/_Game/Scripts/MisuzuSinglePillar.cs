@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MisuzuSinglePillar : MonoBehaviour
+{
+    public GameObject _MainObject;
+}
