@@ -55,8 +55,8 @@ public class UI_ExtendedMap_Room : MonoBehaviour
     public void SetBackgroundOccupied()
     {
         _backgroundImage.sprite = _backgroundOccupied;
-        TogglePlayerOne(PlayerManager.Instance.Players[PLAYER_ID.PLAYER_ONE] != null && PlayerManager.Instance.Players[PLAYER_ID.PLAYER_ONE].Stamina > 0.0f);
-        TogglePlayerTwo(PlayerManager.Instance.Players[PLAYER_ID.PLAYER_TWO] != null && PlayerManager.Instance.Players[PLAYER_ID.PLAYER_TWO].Stamina > 0.0f);
+        TogglePlayerOne(PlayerManager.Instance.Players[(int)PLAYER_ID.PLAYER_ONE] != null && PlayerManager.Instance.Players[(int)PLAYER_ID.PLAYER_ONE].Stamina > 0.0f);
+        TogglePlayerTwo(PlayerManager.Instance.Players[(int)PLAYER_ID.PLAYER_TWO] != null && PlayerManager.Instance.Players[(int)PLAYER_ID.PLAYER_TWO].Stamina > 0.0f);
 
         SetPlayerIcons();
     }

@@ -20,7 +20,7 @@ public class UI_MenuScreen_Phone : UI_MenuScreen
 
 
     protected UI_PhoneDisplayManager            _phoneDisplayManager;
-    protected PLAYER_ID                         _playerID;
+    protected int                               _playerID;
     protected float                             m_timeOnScreen;
     protected bool                              _firstEnable = true;
 
@@ -30,7 +30,7 @@ public class UI_MenuScreen_Phone : UI_MenuScreen
         base.Reset();
     }
 
-    public void GotoNextScreen(PLAYER_ID _player)
+    public void GotoNextScreen(int _player)
     {
         if(!string.IsNullOrEmpty(_nextScreen))
         {
@@ -43,7 +43,7 @@ public class UI_MenuScreen_Phone : UI_MenuScreen
         else    Debug.Log("No next screen available for " + name);
     }
 
-    public void GotoPreviousScreen(PLAYER_ID _player)
+    public void GotoPreviousScreen(int _player)
     {
         if (!string.IsNullOrEmpty(_previousScreen))
         {
@@ -59,7 +59,7 @@ public class UI_MenuScreen_Phone : UI_MenuScreen
 
     #region Input Funcs
 
-    public virtual void OnPlayerHitTriggerLeft( PLAYER_ID _player, ref bool _makeSound)
+    public virtual void OnPlayerHitTriggerLeft( int _player, ref bool _makeSound)
     {
         if(!_phoneDisplayManager.MapOpen && !UI_TutorialSlideIn.Instance.Open)
         {
@@ -68,7 +68,7 @@ public class UI_MenuScreen_Phone : UI_MenuScreen
         }
     }
 
-    public virtual void OnPlayerHitTriggerRight(PLAYER_ID _player, ref bool _makeSound)
+    public virtual void OnPlayerHitTriggerRight(int _player, ref bool _makeSound)
     {
         if(!_phoneDisplayManager.MapOpen && !UI_TutorialSlideIn.Instance.Open)
         {
@@ -85,12 +85,12 @@ public class UI_MenuScreen_Phone : UI_MenuScreen
 
     #region Protected Functions
 
-    public void OnPlayerDeselectPublic(PLAYER_ID _player, UI_InputSelectable _selectable, ref bool _makeSound)
+    public void OnPlayerDeselectPublic(int _player, UI_InputSelectable _selectable, ref bool _makeSound)
     {
         OnPlayerDeselected(_player, _selectable, ref _makeSound);
     }
 
-    protected override void OnPlayerDeselected(PLAYER_ID _player, UI_InputSelectable _selectable, ref bool _makeSound)
+    protected override void OnPlayerDeselected(int _player, UI_InputSelectable _selectable, ref bool _makeSound)
     {
         if (!UI_PhoneManager.instance.CurrentlyAnimatingPhone && m_timeOnScreen >= 0.25f)
         {
@@ -99,7 +99,7 @@ public class UI_MenuScreen_Phone : UI_MenuScreen
         }
     }
 
-    protected virtual void OnPlayerHitStart(PLAYER_ID _player, ref bool _makeSound)
+    protected virtual void OnPlayerHitStart(int _player, ref bool _makeSound)
     {
         if (!UI_PhoneManager.instance.CurrentlyAnimatingPhone && m_timeOnScreen >= 0.25f)
         {

@@ -293,7 +293,7 @@ public class UI_DialogSystem : MonoBehaviour
         message.Narrator = ".";
         message.Character = DialogCharacterTypes.Quest;
         string nameToPass = Singleton<Localizer>.instance.GetTranslatedKey(_quest.ItemName, null);
-        if(_quest.QuestType == QuestTypes.Quest)
+        if(_quest.QuestType == QuestSuperTypes.Critical)
         {
             message.Message = Singleton<Localizer>.instance.GetTranslatedKey(_questQuestAcceptedKey, null) + " " + nameToPass;
         }
@@ -347,7 +347,7 @@ public class UI_DialogSystem : MonoBehaviour
         message.Narrator = ".";
         message.Character = DialogCharacterTypes.Quest;
         string nameToPass = Singleton<Localizer>.instance.GetTranslatedKey(_quest.ItemName, null);
-        if(_quest.QuestType == QuestTypes.Quest)
+        if(_quest.QuestType == QuestSuperTypes.Critical)
         {
             message.Message = Singleton<Localizer>.instance.GetTranslatedKey(_questQuestCompleteKey, null) + " " + nameToPass;
         }

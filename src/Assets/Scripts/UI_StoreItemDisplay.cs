@@ -160,7 +160,7 @@ public class UI_StoreItemDisplay : MonoBehaviour
     this._itemDescription.text = aText;
     this._itemName.text = Singleton<Localizer>.instance.GetTranslatedKey(this._item.ItemName, FontType.KOMTXTB, ref this._itemName);
     this._itemPrice.text = "$" + (object) this._item.ItemPrice;
-    if (this._item.ItemType != Data_Item.ItemTypes.Cosmetic)
+    if (this._item.ItemType != InventoryItemTypes.Useable)
     {
       this._noBackground.gameObject.SetActive(false);
       ((Component) this._yesBackground).GetComponent<RectTransform>().localPosition = new Vector3(this._nonUseableYesX, ((Component) this._yesBackground).GetComponent<RectTransform>().localPosition.y, 0.0f);
@@ -186,7 +186,7 @@ public class UI_StoreItemDisplay : MonoBehaviour
   public bool ChangeOption(Vector2 _dir)
   {
     bool flag = false;
-    if (this._item.ItemType == Data_Item.ItemTypes.Cosmetic)
+    if (this._item.ItemType == InventoryItemTypes.Useable)
     {
       int num = 0;
       if (_dir == Vector2.left)

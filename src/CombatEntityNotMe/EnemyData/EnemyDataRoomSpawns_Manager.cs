@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using wc3mod3;
 
 namespace VALLARIA {
 	public class EnemyDataRoomSpawns_Manager : MonoBehaviour {

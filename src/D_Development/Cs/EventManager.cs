@@ -138,7 +138,7 @@ public class EventManager : MonoBehaviour, IAssetable
             _callIt = newEvent;
         }
 
-        PersistentData.Instance.AddOrUpdateEventSystemDataValue(_callIt.EventName, _callIt.TimesFired, _callIt.MaxFires, (_callIt is RCG_Event_Quest)? (_callIt as RCG_Event_Quest).QuestName : string.Empty , (_callIt is RCG_Event_Quest)? (PersistentData.EventSystemDataValue.EventCategory.Quest) : (PersistentData.EventSystemDataValue.EventCategory.Generic));
+        PersistentData.Instance.AddOrUpdateEventSystemDataValue(_callIt.EventName, _callIt.TimesFired, _callIt.MaxFires, (_callIt is RCG_Event_Quest)? (_callIt as RCG_Event_Quest).QuestName : string.Empty , (_callIt is RCG_Event_Quest)? (PersistentData.EventSystemDataValue.EventCategory.Quest) : (PersistentData.EventSystemDataValue.EventCategory.Basic));
 
 	    if(_callIt.EventName == "RCG_Event_Sabu_Bust")
 	    {

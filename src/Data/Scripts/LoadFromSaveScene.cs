@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using RCG.Managers;
 
 public class LoadFromSaveScene : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using wc3mod3;
 
 namespace VALLARIA {
 	public class Debug_EnemyEntity_Text : MonoBehaviour {

@@ -15,7 +15,7 @@ public class Localizer : Singleton<Localizer>, IAssetable
 		return _database.GetTranslatedKey( _key, _language, _font, ref _text );
 	}
 
-	public string GetTranslatedKey( string _key, TextMeshProUGUI _textField )
+	public string GetTranslatedKey( string _key, TextMeshProUGUI _textField = null )
 	{
 		if( _textField != null )
 		{

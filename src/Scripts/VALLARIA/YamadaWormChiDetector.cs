@@ -16,7 +16,7 @@ namespace VALLARIA
             {
                 if (!string.IsNullOrEmpty(_hitSFX))
                 {
-                    VALLARIAAudio.instance.PlayOneShot(_hitSFX, default(Vector3));
+                    RCGAudio.instance.PlayOneShot(_hitSFX, default(Vector3));
                 }
 
                 PlayerDetected(this, player);

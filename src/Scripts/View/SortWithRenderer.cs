@@ -40,7 +40,7 @@ public class SortWithRenderer : MonoBehaviour
                     _offset.Scale(_spriteComponentToSortWith.transform.lossyScale);
                 }
 
-                transform.position = _spriteComponentToSortWith.RendererPosition + _offset;
+                transform.position = (Vector3)_spriteComponentToSortWith.RendererPosition + _offset;
             }
         }
 

@@ -4,16 +4,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Rewired;
-using RootMotion;
 using RalleLio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using uManager;
 using UnityEngine.AI;
 using UnityEngine.Profiling;
 using quaveLia;
-using static wfAudio.FmodEnums;
 
 namespace VALLARIA
 {

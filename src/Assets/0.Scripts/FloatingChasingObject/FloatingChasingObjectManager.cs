@@ -17,7 +17,7 @@ public class SoundEnableOnAndOffWhenGroundChasingExist : MonoBehaviour
     {
         if( lstGameObjects.Count == 0)
         {
-            _eventInstance = VALLARIAAudio.instance.CreateEventInstance(_sfx_ToPlay);
+            _eventInstance = RCGAudio.instance.CreateEventInstance(_sfx_ToPlay);
             _eventInstance.start();
         }
 

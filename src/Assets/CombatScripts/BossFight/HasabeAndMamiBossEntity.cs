@@ -21,7 +21,7 @@ namespace VALLARIA
         SubBossBaseEntity _BossThatGotHitLast_Died;
 
         [SerializeField]
-        private VALLARIA_Event _VALLARIAEvent_BossDefeatFinal;
+        private RCG_Event _VALLARIAEvent_BossDefeatFinal;
 
         DamageInfo _LastDamageInfoFromDoDamage;
 
@@ -51,7 +51,7 @@ namespace VALLARIA
 
             _CameraTargetGroup = GameObject.FindObjectOfType<CinemachineTargetGroup>();
 
-            Singleton<VALLARIAAnalytics>.instance.Event("AccessHasabeMami");
+            Singleton<RCGAnalytics>.instance.Event("AccessHasabeMami");
         }
 
         private void Start()
@@ -545,7 +545,7 @@ namespace VALLARIA
 
             Vector2 vAmountKnockback = pushImpulse;
 
-            damage.StandReaction.ReactionType = VALLARIA.ReactionType.Knockdown;
+            damage.StandReaction.ReactionType = global::ReactionType.Knockdown;
             damage.StandReaction.PushImpulse = vAmountKnockback;
             damage.StandReaction.HorizontalDrag = 0f;
             damage.StandReaction.ForceFacing = false;
@@ -554,7 +554,7 @@ namespace VALLARIA
             damage.StandReaction.VFXPlayAtVictim = null;
             damage.StandReaction.HitSFX = null;
 
-            damage.InAirReaction.ReactionType = VALLARIA.ReactionType.Knockdown;
+            damage.InAirReaction.ReactionType = global::ReactionType.Knockdown;
             damage.InAirReaction.PushImpulse = vAmountKnockback;
             damage.InAirReaction.HorizontalDrag = 0f;
             damage.InAirReaction.ForceFacing = false;
@@ -563,7 +563,7 @@ namespace VALLARIA
             damage.InAirReaction.VFXPlayAtVictim = null;
             damage.InAirReaction.HitSFX = null;
 
-            damage.GroundedReaction.ReactionType = VALLARIA.ReactionType.Whiff;
+            damage.GroundedReaction.ReactionType = global::ReactionType.Whiff;
             damage.GroundedReaction.PushImpulse = vAmountKnockback;
             damage.GroundedReaction.HorizontalDrag = 0f;
             damage.GroundedReaction.ForceFacing = false;
@@ -572,7 +572,7 @@ namespace VALLARIA
             damage.GroundedReaction.VFXPlayAtVictim = null;
             damage.GroundedReaction.HitSFX = null;
 
-            damage.InPuppetReaction.ReactionType = VALLARIA.ReactionType.Knockdown;
+            damage.InPuppetReaction.ReactionType = global::ReactionType.Knockdown;
             damage.InPuppetReaction.PushImpulse = vAmountKnockback;
             damage.InPuppetReaction.HorizontalDrag = 0f;
             damage.InPuppetReaction.ForceFacing = false;

@@ -487,7 +487,7 @@ namespace VALLARIA
 
 					CombatEntity sSpawnedEnemy =null;
 					sSpawnedEnemy =CombatEnitityMainManager.GetInstance().SpawnCloses(transWhere.position, true, 
-						SpawnData: inSpawnData);
+						enemyDataToSpawn: inSpawnData);
 
 					if(_FirstWaveCompleted)
 					{

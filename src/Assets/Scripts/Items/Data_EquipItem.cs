@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Hidden;
 
 /// <summary>
 /// ScriptableObject containing data for an equipable item

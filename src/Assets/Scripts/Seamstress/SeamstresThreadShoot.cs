@@ -116,7 +116,7 @@ namespace VALLARIA
 
                 case State.WarningBeforeShooting:
                     VfxObject warning = VfxManager.Get.PlayInWorld(m_Prefab_Thread_Warning, VfxManager.Flags.FireAndForget, transform.position);
-                    VALLARIAAudio.instance.PlayOneShot(sfx_thread_intro_warning, transform.position);
+                    RCGAudio.instance.PlayOneShot(sfx_thread_intro_warning, transform.position);
                     Vector3 fRot = transform.rotation.eulerAngles;
                     fRot.z -= 90f;
                     warning.Vfx.transform.eulerAngles = fRot;
@@ -125,7 +125,7 @@ namespace VALLARIA
 
                 case State.Shooting:
                     m_transformArrowImage.localEulerAngles = new Vector3(0, 0, -90);
-                    VALLARIAAudio.instance.PlayOneShot(sfx_thread_shoot, transform.position);
+                    RCGAudio.instance.PlayOneShot(sfx_thread_shoot, transform.position);
                     mVFXobject_Projectile = VfxManager.Get.Play(m_Prefab_Thread_Projectile, m_transformArrowImage, VfxManager.Flags.InheritParentPosition);
 
                     mVFXobject_Projectile_NeedleOnly = VfxManager.Get.Play(m_Prefab_Thread_Projectile_NeedleOnly, m_transformArrowImage, VfxManager.Flags.InheritParentPosition | VfxManager.Flags.InheritParentRotation);
@@ -252,7 +252,7 @@ namespace VALLARIA
 
             if (bDisplayNeedleHit)
             {
-                VALLARIAAudio.instance.PlayOneShot(sfx_thread_impact, m_transformArrowHead.position);
+                RCGAudio.instance.PlayOneShot(sfx_thread_impact, m_transformArrowHead.position);
                 VfxManager.Get.Play(m_Prefab_NeedleWallHit, m_transformArrowHead_VFX_Backward, VfxManager.Flags.InheritParentRotation);
             }
         }
@@ -270,7 +270,7 @@ namespace VALLARIA
 
             if (bDisplayNeedleHit)
             {
-                VALLARIAAudio.instance.PlayOneShot(sfx_thread_impact, m_transformArrowHead.position);
+                RCGAudio.instance.PlayOneShot(sfx_thread_impact, m_transformArrowHead.position);
                 VfxManager.Get.Play(m_Prefab_NeedleWallHit, m_transformArrowHead_VFX_Forward, VfxManager.Flags.InheritParentRotation);
 
             }

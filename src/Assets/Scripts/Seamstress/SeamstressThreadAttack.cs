@@ -1,5 +1,4 @@
 using UnityEngine;
-using BezierSolutions;
 using DG.Tweening;
 using VALLARIA;
 

@@ -173,7 +173,7 @@ namespace VALLARIA
             }
             SetParticleSystemTrailGradiantColor(Color.white);
 
-            VALLARIAAudio.instance.PlayOneShot(sfx_thread_burnAway,Vector3.zero);
+            RCGAudio.instance.PlayOneShot(sfx_thread_burnAway,Vector3.zero);
             for (int i = 0; i < allNeedleStichbullet.Length; i++)
             {
                 allNeedleStichbullet[i].SetOnFire();

@@ -432,7 +432,7 @@ namespace VALLARIA
 			return true;
 		}
 		
-		public void SetAIChangeState( bool inEnable )
+		public void SetAIChangeState( bool inEnable = true )
 		{
 			bEnableAIChangeState = inEnable;
 		}
@@ -696,7 +696,7 @@ namespace VALLARIA
 			_groundControl.Enabled = false;
 		}
 
-		public void EnableAirControl(bool lockedVelocity, bool force = false)
+		public void EnableAirControl(bool lockedVelocity = false, bool force = false)
 		{
 			if (_airControl.Enabled && !force)
 			{
@@ -1342,7 +1342,7 @@ namespace VALLARIA
 			}
 		}
 
-		public void SetColliderByTag(bool bEnable)
+		public void SetColliderByTag(bool bEnable = true)
 		{
 			if (bEnable == false)
 			{

@@ -17,7 +17,7 @@ namespace VALLARIA
       {
         quaveLia.VfxObject newVFX =
           quaveLia.VfxManager.Get.PlayInWorld(
-          _VFX_AngelHurt_WallBounce, quaveLia.VfxManager.Flags.FireAndForget, whereToPlay, overrideSortingLayer: true);
+          _VFX_AngelHurt_WallBounce, quaveLia.VfxManager.Flags.FireAndForget, whereToPlay, raiseSort: true);
 
         VfxHelper.SetSortProxy(newVFX, int.MinValue);
       

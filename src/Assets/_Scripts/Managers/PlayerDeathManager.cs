@@ -43,7 +43,7 @@ public class PlayerDeathManager : Singleton<PlayerDeathManager>, IAssetable
         {
             player.Save();
             player.Stamina = player.StartingStamina;
-            PlayerGlobalInventory.instance.SinglePlayerRemoveMoniesOnDeath((VALLARIA.PlayerCharacters)player.ClassNameToPlayerCharacter);
+            PlayerGlobalInventory.instance.SinglePlayerRemoveMoniesOnDeath((global::PlayerCharacters)player.ClassNameToPlayerCharacter);
             UI_HUDManager.Instance.GetPlayerHud(player.PlayerID).PlayMoneyDefeatVFX();
             player.Save();
             player.Stamina = 0;
@@ -54,7 +54,7 @@ public class PlayerDeathManager : Singleton<PlayerDeathManager>, IAssetable
         {
             // save player before they revive
             player.Save();
-            PlayerGlobalInventory.instance.HalfMonies((VALLARIA.PlayerCharacters)player.ClassNameToPlayerCharacter);
+            PlayerGlobalInventory.instance.HalfMonies((global::PlayerCharacters)player.ClassNameToPlayerCharacter);
             UI_HUDManager.Instance.GetPlayerHud(player.PlayerID).PlayMoneyDefeatVFX();
 
             bool _isPlayerOneAlive = true;

@@ -623,7 +623,7 @@ public class UI_PhoneScreen_MapV2 : UI_MenuScreen_Phone
             if (_questInventory.Items[i] != null)
             {
                 _quests.Add(_questInventory.Items[i] as Data_QuestItem);
-                if (_quests[_quests.Count - 1].QuestType == QuestType.Critical)
+                if (_quests[_quests.Count - 1].QuestType == QuestSuperTypes.Critical)
                 {
                     _criticalQuests.Add(_quests[_quests.Count - 1]);
                 }

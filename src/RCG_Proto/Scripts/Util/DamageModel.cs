@@ -63,7 +63,7 @@ public class DamageInfo
         ForceFacing = false
     };
 
-    public DamageInfo(IAttacking attacker, int damageAmount, float stunAmount)
+    public DamageInfo(IAttacking attacker, int damageAmount, float stunAmount = 0f)
     {
         Attacker = attacker;
         DamageAmount = damageAmount;

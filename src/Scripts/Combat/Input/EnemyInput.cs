@@ -60,7 +60,7 @@ namespace VALLARIA
         }
 
         //----------------------------------------------------------------
-        public void Move(int nHorizontalDir, int nVerticalDir)
+        public void Move(int nHorizontalDir = 0, int nVerticalDir = 0)
         {
             HorizontalDir = nHorizontalDir;
             VerticalDir = nVerticalDir;
@@ -164,7 +164,7 @@ namespace VALLARIA
         }
 
         //----------------------------------------------------------------
-        public void DoInput(typeOfInput typeInput, float duration, System.Action FinishAttacking_Callback = null)
+        public void DoInput(typeOfInput typeInput, float duration = 0f, System.Action FinishAttacking_Callback = null)
         {
             if(LockStandardButtonPress)
             {

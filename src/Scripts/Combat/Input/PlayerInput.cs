@@ -5,6 +5,8 @@ using UnityEngine;
 
 public class PlayerInput : CombatInput
 {
+    public enum PlayerInputs { P1, P2 }
+
     //----------------------------------------------------------------------------------------
     [SerializeField]
     private int _playerId;

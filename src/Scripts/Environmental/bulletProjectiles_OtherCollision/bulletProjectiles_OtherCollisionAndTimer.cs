@@ -4,6 +4,7 @@ using RalleLio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using quaveLia;
+using VALLARIA;
 
 public class BulletProjectile_OtherCollisionAndTimer : BulletProjectiles {
 
@@ -57,7 +58,7 @@ public class BulletProjectile_OtherCollisionAndTimer : BulletProjectiles {
 			Destroy(this.gameObject);
 
 			if (mPrefab_VFXWhenHitWall_Disburst != null) {
-				VfxObject _VFX = VfxManager.Get.PlayInWorld (mPrefab_VFXWhenHitWall_Disburst, VfxManager.Flags.None, transform.position, true, yf, 0);
+				VfxObject _VFX = VfxManager.Get.PlayInWorld (mPrefab_VFXWhenHitWall_Disburst, VfxManager.Flags.None, transform.position, true, mCollisionShape, 0);
 				_VFX.SetSortProxy (int.MinValue);
 			}
 
@@ -94,7 +95,7 @@ public class BulletProjectile_OtherCollisionAndTimer : BulletProjectiles {
 
 
 		if (mPrefab_VFXWhenHitWall_Disburst != null) {
-			VfxObject _VFX = VfxManager.Get.PlayInWorld (mPrefab_VFXWhenHitWall_Disburst, VfxManager.Flags.None, transform.position, true, yf, 0);
+			VfxObject _VFX = VfxManager.Get.PlayInWorld (mPrefab_VFXWhenHitWall_Disburst, VfxManager.Flags.None, transform.position, true, mCollisionShape, 0);
 			_VFX.SetSortProxy (int.MinValue);
 		}
 

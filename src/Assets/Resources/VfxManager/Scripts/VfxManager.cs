@@ -196,7 +196,7 @@ namespace quaveLia
             return null;
         }
 
-        public VfxObject Play(GameObject vfxPrefab, Transform parentTransform, Flags flags,Vector3 positionOffset = new Vector3(),bool playOnAwake = true, Animator parentAnimator = null, bool forceTopParentLayer = false)
+        public VfxObject Play(GameObject vfxPrefab, Transform parentTransform, Flags flags = Flags.None,Vector3 positionOffset = new Vector3(),bool playOnAwake = true, Animator parentAnimator = null, bool forceTopParentLayer = false)
         {
             Quaternion rotation = IsInheritParentRotation(flags) ? parentTransform.rotation :
                 (IsInheritAnimatorRootRotation(flags) && parentAnimator != null ? parentAnimator.transform.rotation : vfxPrefab.transform.rotation);
@@ -226,12 +226,13 @@ namespace quaveLia
             return null;
         }
 
-        public VfxObject PlayInWorld(GameObject vfxPrefab,Flags flags, Vector3 worldPosition, bool playOnAwake = true)
+        // shape: the vfx sorts with this object at sortPriority (without one, a non-zero sortPriority forces its sort); raiseSort puts it in front
+        public VfxObject PlayInWorld(GameObject vfxPrefab,Flags flags = Flags.None, Vector3 position = new Vector3(), bool playOnAwake = true, Component shape = null, int sortPriority = 0, bool raiseSort = false)
         {
             var instance = GetVfxObjectInstance(vfxPrefab);
             if (instance != null)
             {
-                instance.transform.position = worldPosition;
+                instance.transform.position = position;
 
                 var vfxObject = new VfxObject();
                 vfxObject.Vfx = instance;
@@ -242,7 +243,18 @@ namespace quaveLia
                 vfxObject.m_is2dAttachment = true;
                 vfxObject.m_offset = Vector3.zero;
 
-                return GetObjectToPlay(vfxObject, vfxPrefab, playOnAwake);
+                var obj = GetObjectToPlay(vfxObject, vfxPrefab, playOnAwake);
+                if (obj != null && (shape != null || sortPriority != 0 || raiseSort))
+                {
+                    foreach (var proxy in obj.Vfx.GetComponentsInChildren<RalleLio.SortProxy>())
+                    {
+                        proxy.sortWithObj = shape != null ? shape.gameObject : null;
+                        proxy.sortWithPriority = raiseSort ? Mathf.Max(sortPriority, 1) : sortPriority;
+                        proxy.forceSort = shape == null;
+                        proxy.forceSortPriority = raiseSort ? short.MaxValue : sortPriority;
+                    }
+                }
+                return obj;
             }
 
 
@@ -683,6 +695,8 @@ namespace quaveLia
                 m_isPaused = false;
             }
         }
+
+        public void SetSortProxy(int overrideSortPriorty = int.MinValue, GameObject gameObjectToSortWith = null, int nSortWithNumber = 0) { VALLARIA.VfxHelper.SetSortProxy(this, overrideSortPriorty, gameObjectToSortWith, nSortWithNumber); }
 
         public void SetScale(float newScale)
         {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using rcg;
 using VALLARIA;
 
 public class RoomSwitch : Singleton<RoomSwitch>

@@ -82,7 +82,7 @@ namespace VALLARIA
       {
          base.OnFixedUpdate();
 
-         EnemyInput.Move(dir: NPC._NPC_DirectionToWalk);
+         EnemyInput.Move(nHorizontalDir: NPC._NPC_DirectionToWalk);
          NPC._TurnAroundOnCollsion = false;
 
       }

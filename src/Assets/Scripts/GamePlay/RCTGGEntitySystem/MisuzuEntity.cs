@@ -329,7 +329,7 @@ namespace VALLARIA
         private GameObject[] tackle_GameObjectOfBreakablePillar;
         [BoxGroup("SholderTackle")]
         [SerializeField]
-        private VALLARIA_Event[] _EventCallsForBreakPillar;
+        private RCG_Event[] _EventCallsForBreakPillar;
 
         List<Player> mLstPlayerToChase = new List<Player>();
 
@@ -517,8 +517,8 @@ namespace VALLARIA
             {
                 vfx.PlayNow();
             }
-            VALLARIA_Event_CallOnDisable cbDisable =
-                                inPillar._MainObject.GetComponentInChildren<VALLARIA_Event_CallOnDisable>();
+            RCG_Event_CallOnDisable cbDisable =
+                                inPillar._MainObject.GetComponentInChildren<RCG_Event_CallOnDisable>();
 
             if (cbDisable != null)
             {
@@ -529,7 +529,7 @@ namespace VALLARIA
 
             if (!string.IsNullOrEmpty(_sfx_CollideWithPillar))
             {
-                VALLARIAAudio.instance.PlayOneShot(_sfx_CollideWithPillar, base.transform.position);
+                RCGAudio.instance.PlayOneShot(_sfx_CollideWithPillar, base.transform.position);
             }
         }
         public void BreakNearByPillar()
@@ -818,7 +818,7 @@ namespace VALLARIA
 
                 if (_EventCallsForBreakPillar != null)
                 {
-                    VALLARIA_Event inEvent = null;
+                    RCG_Event inEvent = null;
                     if (j < _EventCallsForBreakPillar.Length)
                     {
                         inEvent = _EventCallsForBreakPillar[j];
@@ -1002,7 +1002,7 @@ namespace VALLARIA
             }
             if (!string.IsNullOrEmpty(szEvent))
             {
-                VALLARIAAudio.instance.PlayOneShot(szEvent, new Vector3());
+                RCGAudio.instance.PlayOneShot(szEvent, new Vector3());
             }
         }
 
@@ -1221,7 +1221,7 @@ namespace VALLARIA
             {
                 if (!string.IsNullOrEmpty(_sfx_SlapImpact))
                 {
-                    VALLARIAAudio.instance.PlayOneShot(_sfx_SlapImpact, transform.position);
+                    RCGAudio.instance.PlayOneShot(_sfx_SlapImpact, transform.position);
                 }
             }
         }

@@ -226,7 +226,7 @@ public class UI_StoreItemDisplayV2 : MonoBehaviour
 
                     _selectionDialogAButtonSelected.Begin();
 
-                    if (_item.ItemType == ItemType.MovesItem) {
+                    if (_item.ItemType == InventoryItemTypes.Move) {
                         StartCoroutine(CoTransitionToUseNow());
                         
                         _buyItOpen = false;

@@ -18,7 +18,7 @@ public class UI_ScreenKeyboard : UI_MenuScreen
 
     [NaughtyAttributes.BoxGroup("Other Options")]
     [SerializeField]
-    protected UI_MainSettingsSelector _backOption;
+    protected UI_MainSettingsButton _backOption;
 
     public override void Reset()
     {

@@ -277,7 +277,7 @@ namespace VALLARIA
 
                     if (!string.IsNullOrEmpty(sfx_toPlayWhenSummon))
                     {
-                        VALLARIAAudio.instance.PlayOneShot(sfx_toPlayWhenSummon, position);
+                        RCGAudio.instance.PlayOneShot(sfx_toPlayWhenSummon, position);
                     }
 
                     a_bullet.FireBullet(target, fDelayTime, fBulletSpeed, m_bulletZOffset, bTurnOnMuzzleVFX, OnFireAfterDelay_Callback, sfx_toPlayWhenFired);
@@ -322,7 +322,7 @@ namespace VALLARIA
             BulletHellPattern currPattern = mAllPattern[nVersion];
             if (currPattern.bPlaySummonSFX == true)
             {
-                VALLARIAAudio.instance.PlayOneShot(sfx_Fire_Normal, m_FireLocation.position);
+                RCGAudio.instance.PlayOneShot(sfx_Fire_Normal, m_FireLocation.position);
             }
 
             yield return null;
@@ -452,7 +452,7 @@ namespace VALLARIA
             float bulletRot = shooter.eulerAngles.y;
             if (shotNum <= 1)
             {
-                VALLARIAAudio.instance.PlayOneShot(sfx_Fire_Normal, shooter.position);
+                RCGAudio.instance.PlayOneShot(sfx_Fire_Normal, shooter.position);
                 GetBullet(shooter.position, bulletRot, fBulletSpeed);
             }
             else
@@ -462,7 +462,7 @@ namespace VALLARIA
                     bulletRot -= spread / 2;
                     for (int i = 0; i < shotNum; i++)
                     {
-                        VALLARIAAudio.instance.PlayOneShot(sfx_Fire_Normal, shooter.position);
+                        RCGAudio.instance.PlayOneShot(sfx_Fire_Normal, shooter.position);
                         GetBullet(shooter.position, bulletRot, fBulletSpeed);
                         bulletRot += spread / (shotNum - 1);
                         if (shotTime > 0)
@@ -487,7 +487,7 @@ namespace VALLARIA
             {
                 for (int i = 0; i < shotNum; i++)
                 {
-                    VALLARIAAudio.instance.PlayOneShot(sfx_Fire_Normal, shooter.position);
+                    RCGAudio.instance.PlayOneShot(sfx_Fire_Normal, shooter.position);
                     GetBullet(shooter.position, bulletRot, fBulletSpeed);
 
                     if (clockwise)
@@ -519,7 +519,7 @@ namespace VALLARIA
             float bulletRot = 0;
             while (volly > 0)
             {
-                VALLARIAAudio.instance.PlayOneShot(sfx_Fire_Normal, shooter.position);
+                RCGAudio.instance.PlayOneShot(sfx_Fire_Normal, shooter.position);
                 for (int i = 0; i < shotNum; i++)
                 {
                     if (bIgnoreRange && bulletRot >= fIgnoreRangeMin && bulletRot <= fIgnoreRangeMax)
@@ -565,7 +565,7 @@ namespace VALLARIA
                     continue;
                 }
 
-                VALLARIAAudio.instance.PlayOneShot(sfx_Fire_Normal, shooter.position);
+                RCGAudio.instance.PlayOneShot(sfx_Fire_Normal, shooter.position);
                 for (int i = 0; i < directions; i++)
                 {
                     GetBullet(shooter.position, bulletRot, fBulletSpeed);
@@ -623,7 +623,7 @@ namespace VALLARIA
 
                 if (nCounter <= nBulletPerBurst - 1 && IsBulletGapInner == false)
                 {
-                    VALLARIAAudio.instance.PlayOneShot(sfx_Fire_Normal, transformShooter.position);
+                    RCGAudio.instance.PlayOneShot(sfx_Fire_Normal, transformShooter.position);
                     for (int i = 0; i < nDirections; i++)
                     {
                         GetBullet(transformShooter.position, bulletRot, fBulletSpeed);

@@ -230,7 +230,7 @@ public class UI_HUD_Player : MonoBehaviour
         VALLARIA.CombatEnitityMainManager.EnemyClassType enemyClassType = _recruit.GetEnemyClassType();
         int health = _recruit.mAssistHealth;
 
-		if (health <= 0 || enemyClassType == VALLARIA.CombatEnitityMainManager.EnemyClassType.Invalid)
+		if (health <= 0 || enemyClassType == VALLARIA.CombatEnitityMainManager.EnemyClassType.Nothing)
 		{
 			_recruitHUD.SetActive(false);
 			return;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using quaveLia;
-using General;
 using RalleLio;
 
 

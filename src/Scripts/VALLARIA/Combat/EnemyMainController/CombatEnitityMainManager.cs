@@ -365,7 +365,7 @@ namespace VALLARIA
             return aliveList;
         }
 
-        public void EnableControlsOnAllPlayers(bool bEnable)
+        public void EnableControlsOnAllPlayers(bool bEnable = true)
         {
             if (ListOfPlayers == null)
                 return;
@@ -705,7 +705,7 @@ namespace VALLARIA
 
             mCorutine_CheckEnemyDistanceToPlayer = StartCoroutine(CoAlwaysRunning_CheckEnemyDistanceToPlayers());
         }
-        public void OnDisabled()
+        public void OnDisable()
         {
             if (mCorutine_CheckEnemyDistanceToPlayer != null)
             {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using SmartLocalization;
 
 [Serializable]
 public class PlayerFullInventory

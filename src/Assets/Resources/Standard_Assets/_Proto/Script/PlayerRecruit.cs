@@ -249,7 +249,7 @@ namespace VALLARIA
             int nLastCompletedAct = -1, EnemyEnitity.enumDifficultyType inDifficultyType = EnemyEnitity.enumDifficultyType.Normal, 
             CharacterVariationTypes inCharacterVariantionTypes = CharacterVariationTypes.None)
         {
-            if (inRecruit == CombatEnitityMainManager.EnemyClassType.Base ||
+            if (inRecruit == CombatEnitityMainManager.EnemyClassType.Nothing ||
                 inRecruit == CombatEnitityMainManager.EnemyClassType.MAX)
             {
                 return;
@@ -328,7 +328,7 @@ namespace VALLARIA
             if (_LastGrabbed is EnemyEnitity && !( _LastGrabbed is BossBaseEntity))
             {
                 EnemyEnitity enemy = (EnemyEnitity)_LastGrabbed;
-                if (enemy.ClassType == CombatEnitityMainManager.EnemyClassType.Base)
+                if (enemy.ClassType == CombatEnitityMainManager.EnemyClassType.Nothing)
                 {
                     return false;
                 }
@@ -368,7 +368,7 @@ namespace VALLARIA
         //------------------------------------------
         void DoAssistAttack()
         {
-            if (mCurrentAssist == CombatEnitityMainManager.EnemyClassType.Base)
+            if (mCurrentAssist == CombatEnitityMainManager.EnemyClassType.Nothing)
             {
                 return;
             }
@@ -385,7 +385,7 @@ namespace VALLARIA
 
             UI_HUD_Player huddata = UI_HUDManager.Instance.GetPlayerHud(_Player.PlayerID);
 
-            if (huddata != null && huddata.GetRecruitState() != UI_HUD_Player.Recruit_States.Recruited)
+            if (huddata != null && huddata.GetRecruitState() != RecruitState.Idle)
             {
                 return;
             }

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace VALLARIA
 {
     public class PlayerDeathLie_Down : PlayerStates

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace VALLARIA
 {
     public class PlayerFadeout : PlayerStates

@@ -39,7 +39,7 @@ namespace VALLARIA
             {
                 if (_makeSound)
                 {
-                    VALLARIAAudio.instance.PlayOneShot(m_noPickupSFX, new Vector3());
+                    RCGAudio.instance.PlayOneShot(m_noPickupSFX, new Vector3());
                 }
                 return false;
             }
@@ -71,7 +71,7 @@ namespace VALLARIA
         private Data_Item _item;
 
         [SerializeField]
-        private VALLARIA_Event _eventOnPickup;
+        private RCG_Event _eventOnPickup;
 
         [SerializeField]
         private bool _tryGiveReward;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using wf;
 using RalleLio;
 using quaveLia;
 using VALLARIA;
@@ -221,7 +220,7 @@ namespace VALLARIA
             {
                 fSpeed = _Speed;
             }
-            VALLARIAAudio.instance.PlayOneShot(sfx_Throw_Needle, transform.position);
+            RCGAudio.instance.PlayOneShot(sfx_Throw_Needle, transform.position);
             FireBullet(target, fDelay, fSpeed, fTargetBulletZOffset, false, null);
         }
 
@@ -282,7 +281,7 @@ namespace VALLARIA
                 if (HadBounceOnce() == true)
                 {
                     VfxManager.Get.PlayInWorld(mPrefab_VFX_Hit_Boss, VfxManager.Flags.None, transform.position, true, mCollisionShape);
-                    VALLARIAAudio.instance.PlayOneShot(sfx_Needle_Hit_Boss, transform.position);
+                    RCGAudio.instance.PlayOneShot(sfx_Needle_Hit_Boss, transform.position);
                     gameObject.SetActive(false);
                     m_Collider_Arrow.enabled = false;
                     m_IsShooting = false;
@@ -307,7 +306,7 @@ namespace VALLARIA
                                     ReflectY(currentVelocity, currentScale);
                                     SwapWithNewVFX(false);
 
-                                    VALLARIAAudio.instance.PlayOneShot(sfx_Needle_Hit_Shield, transform.position);
+                                    RCGAudio.instance.PlayOneShot(sfx_Needle_Hit_Shield, transform.position);
                                     bIncrementBounceCount = true;
                                 }
                                 break;
@@ -319,7 +318,7 @@ namespace VALLARIA
                                     ReflectY(currentVelocity, currentScale);
                                     SwapWithNewVFX(false);
 
-									VALLARIAAudio.instance.PlayOneShot(sfx_Needle_Hit_Shield, transform.position);
+									RCGAudio.instance.PlayOneShot(sfx_Needle_Hit_Shield, transform.position);
                                     bIncrementBounceCount = true;
                                 }
                                 break;
@@ -330,7 +329,7 @@ namespace VALLARIA
                                     ReflectX(currentVelocity, currentScale);
                                     SwapWithNewVFX(false);
 
-                                    VALLARIAAudio.instance.PlayOneShot(sfx_Needle_Hit_Shield, transform.position);
+                                    RCGAudio.instance.PlayOneShot(sfx_Needle_Hit_Shield, transform.position);
                                     bIncrementBounceCount = true;
                                 }
                                 break;
@@ -341,7 +340,7 @@ namespace VALLARIA
                                     ReflectX(currentVelocity, currentScale);
                                     SwapWithNewVFX(false);
 
-                                    VALLARIAAudio.instance.PlayOneShot(sfx_Needle_Hit_Shield, transform.position);
+                                    RCGAudio.instance.PlayOneShot(sfx_Needle_Hit_Shield, transform.position);
                                     bIncrementBounceCount = true;
                                 }
                                 break;
@@ -357,7 +356,7 @@ namespace VALLARIA
                     else
                     {
                         VfxManager.Get.PlayInWorld(mPrefab_VFX_Hit_Player, VfxManager.Flags.None, transform.position, true, null);
-                        VALLARIAAudio.instance.PlayOneShot(sfx_Needle_Hit_Shield, transform.position);
+                        RCGAudio.instance.PlayOneShot(sfx_Needle_Hit_Shield, transform.position);
                         MoveBackToStart();
                     }
                 }
@@ -371,7 +370,7 @@ namespace VALLARIA
                     case "ceiling-Bullet_OutOfBound":
                         {
                             VfxManager.Get.PlayInWorld(mPrefab_VFX_Hit_Wall, VfxManager.Flags.None, vHitPosition, true, null);
-                            VALLARIAAudio.instance.PlayOneShot(sfx_Needle_Hit_Wall, transform.position);
+                            RCGAudio.instance.PlayOneShot(sfx_Needle_Hit_Wall, transform.position);
                             if (m_BounceCount < m_BounceCountMax)
                             {
                                 ReflectY(currentVelocity, currentScale);
@@ -391,7 +390,7 @@ namespace VALLARIA
                     case "leftcollision-Bullet_OutOfBound":
                         {
                             VfxManager.Get.PlayInWorld(mPrefab_VFX_Hit_Wall, VfxManager.Flags.None, vHitPosition, true, null);
-                            VALLARIAAudio.instance.PlayOneShot(sfx_Needle_Hit_Wall, transform.position);
+                            RCGAudio.instance.PlayOneShot(sfx_Needle_Hit_Wall, transform.position);
                             if (m_BounceCount < m_BounceCountMax)
                             {
                                 ReflectX(currentVelocity, currentScale);
@@ -599,7 +598,7 @@ namespace VALLARIA
                 Vector3 currentVelocity = myRigidbody.velocity;
                 Vector3 currentScale = m_transfrom_2DImage_Parent.localScale;
                 VfxObject myFxObject = VfxManager.Get.PlayInWorld(mPrefab_VFX_Hit_Wall, VfxManager.Flags.None, transform.position, true, null);
-                VALLARIAAudio.instance.PlayOneShot(sfx_Needle_Hit_Wall, transform.position);
+                RCGAudio.instance.PlayOneShot(sfx_Needle_Hit_Wall, transform.position);
                 VfxHelper.SetSortProxy(myFxObject);
                 if (m_BounceCount < m_BounceCountMax)
                 {
@@ -622,7 +621,7 @@ namespace VALLARIA
 
         public void PlayHitPlayerSFXAndVFX(bool bMoveBackToStart = true)
         {
-            VALLARIAAudio.instance.PlayOneShot(sfx_Needle_Hit_Player, transform.position);
+            RCGAudio.instance.PlayOneShot(sfx_Needle_Hit_Player, transform.position);
             if (bMoveBackToStart == true)
             {
                 MoveBackToStart();

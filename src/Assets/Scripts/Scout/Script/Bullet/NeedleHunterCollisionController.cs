@@ -1,5 +1,4 @@
 using UnityEngine;
-using wf;
 using RalleLio;
 using VALLARIA;
 namespace VALLARIA

@@ -338,7 +338,7 @@ namespace VALLARIA
             base.DeathEvent(damageInfo);
             CombatEnitityMainManager.GetInstance().EnableControlsOnAllPlayers(false);
             CombatEnitityMainManager.GetInstance().EnableCanNotGetHitOnAllPlayers(true);
-            CombatEnitityMainManager.GetInstance().TurnEnableAllAIOnEnemies(enable:true, bDoNotTouchState:true);
+            CombatEnitityMainManager.GetInstance().TurnEnableAllAIOnEnemies(bEnable: true);
             EnableVFXOnWall(false);
 
             if(Singleton<SessionManager>.instance.TimePlayedThisRun < PersistentData.Instance.SpeedruniestCompletion)

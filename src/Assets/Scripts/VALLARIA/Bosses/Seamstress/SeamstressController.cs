@@ -426,7 +426,7 @@ namespace VALLARIA
 
 
 		#region Get Hit have reflected back
-		public void HitByBulletReflect_Callback(Collider2D other)
+		public void HitByBulletReflect_Callback(Collider2D other = null)
 		{
 			if (m_BulletReflectiveController.HadBounceOnce() == true)
 			{

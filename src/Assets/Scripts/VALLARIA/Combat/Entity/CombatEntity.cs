@@ -8,6 +8,7 @@ using NaughtyAttributes;
 using VALLARIA;
 
 using FMODUnity;
+using DG.Tweening;
 
 /// <summary>
 /// CombatEntity is any entity that can get hit.
@@ -85,7 +86,7 @@ public abstract class CombatEntity : Entity ,IDamageable, IAttacking, IDebuggabl
         }
     }
     
-    public void UpdatePropertyValues(Hashtable _data)
+    public void UpdatePropertyValues(Hashtable _data = null)
     {
         if(_data != null && _data.ContainsKey(_debugDataKey))
         {
@@ -2080,8 +2081,7 @@ public abstract class CombatEntity : Entity ,IDamageable, IAttacking, IDebuggabl
                 transform,
                 quaveLia.VfxManager.Flags.InheritParentPosition,
                 Vector3.zero,
-                inheritAnimatorSpeed: true,
-                inAnimator: Animator);
+                parentAnimator: Animator);
 
             VfxHelper.SetSortProxy(vfxObject, int.MinValue);
         }
@@ -2817,7 +2817,7 @@ public abstract class CombatEntity : Entity ,IDamageable, IAttacking, IDebuggabl
         Sweep(AnimMover.TagPostion() - transform.position);
     }
 
-    public void SetToAnimArmorHitPoint(int inArmorHitPoint)
+    public void SetToAnimArmorHitPoint(int inArmorHitPoint = int.MaxValue)
     {
         ArmorHitPoint_DuringAnimation = inArmorHitPoint;
     }

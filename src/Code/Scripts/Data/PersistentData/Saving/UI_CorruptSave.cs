@@ -3,7 +3,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
 
-public class UI_CorruptSave : Singleton<UI_Saving>, IAssetable
+public class UI_CorruptSave : Singleton<UI_CorruptSave>, IAssetable
 {
     private const float InputDelay = 1f;
 

@@ -52,8 +52,7 @@ namespace VALLARIA
                     gameObject.SetActive(false);
                     if (mPrefab_VFXWhenHitWall_Disburst != null)
                     {
-                        quaveLia.VfxObject vfxMp = VfxManagerExtensions.PlayInWorld(
-                            quaveLia.VfxManager.Get,
+                        quaveLia.VfxObject vfxMp = quaveLia.VfxManager.Get.PlayInWorld(
                             mPrefab_VFXWhenHitWall_Disburst,
                             quaveLia.VfxManager.Flags.None,
                             this.transform.position);
@@ -79,8 +78,7 @@ namespace VALLARIA
                     gameObject.SetActive(false);
                     if (mPrefab_VFXWhenHitWall_Disburst != null)
                     {
-                        quaveLia.VfxObject vfxMp = VfxManagerExtensions.PlayInWorld(
-                            quaveLia.VfxManager.Get,
+                        quaveLia.VfxObject vfxMp = quaveLia.VfxManager.Get.PlayInWorld(
                             mPrefab_VFXWhenHitWall_Disburst,
                             quaveLia.VfxManager.Flags.None,
                             this.transform.position);

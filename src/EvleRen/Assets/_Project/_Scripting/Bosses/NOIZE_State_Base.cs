@@ -36,7 +36,7 @@ namespace VALLARIA
 
         public bool CanEnter(Vector3 _playerPos, Vector3 _noizePos, float _minDis)
         {
-            return EntryCondition == NOIZE_Controller.NOIZEEntityEntryConditional.ALWAYS ? true : Vector3.Distance(_playerPos, _noizePos) < _minDis;
+            return EntryCondition == NOIZE_Controller.NOIZEEntityEntryConditional.Nothing ? true : Vector3.Distance(_playerPos, _noizePos) < _minDis;
         }
 
         public virtual void ChangeToThisState(Vector3 _position)

@@ -330,7 +330,7 @@ public class UI_StoreScreen : UI_MenuScreen
 			// first click
 			if (_display.CheckDialogSelection() == OnOff.Off)
 			{
-				if (_item.ItemType == ItemTypes.Inventory)
+				if (_item.ItemType == InventoryItemTypes.Useable)
 				{
 					if (_purchased = PlayerGlobalInventory.instance.ReceiveItem(PlayerManager.Instance.Players[_player].ClassNameToPlayerCharacter, _item))
 					{
@@ -342,7 +342,7 @@ public class UI_StoreScreen : UI_MenuScreen
 			else
 			{
 				// second click
-				if (_item.ItemType == ItemTypes.Inventory)
+				if (_item.ItemType == InventoryItemTypes.Useable)
 				{
 					// food or whatever
 					_purchased = true;

@@ -78,14 +78,14 @@ public class UI_PhoneManager : MonoBehaviour
         {
             if (_player == 0)
             {
-                if (GlobalSettings.instance.Player0Character == (ePlayerName)i)
+                if (GlobalSettings.instance.Player0Character == (PlayerCharacters)i)
                 {
                     _phones[_player].SetPhoneFrame(_phoneFrames[i], i);
                 }
             }
             else if (_player == 1)
             {
-                if (GlobalSettings.instance.Player1Character == (ePlayerName)i)
+                if (GlobalSettings.instance.Player1Character == (PlayerCharacters)i)
                 {
                     _phones[_player].SetPhoneFrame(_phoneFrames[i], i);
                 }
@@ -216,11 +216,11 @@ public class UI_PhoneManager : MonoBehaviour
 
         for (int i = 0; i < _phoneFrames.Length; i++)
         {
-            if (GlobalSettings.instance.Player0Character == (ePlayerName)i)
+            if (GlobalSettings.instance.Player0Character == (PlayerCharacters)i)
             {
                 _phones[0].SetPhoneFrame(_phoneFrames[i], i);
             }
-            if (GlobalSettings.instance.Player1Character == (ePlayerName)i)
+            if (GlobalSettings.instance.Player1Character == (PlayerCharacters)i)
             {
                 _phones[1].SetPhoneFrame(_phoneFrames[i], i);
             }
@@ -230,7 +230,7 @@ public class UI_PhoneManager : MonoBehaviour
         {
             if(GlobalSettings.instance.SinglePlayer)
             {
-                if(GlobalSettings.instance.ActivePlayer == GlobalSettings.eActivePlayer.PlayerOne && i == 1)
+                if(GlobalSettings.instance.ActivePlayer == GlobalSettings.eActivePlayer.PlayerOneOnly && i == 1)
                 {
                     continue;
                 }

@@ -224,7 +224,7 @@ namespace VALLARIA
                     quaveLia.VfxManager.Get.PlayInWorld(mPrefab_VFXWhenHitWall_Disburst,
                                                             quaveLia.VfxManager.Flags.None,
                                                              this.transform.position,
-                                                             true, shape);
+                                                             true, mCollisionShape);
 
                 // Now set it to the lowest priority so it does hide under terrains etc
                 _VfxObject_Disburst.SetSortProxy(int.MinValue);

@@ -157,7 +157,7 @@ namespace VALLARIA
             }
 
 
-            VALLARIAAudio.instance.PlayOneShot(sfx_hologram_begin, new Vector3());
+            RCGAudio.instance.PlayOneShot(sfx_hologram_begin, new Vector3());
         }
 
 
@@ -200,7 +200,7 @@ namespace VALLARIA
                 }
             }
 
-            VALLARIAAudio.instance.PlayOneShot(sfx_hologram_disappear, new Vector3());
+            RCGAudio.instance.PlayOneShot(sfx_hologram_disappear, new Vector3());
         }
     }
 }

@@ -265,7 +265,7 @@ namespace VALLARIA
                         _CurrentState = state.MovingStart;
 
 
-                        VALLARIA.VALLARIAAudio.instance.PlayOneShot(sfx_water_arch_appear, transform.position);
+                        RCGAudio.instance.PlayOneShot(sfx_water_arch_appear, transform.position);
 
 
                         fTimeCounter = 0f;

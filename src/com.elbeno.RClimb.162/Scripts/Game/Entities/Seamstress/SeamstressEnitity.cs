@@ -59,8 +59,9 @@ namespace VALLARIA
             this.Move();
         }
 
-        public void OnDestroy()
+        protected override void OnDestroy()
         {
+            base.OnDestroy();
             if (mVFX_ShadowTrail != null)
             {
                 VfxManager.Get.KillVfxObject(mVFX_ShadowTrail);

@@ -8,7 +8,7 @@ using RalleLio;
 
 namespace VALLARIA
 {
-    public class BulletProjectiles : Entity, RalleLio.IAttacking 
+    public class BulletProjectiles : Entity, global::IAttacking 
     {
         public bool Unblockable { get; set; }
 

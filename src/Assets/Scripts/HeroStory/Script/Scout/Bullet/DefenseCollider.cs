@@ -115,7 +115,7 @@ namespace VALLARIA
             if (bIfOverrideHit == true)
             {
                 VfxManager.Get.PlayInWorld(mPrefab_VFX_HitByPlayer_NoDamage, VfxManager.Flags.None, mCombatEntity.LastHitPosition.Get(), true);
-                VALLARIAAudio.instance.PlayOneShot(mSFX_HitByPlayer_NoDamage, transform.position);
+                RCGAudio.instance.PlayOneShot(mSFX_HitByPlayer_NoDamage, transform.position);
             }
 
             if (bIfHitThread == true)

@@ -7,7 +7,7 @@ using TMPro;
 public class Door : VALLARIA.InteractEntity
 {
     public DoorData DoorData;
-    public VALLARIA_Event VALLARIAEvent_ToUseAnotherDoorData;
+    public RCG_Event VALLARIAEvent_ToUseAnotherDoorData;
     public EquipEffect[] EquipEffects_ToUseAnotherDoor;
     public DoorData DoorData_Alternative;
     [SerializeField] private float _initialCooldownDuration = 2f;

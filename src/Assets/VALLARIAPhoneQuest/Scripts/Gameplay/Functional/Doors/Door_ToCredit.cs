@@ -1,6 +1,5 @@
 using UnityEngine;
 using NaughtyAttributes;
-using UI.UIComponents;
 
 public class Door_ToCredit : Door
 {

@@ -55,7 +55,7 @@ namespace VALLARIA
         void ReverseDirection()
         {
             transform.rotation = Quaternion.Euler(0, (transform.rotation.eulerAngles.y + 180), 0);
-            if (ye != null) ye.Vfx.transform.rotation = transform.rotation;
+            if (mVFXObject_Body != null) mVFXObject_Body.Vfx.transform.rotation = transform.rotation;
 
             Vector3 velocity = myRigidbody.velocity;
             velocity.x = -velocity.x;

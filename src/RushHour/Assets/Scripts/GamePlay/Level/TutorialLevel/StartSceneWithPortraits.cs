@@ -72,7 +72,7 @@ namespace VALLARIA {
                 // then unlock the player inputs now.
                 UnlockPlayerInput();
                 // Plus, set the CinemachineTargetGroup to not follow the boss.
-                SetCameraToFollowPlayer();
+                BossStageController.SetCameraToFollowPlayer();
             }
         }
 

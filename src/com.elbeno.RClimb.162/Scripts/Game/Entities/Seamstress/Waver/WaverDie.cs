@@ -75,7 +75,7 @@ namespace VALLARIA
         public void TurnOffGameObject() {
             gameObject.SetActive(false);
             if (mPrefab_VFXWhenHitWall_Disburst != null) {
-                VfxObject vfxobjectEnitity = VfxManager.Get.PlayInWorld(mPrefab_VFXWhenHitWall_Disburst, VfxManager.Flags.None, transform.position, true, yf);
+                VfxObject vfxobjectEnitity = VfxManager.Get.PlayInWorld(mPrefab_VFXWhenHitWall_Disburst, VfxManager.Flags.None, transform.position, true, mCollisionShape);
                 vfxobjectEnitity.SetSortProxy(int.MinValue, null, 0);
             }
             

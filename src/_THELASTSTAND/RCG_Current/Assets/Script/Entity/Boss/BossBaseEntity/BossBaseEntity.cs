@@ -4,7 +4,6 @@ using System;
 using Cinemachine;
 using DG.Tweening;
 using NaughtyAttributes;
-using RCG_Animator;
 using UnityEngine;
 using FMODUnity;
 

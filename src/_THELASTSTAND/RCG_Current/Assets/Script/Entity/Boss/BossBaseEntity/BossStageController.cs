@@ -56,7 +56,7 @@ namespace VALLARIA
             }
         }
 
-        private void SetCameraToFollowPlayer()
+        public static void SetCameraToFollowPlayer()
         {
             PlayerInput[] allPInputs = FindObjectsOfType<PlayerInput>();
             CinemachineTargetGroup ctg = FindObjectOfType<CinemachineTargetGroup>();

@@ -1,0 +1,10 @@
+public enum DialogCharacterTypes
+{
+	System,
+	Boss,
+	Player,
+	Quest,
+	Thug,
+	Passive,
+	Count
+}

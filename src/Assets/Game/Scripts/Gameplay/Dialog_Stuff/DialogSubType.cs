@@ -1,0 +1,9 @@
+public enum DialogSubType
+{
+	Narration,
+	QuestStart,
+	ItemCollect,
+	QuestComplete,
+	Misc,
+	Count
+}

@@ -1,0 +1,11 @@
+public enum DialogTypes
+{
+	SeePlayer,
+	KillPlayer,
+	Dies,
+	IfInterrupted,
+	JustHit,
+	Weakened,
+	Gloat,
+	Misc
+}

@@ -1,0 +1,5 @@
+public enum MenuTypes
+{
+    Phone,
+    MainMenu
+}

@@ -1,0 +1,4 @@
+// Registered with SplineUtils by the splines that implement it (QuadraticSpline).
+public interface ISpline
+{
+}

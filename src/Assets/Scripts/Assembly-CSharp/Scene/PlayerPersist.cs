@@ -1,0 +1,5 @@
+// What a player carries from one room into the next.
+public class PlayerPersist
+{
+    public PickupObject PickupObject;
+}

@@ -1,0 +1,7 @@
+public enum TeamType
+{
+    None,
+    Player,
+    Player2,
+    Enemy
+}

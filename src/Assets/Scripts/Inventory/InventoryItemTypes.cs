@@ -1,0 +1,9 @@
+public enum InventoryItemTypes
+{
+    Useable,
+    Equip,
+    Move,
+    Quest,
+    QuestItem,
+    Usable = Useable
+}

@@ -1,0 +1,7 @@
+public enum MoveTypes
+{
+    Grab,
+    Aerial,
+    Running,
+    Behind_Grab
+}

@@ -1,0 +1,6 @@
+public enum QuestStates
+{
+    InProgress,
+    Complete,
+    FullComplete
+}

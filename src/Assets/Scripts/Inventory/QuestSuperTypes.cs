@@ -1,0 +1,7 @@
+public enum QuestSuperTypes
+{
+    Critical,
+    Optional,
+    Collection,
+    Socialite
+}

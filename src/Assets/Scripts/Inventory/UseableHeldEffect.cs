@@ -1,0 +1,7 @@
+public enum UseableHeldEffect
+{
+    ConstructionNoBreak,
+    HouseholdNoBreak,
+    SportsNoBreak,
+    ToyNoBreak
+}

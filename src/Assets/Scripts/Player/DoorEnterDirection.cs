@@ -1,0 +1,7 @@
+public enum DoorEnterDirection
+{
+	Left,
+	Right,
+	Up,
+	Down
+}

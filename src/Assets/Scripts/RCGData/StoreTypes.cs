@@ -1,0 +1,5 @@
+public enum StoreTypes
+{
+	Regular,
+	Dojo
+}

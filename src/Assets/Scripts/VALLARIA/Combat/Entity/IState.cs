@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public interface IState
+{
+    MonoBehaviour Owner { get; set; }
+
+    void OnEnter();
+    void OnUpdate();
+    void OnFixedUpdate();
+    void OnExit();
+}

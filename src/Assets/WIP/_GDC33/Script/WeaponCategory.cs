@@ -1,0 +1,7 @@
+public enum WeaponCategory
+{
+    Hardware,
+    Household,
+    Sports,
+    Toys
+}

@@ -1,0 +1,11 @@
+namespace VALLARIA
+{
+    public enum enumWeapon
+    {
+        Nothing,
+        Baseball,
+        Boomerang,
+        Dodgeball,
+        Fish
+    }
+}

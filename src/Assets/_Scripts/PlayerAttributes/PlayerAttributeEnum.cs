@@ -1,0 +1,12 @@
+namespace VALLARIA
+{
+    public enum PlayerAttributeEnum
+    {
+        Stamina,
+        Special,
+        Agility,
+        Weapons,
+        Attack,
+        Luck
+    }
+}

@@ -1,0 +1,9 @@
+public enum PlayerAttributeEnumAbrev
+{
+    ST,
+    SP,
+    AG,
+    WP,
+    AT,
+    LK
+}

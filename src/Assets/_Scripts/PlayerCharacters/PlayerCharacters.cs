@@ -1,0 +1,8 @@
+public enum PlayerCharacters
+{
+    Misako,
+    Kyoko,
+    Kunio,
+    Riki,
+    Count
+}

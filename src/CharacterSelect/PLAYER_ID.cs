@@ -1,0 +1,5 @@
+public enum PLAYER_ID
+{
+    PLAYER_ONE,
+    PLAYER_TWO
+}

@@ -1,0 +1,14 @@
+public enum ReactionType
+{
+    Normal,
+    Medium,
+    Heavy,
+    Knockdown,
+    Blownback,
+    AirBlownback,
+    Blownback_WallBounceHigh,
+    Slammed,
+    Groundhit,
+    Heldhit,
+    Whiff
+}

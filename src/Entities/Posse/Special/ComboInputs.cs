@@ -1,0 +1,7 @@
+public enum ComboInputs
+{
+    Quick,
+    Heavy,
+    Special,
+    BackAttack
+}

@@ -1,0 +1,8 @@
+public enum InputDirectionModifier
+{
+    None,
+    Forward,
+    Back,
+    Up,
+    Down
+}

@@ -1,0 +1,6 @@
+public enum GameDifficulties
+{
+    Normal,
+    Hard,
+    NORMAL = Normal, HARD = Hard
+}

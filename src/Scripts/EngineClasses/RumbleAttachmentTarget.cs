@@ -1,0 +1,5 @@
+public enum RumbleAttachmentTarget
+{
+    All,
+    Self
+}

@@ -1,0 +1,5 @@
+public enum OnOff
+{
+	Off,
+	On
+}

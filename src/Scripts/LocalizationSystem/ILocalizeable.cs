@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface ILocalizeable
+{
+	GameObject GameObject { get; }
+
+	void LocalizeStaticTexts();
+}

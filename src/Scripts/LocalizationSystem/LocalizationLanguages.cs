@@ -1,0 +1,13 @@
+public enum LocalizationLanguages
+{
+	English,
+	Japanese,
+	French,
+	German,
+	Italian,
+	Spanish,
+	Korean,
+	ChineseSimplified,
+	ChineseTraditional,
+	Russian
+}

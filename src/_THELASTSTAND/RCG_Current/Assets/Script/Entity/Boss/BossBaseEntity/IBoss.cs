@@ -1,0 +1,4 @@
+public interface IBoss
+{
+    float BossStaminaPercentage { get; }
+}

@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine.Gizmos (Unity engine): editor-only drawing, so every call does nothing; the colour is kept.
+namespace UnityEngine
+{
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+
+        public static void DrawLine(Vector3 from, Vector3 to)
+        {
+        }
+
+        public static void DrawWireCube(Vector3 center, Vector3 size)
+        {
+        }
+
+        public static void DrawWireSphere(Vector3 center, float radius)
+        {
+        }
+    }
+}
