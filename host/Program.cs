@@ -22,9 +22,11 @@ public static class Boot
     // The prefabs of RequiredAssets: each a GameObject named as the game names it, holding its manager.
     static readonly string[] Managers =
     {
-        "PlayerManager", "PlayerDeathManager", "PlayerAttributes", "PlayerUseableEffectManager", "PlayerEquipEffectManager",
+        "SceneLoader", "PlayerManager", "PlayerDeathManager", "PlayerAttributes", "PlayerUseableEffectManager", "PlayerEquipEffectManager",
         "ActTracker", "UI_Saving", "UI_CorruptSave", "AchievementTracker", "EventManager", "SteamInit", "PlayerMoves",
         "SessionManager", "PlayerGlobalInventory", "InventoryDatabase", "PS4TrophyManager", "UI_Debug_EnemyDeathMessages",
+        "UI_SceneTransitioner", "HitstopManager", "GameplayTweaks", "RumbleDefs", "BusStopData", "MapDataManager",
+        "RCGAnalytics", "AudioBankLoader",
     };
 
     // Registers Resources "RequiredAssets" and starts the game as the player does; save data lives in dataPath.
@@ -33,6 +35,7 @@ public static class Boot
         Directory.CreateDirectory(dataPath);
         Application.SetPersistentDataPath(dataPath);
         RegisterRequiredAssets();
+        RegisterResources();
         PlayerLoopDriver.Boot();
         new GameObject("InitialLoader").AddComponent<InitialLoader>();
     }
@@ -46,10 +49,138 @@ public static class Boot
         required.GlobalSettings = Prefab("GlobalSettings", "GlobalSettings");
         required.Localization = Prefab("Localization", "Localizer");
         required.Assets = Array.ConvertAll(Managers, m => Prefab(m, m));
+        FillPrefabData(required.Assets);
 
         GameObject holder = PlayerLoopDriver.CreatePrefab("RequiredAssets");
         holder.AddComponent<LoadRequiredAssetsGameObject>()._RequriedAsset = required;
         Resources.Register("RequiredAssets", holder);
+    }
+
+    // What the managers' prefabs hold, in its plainest working form: the item databases (one basic move per
+    // girl, nothing else), four girls' inventories, empty move lists, and the scenes the code names.
+    static void FillPrefabData(GameObject[] prefabs)
+    {
+        Data_InventoryDatabase[] databases = Array.ConvertAll(new[] { InventoryItemTypes.Equip, InventoryItemTypes.Move,
+            InventoryItemTypes.QuestItem, InventoryItemTypes.Quest, InventoryItemTypes.Useable }, Database);
+        for (int i = 0; i < 4; i++)
+            databases[1].ItemList.Add(Item<Data_MovesItem>(((PlayerCharacters)i) + "_Move", InventoryItemTypes.Move));
+        Data_AllInventoryDatabases allItems = ScriptableObject.CreateInstance<Data_AllInventoryDatabases>();
+        allItems.Databases = databases;
+
+        foreach (GameObject prefab in prefabs)
+        {
+            switch (prefab.name)
+            {
+                case "PlayerMoves":
+                    PlayerMovesData moves = ScriptableObject.CreateInstance<PlayerMovesData>();
+                    moves.Characters = Array.ConvertAll(new string[4], _ => new PlayerMovesData.CharacterContainer());
+                    Set(prefab.GetComponent<PlayerMoves>(), "_playerMovesData", moves);
+                    break;
+                case "InventoryDatabase":
+                    InventoryDatabase database = prefab.GetComponent<InventoryDatabase>();
+                    Set(database, "_equips", databases[0]);
+                    Set(database, "_moves", databases[1]);
+                    Set(database, "_questRequired", databases[2]);
+                    Set(database, "_quests", databases[3]);
+                    Set(database, "_useables", databases[4]);
+                    break;
+                case "PlayerGlobalInventory":
+                    PlayerGlobalInventory inventory = prefab.GetComponent<PlayerGlobalInventory>();
+                    Set(inventory, "_allItems", allItems);
+                    prefab.AddComponent<QuestManager>().QuestInventory = Inventory(prefab, InventoryItemTypes.Quest, 16);
+                    inventory.PlayerInventories = new PlayerFullInventory[4];
+                    for (int i = 0; i < 4; i++)
+                    {
+                        GameObject holder = new GameObject(((PlayerCharacters)i) + "Inventory");
+                        holder.transform.SetParent(prefab.transform);
+                        inventory.PlayerInventories[i] = new PlayerFullInventory
+                        {
+                            BelongsTo = (PlayerCharacters)i,
+                            UseablesInventory = Inventory(holder, InventoryItemTypes.Useable, 4),
+                            EquipInventory = Inventory(holder, InventoryItemTypes.Equip, 4),
+                            MoveInventory = Inventory(holder, InventoryItemTypes.Move, 32),
+                        };
+                    }
+                    break;
+                case "SceneLoader":
+                    Set(prefab.GetComponent<SceneLoader>(), "_allScenes", new System.Collections.Generic.List<SceneLoader.RCGScene>(
+                        Array.ConvertAll(Scenes, s => new SceneLoader.RCGScene { SceneName = s, IsFrontEnd = s == "MainMenu" })));
+                    break;
+                case "UI_SceneTransitioner":
+                    UI_SceneTransitioner transitioner = prefab.GetComponent<UI_SceneTransitioner>();
+                    foreach (string image in new[] { "_backgroundImage", "_flashbackImage", "_loadingIcon" })
+                        Set(transitioner, image, Child<UnityEngine.UI.Image>(prefab, image));
+                    foreach (string text in new[] { "_loadingText", "_displayText" })
+                        Set(transitioner, text, Child<TMPro.TextMeshProUGUI>(prefab, text));
+                    Set(transitioner, "_transitionCamera", Child<Camera>(prefab, "_transitionCamera"));
+                    Set(transitioner, "_fadeTime", 0.5f);
+                    Set(transitioner, "_fadeCurve", AnimationCurve.EaseInOut(0, 0, 1, 1));
+                    break;
+                case "RCGAnalytics":
+                    GameObject analytics = PlayerLoopDriver.CreatePrefab("GoogleAnalytics");
+                    analytics.AddComponent<GoogleAnalyticsV4>();
+                    Set(prefab.GetComponent<RCGAnalytics>(), "_googleAnalyticsPrefab", analytics);
+                    break;
+            }
+        }
+    }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        return child.AddComponent<T>();
+    }
+
+    // The prefabs that the code loads from Resources by path.
+    static void RegisterResources()
+    {
+        GameObject coin = PlayerLoopDriver.CreatePrefab("MoneyObject");
+        coin.AddComponent<VALLARIA.InteractEntity_DropV2>();
+        GameObject pool = PlayerLoopDriver.CreatePrefab("MoneyObjectPool");
+        Set(pool.AddComponent<MoneyObjectPool>(), "_PrefabMoneyObject", coin);
+        Resources.Register("Prefab/MoneyObjectPool", pool);
+    }
+
+    static Data_InventoryDatabase Database(InventoryItemTypes type)
+    {
+        Data_InventoryDatabase database = ScriptableObject.CreateInstance<Data_InventoryDatabase>();
+        Set(database, "_itemType", type);
+        return database;
+    }
+
+    static T Item<T>(string name, InventoryItemTypes type) where T : Data_Item
+    {
+        T item = ScriptableObject.CreateInstance<T>();
+        item.name = name;
+        Set(item, "_itemType", type);
+        Set(item, "_itemName", name);
+        return item;
+    }
+
+    static PlayerInventory Inventory(GameObject holder, InventoryItemTypes type, int slots)
+    {
+        PlayerInventory inventory = holder.AddComponent<PlayerInventory>();
+        Set(inventory, "_inventoryType", type);
+        inventory.SetInventoryCount(slots);
+        return inventory;
+    }
+
+    // The stand-in's first scene, then the scenes the game's code names.
+    static readonly string[] Scenes = { "Boot", "MainMenu", "LoadFromSave", "World_1_Detention", "World_6_TowerEntrance", "Credits" };
+
+    static void Set(object target, string field, object value)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
     }
 
     static GameObject Prefab(string name, string typeName)

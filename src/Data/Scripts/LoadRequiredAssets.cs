@@ -68,6 +68,11 @@ public static class LoadRequiredAssets
 
     private static void LoadAssets()
     {
+        LoadRewired();
+        LoadRCGAudio();
+        LoadMusicManager();
+        LoadLocalizer();
+        LoadGlobalSettings();
         IList<IAssetable> loadedAssets = InterfaceHelper.FindObjects<IAssetable>(false);
         loadedAssets = loadedAssets.Distinct().ToList();
 

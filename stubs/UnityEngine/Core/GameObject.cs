@@ -131,6 +131,7 @@ namespace UnityEngine
                     AddComponent(req.m_Type0);
             }
             Component c = (Component)Cloner.CreateFresh(componentType);
+            Cloner.FillSerializedDefaults(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             Loop.Attach(c);

@@ -217,6 +217,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Cloner.CreateFresh(type);
+            Cloner.FillSerializedDefaults(so);
             Loop.AwakeAsset(so);
             return so;
         }
@@ -531,6 +532,24 @@ namespace UnityEngine
             lock (s_Fields)
                 s_Fields[type] = fields;
             return fields;
+        }
+
+        // Unity's serializer never leaves a serialized string, array, List or [Serializable] class null: a
+        // component or asset (as a scene or prefab holds it) starts with empty ones.
+        internal static void FillSerializedDefaults(object obj, int depth = 0)
+        {
+            if (depth > 7 || obj.GetType().Assembly == s_Stubs)
+                return;
+            foreach (FieldInfo f in FieldsOf(obj.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(obj) != null || t.IsValueType || typeof(Object).IsAssignableFrom(t))
+                    continue;
+                object value = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : CreateFresh(t);
+                f.SetValue(obj, value);
+                if (!t.IsArray && !(value is IList) && value is not string)
+                    FillSerializedDefaults(value, depth + 1);
+            }
         }
 
         internal static bool IsSerializedField(FieldInfo f)
