@@ -13,7 +13,7 @@ public class Fsm : MonoBehaviour
 
     public float StateTime { get; private set; }
 
-    private CombatEntity _owner;
+    protected CombatEntity _owner;
     private Dictionary<Type, IState> _states = new Dictionary<Type, IState>();
     private IState _currentState;
     private IState _nextState;
@@ -22,7 +22,7 @@ public class Fsm : MonoBehaviour
 
     public static Fsm Init(CombatEntity owner)
     {
-        Fsm fsm = owner.GetComponent<Fsm>();
+        Fsm fsm = Array.Find(owner.GetComponents<Fsm>(), f => f.GetType() == typeof(Fsm));
         if (fsm == null)
         {
             fsm = owner.gameObject.AddComponent<Fsm>();
