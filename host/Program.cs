@@ -116,6 +116,13 @@ public static class Boot
                     Set(transitioner, "_fadeTime", 0.5f);
                     Set(transitioner, "_fadeCurve", AnimationCurve.EaseInOut(0, 0, 1, 1));
                     break;
+                case "UI_Saving":
+                case "UI_CorruptSave":
+                    Child<CanvasGroup>(prefab, "Canvas");
+                    break;
+                case "AchievementTracker":
+                    prefab.GetComponent<AchievementTracker>().PreloadAchievements();
+                    break;
                 case "RCGAnalytics":
                     GameObject analytics = PlayerLoopDriver.CreatePrefab("GoogleAnalytics");
                     analytics.AddComponent<GoogleAnalyticsV4>();

@@ -11,8 +11,9 @@ public static class Game
 {
     static bool s_booted;
 
-    // What the console showed while the game booted.
+    // What the console showed while the game booted, and the scene it reached.
     public static string BootLog { get; private set; }
+    public static string BootScene { get; private set; }
 
     // Boots the program through the host's own start (once), then runs frames until "MainMenu" is up.
     public static void Boot()
@@ -30,11 +31,40 @@ public static class Game
         {
             global::Boot.Start(dataPath);
             PlayerLoopDriver.Tick(60);
+            BootScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
         }
         finally
         {
             Console.SetOut(console);
             BootLog = log.ToString();
         }
+    }
+
+    // Sets a serialized field as the scene or prefab would hold it (private [SerializeField] ones included).
+    public static T Set<T>(T target, string field, object value)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return target;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    public static object Get(object target, string field)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null)
+                return f.GetValue(target);
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
     }
 }

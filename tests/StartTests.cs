@@ -11,7 +11,7 @@ public class StartTests
         Game.Boot();
 
         Assert.True(LoadRequiredAssets.HasLoaded());
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal("MainMenu", Game.BootScene);
         Assert.DoesNotContain("[Exception]", Game.BootLog);
         Assert.True(File.Exists(Path.Combine(SaveManager_Windows.DataPath, "savefile.sav")));
         Assert.True(PersistentData.HasInstance);

@@ -70,7 +70,8 @@ namespace FMOD.Studio
             {
                 return RESULT.ERR_INVALID_HANDLE;
             }
-            State.State = PLAYBACK_STATE.STOPPED;
+            // A fade-out stop lasts until the next update, as FMOD processes it then.
+            State.State = mode == STOP_MODE.ALLOWFADEOUT && State.State == PLAYBACK_STATE.PLAYING ? PLAYBACK_STATE.STOPPING : PLAYBACK_STATE.STOPPED;
             return RESULT.OK;
         }
 

@@ -213,6 +213,10 @@ namespace FMODUnity
                 {
                     state.TimelineSeconds += Time.unscaledDeltaTime;
                 }
+                else if (state.State == PLAYBACK_STATE.STOPPING)
+                {
+                    state.State = PLAYBACK_STATE.STOPPED;
+                }
                 Follow(state);
             }
         }

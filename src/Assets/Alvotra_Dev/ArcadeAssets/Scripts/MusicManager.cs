@@ -124,11 +124,11 @@ public class MusicManager : MonoBehaviour, IAssetable
         m_currentStringEvent = musicEventPath; 
 
 
+        // No current song yet (an empty handle): nothing to compare, play the new one.
         m_currentMusicEvent.getDescription(out FMOD.Studio.EventDescription eDesc);
         if ( eDesc.getPath(out string path) != FMOD.RESULT.OK)
         {
             Debug.Log("Music fail" + musicEventPath);
-            return;
         }
 
         m_currentMusicEvent.getPlaybackState(out var state);

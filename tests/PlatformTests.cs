@@ -1,0 +1,98 @@
+using FMODUnity;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class PlatformTests
+{
+    static float MusicBusVolume()
+    {
+        RuntimeManager.GetBus("bus:/Music_mix").getVolume(out float volume, out float _);
+        return volume;
+    }
+
+    [Fact]
+    public void AudioLoadsItsBanksPlaysOneShotsAndMusicSwitchesFadesAndDucks()
+    {
+        Game.Boot();
+        SceneManager.LoadScene("World_1_Detention");
+        PlayerLoopDriver.Tick(1);
+
+        Assert.True(RCGAudio.instance.initialized);
+        Assert.True(RuntimeManager.HasBankLoaded("Master Bank"));
+        Assert.True(RuntimeManager.HasBankLoaded("music"));
+        RCGAudio.instance.PlayOneShot("event:/SFX/Punch", Vector3.zero);
+        Assert.Contains("event:/SFX/Punch", RuntimeManager.PlayedOneShots);
+
+        GameObject level = new GameObject("LevelMusic");
+        level.SetActive(false);
+        Game.Set(level.AddComponent<LevelMusic>(), "m_levelMusicEventSFX", "event:/Music/Detention");
+        level.SetActive(true);
+        PlayerLoopDriver.Tick(2);
+        Assert.True(MusicManager.instance.IsPlaying);
+        Assert.Equal("Detention", MusicManager.instance.SongName);
+
+        // A girl walking into a one-off transition fades to its song.
+        GameObject trigger = new GameObject("MusicTransition");
+        trigger.AddComponent<BoxCollider2D>().isTrigger = true;
+        MusicTransition transition = trigger.AddComponent<MusicTransition>();
+        Game.Set(transition, "m_oneOffMusicEvent", "event:/Music/Gym");
+        Game.Set(transition, "m_transitionDelay", 0.5f);
+        GameObject girl = new GameObject("Girl") { layer = LayerMask.NameToLayer("Character") };
+        girl.transform.position = new Vector3(5f, 0f, 0f);
+        girl.AddComponent<BoxCollider2D>();
+        girl.AddComponent<Rigidbody2D>();
+        PlayerLoopDriver.Tick(1);
+        Assert.Equal("Detention", MusicManager.instance.SongName);
+        girl.transform.position = Vector3.zero;
+        PlayerLoopDriver.Tick(2);
+        Assert.True(MusicManager.instance.isFading);
+        Assert.Equal("Gym", MusicManager.instance.SongName);
+        PlayerLoopDriver.Tick(40);
+        Assert.False(MusicManager.instance.isFading);
+        Assert.True(MusicManager.instance.IsPlaying);
+
+        // Pausing ducks the music bus to 30% of the music volume.
+        MusicManager.instance.OnPause();
+        Assert.Equal(GlobalSettings.instance.Volumes.Music * 0.3f, MusicBusVolume(), 3);
+        MusicManager.instance.OnUnpause();
+        Assert.Equal(GlobalSettings.instance.Volumes.Music, MusicBusVolume(), 3);
+    }
+
+    [Fact]
+    public void AchievementsReachSteamWhenSignedInAndAnalyticsRecordScreensAndEvents()
+    {
+        Game.Boot();
+        PlayerLoopDriver.Tick(70);
+        AchievementTracker tracker = AchievementTracker.Instance;
+
+        Assert.Contains(GoogleAnalyticsV4.Hits, h => h.Type == "screenview");
+        RCGAnalytics.instance.Event("BossDefeat", new System.Collections.Generic.Dictionary<string, object> { { "Boss", "Abobo" } });
+        Assert.Contains(GoogleAnalyticsV4.Hits, h => h.Category == "BossDefeat" && h.Action == "Boss" && h.Label == "Abobo");
+
+        // Not signed in: progress is kept, Steam is not told.
+        tracker.SetAchievementPercentComplete(AchievementTracker.AchievementList.PerfectParry, 1f);
+        Assert.Equal(1f, tracker.GetAchievementPercentComplete(AchievementTracker.AchievementList.PerfectParry));
+        Assert.False(Steamworks.SteamUserStats.GetAchievement("PerfectParry", out bool parried) && parried);
+
+        // Signed in: a completed one is set on Steam, and River City Hero counts every completed one.
+        SteamManager.Initialized = true;
+        try
+        {
+            tracker.SetAchievementPercentComplete(AchievementTracker.AchievementList.Stylish, 1f);
+            Steamworks.SteamUserStats.GetAchievement("Stylish", out bool stylish);
+            Assert.True(stylish);
+            Assert.Equal(2f / 32f, tracker.GetAchievementPercentComplete(AchievementTracker.AchievementList.RiverCityHero), 4);
+        }
+        finally
+        {
+            SteamManager.Initialized = false;
+        }
+
+        // Saving during a run keeps the progress in the save data.
+        SceneManager.LoadScene("World_1_Detention");
+        PlayerLoopDriver.Tick(1);
+        PersistentData.Instance.SaveAll();
+        Assert.Equal(1f, PersistentData.Instance.Achievements[(int)AchievementTracker.AchievementList.Stylish].PercentComplete);
+    }
+}
