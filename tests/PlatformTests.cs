@@ -95,4 +95,85 @@ public class PlatformTests
         PersistentData.Instance.SaveAll();
         Assert.Equal(1f, PersistentData.Instance.Achievements[(int)AchievementTracker.AchievementList.Stylish].PercentComplete);
     }
+
+    // The id of the Rewired player a pad is assigned to.
+    static int OwnerOf(Rewired.Joystick pad)
+    {
+        System.Collections.Generic.IList<Rewired.Player> players = Rewired.ReInput.players.Players;
+        for (int i = 0; i < players.Count; i++)
+            if (players[i].controllers.Joysticks.Contains(pad))
+                return i;
+        return -1;
+    }
+
+    [Fact]
+    public void RumblePresetsVibrateThePadOnlyWhileTheSettingIsOn()
+    {
+        Game.Boot();
+        Rewired.Joystick pad = Rewired.ReInput.controllers.ConnectJoystick();
+        int player = OwnerOf(pad);
+        RumbleAttachmentData levelUp = new GameObject("UI_Levelup").AddComponent<RumbleAttachmentData>();
+        levelUp.intensity = 0.8f;
+        levelUp.duration = 0.25f;
+        RumbleDefs.instance.UI_Levelup = levelUp;
+        try
+        {
+            GlobalSettings.instance.SetRumble(true);
+            Rumble.RumbleController(player, RumbleDefs.instance.UI_Levelup);
+            Assert.Equal(pad.vibrationMotorCount, pad.Vibrations.Count);
+            Assert.All(pad.Vibrations, v => Assert.Equal(0.8f, v.Level));
+            Rumble.StopRumble(player);
+            Assert.True(pad.StopVibrationCount > 0);
+
+            GlobalSettings.instance.SetRumble(false);
+            Rumble.RumbleController(player, RumbleDefs.instance.UI_Levelup);
+            Assert.Equal(pad.vibrationMotorCount, pad.Vibrations.Count);
+            Assert.False(PersistentData.Instance.ControllerRumble);
+        }
+        finally
+        {
+            GlobalSettings.instance.SetRumble(true);
+        }
+    }
+
+    [Fact]
+    public void ConsoleManagersRemoveThemselvesAndTheXboxManagerGivesPlayerOneItsPad()
+    {
+        Game.Boot();
+        GameObject consoles = new GameObject("Consoles");
+        consoles.AddComponent<PS4TrophyManager>();
+        GameObject xbox = new GameObject("XboxOneUserManager");
+        xbox.AddComponent<XboxOneUserManager>();
+        PlayerLoopDriver.Tick(1);
+        Assert.True(consoles == null && xbox == null);
+
+        Rewired.Joystick first = Rewired.ReInput.controllers.ConnectJoystick();
+        Rewired.Joystick second = Rewired.ReInput.controllers.ConnectJoystick();
+        new GameObject("XboxControllerManager").AddComponent<XboxControllerManager>().AssignPlayerOne(second);
+        Assert.Equal(0, OwnerOf(second));
+        Assert.Single(Rewired.ReInput.players.GetPlayer(0).controllers.Joysticks);
+        Assert.Single(Rewired.ReInput.players.GetPlayer(1).controllers.Joysticks);
+        Assert.NotEqual(0, OwnerOf(first));
+    }
+
+    [Fact]
+    public void AVideoWorldObjectPlaysItsMovieFromStreamingAssetsAndGoesWhenItEnds()
+    {
+        Game.Boot();
+        GameObject screen = new GameObject("VideoWorldObject");
+        screen.SetActive(false);
+        VideoWorldObject video = screen.AddComponent<VideoWorldObject>();
+        UnityEngine.Video.VideoPlayer player = screen.AddComponent<UnityEngine.Video.VideoPlayer>();
+        Game.Set(video, "m_VideoPlayer", player);
+        Game.Set(video, "m_SpriteRenderer", screen.AddComponent<SpriteRenderer>());
+        Game.Set(video, "m_MovieFileName", "Arcade");
+        screen.AddComponent<AudioSource>();
+        screen.SetActive(true);
+        PlayerLoopDriver.Tick(2);
+
+        Assert.True(player.isPlaying);
+        Assert.Equal(System.IO.Path.Combine(Application.streamingAssetsPath, "Movies", "Arcade.mp4"), player.url);
+        PlayerLoopDriver.Tick((int)(UnityEngine.Video.VideoPlayer.movieSeconds * 60) + 5);
+        Assert.True(screen == null);
+    }
 }
