@@ -176,4 +176,78 @@ public class PlatformTests
         PlayerLoopDriver.Tick((int)(UnityEngine.Video.VideoPlayer.movieSeconds * 60) + 5);
         Assert.True(screen == null);
     }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        return child.AddComponent<T>();
+    }
+
+    static void Press(string action, float axis = 0f)
+    {
+        Rewired.Player pad = Rewired.ReInput.players.GetPlayer(0);
+        if (axis != 0f)
+            pad.SetAxis(action, axis);
+        else
+            pad.SetButton(action, true);
+        PlayerLoopDriver.Tick(1);
+        pad.ClearInput();
+        PlayerLoopDriver.Tick(1);
+    }
+
+    [Fact]
+    public void TheDebugMenuPausesListsTheDebuggablesAndEditsAValueWithThePad()
+    {
+        Game.Boot();
+        SceneManager.LoadScene("World_1_Detention");
+        PlayerLoopDriver.Tick(1);
+        GameplayTweaks tweaks = GameplayTweaks.instance;
+        Game.Set(tweaks, "_debugDataKey", "GameplayTweaks");
+        Game.Set(tweaks, "_debugHashKeys", new[] { "RevivalAmount" });
+        Game.Set(tweaks, "_debugProperties", new[] { "RevivalAmount" });
+        float revival = tweaks.RevivalAmount;
+
+        GameObject valueHolder = PlayerLoopDriver.CreatePrefab("ValueHolder");
+        UI_DebugMenu_ValueHolder holder = valueHolder.AddComponent<UI_DebugMenu_ValueHolder>();
+        Game.Set(holder, "_valueNameText", Child<TMPro.TextMeshProUGUI>(valueHolder, "Name"));
+        Game.Set(holder, "_incrementHolder", Child<TMPro.TextMeshProUGUI>(valueHolder, "Increment"));
+        valueHolder.AddComponent<UI_DebugMenu_InputSelectable>();
+        GameObject option = PlayerLoopDriver.CreatePrefab("Option");
+        UI_DebugMenu_Option optionComponent = option.AddComponent<UI_DebugMenu_Option>();
+        Game.Set(optionComponent, "_valueHolderSpawnParent", option.transform);
+        Game.Set(optionComponent, "_valueHolder", valueHolder);
+        Game.Set(optionComponent, "_titleText", Child<TMPro.TextMeshProUGUI>(option, "Title"));
+        option.AddComponent<UI_DebugMenu_InputSelectable>();
+
+        GameObject debug = new GameObject("DebugMenu");
+        debug.SetActive(false);
+        UI_DebugMenu_Manager menu = debug.AddComponent<UI_DebugMenu_Manager>();
+        Game.Set(menu, "_menu", new GameObject("Menu"));
+        Game.Set(menu, "_inputSystem", debug.AddComponent<UI_DebugMenu_InputSystem>());
+        RectTransform options = Child<RectTransform>(debug, "Options");
+        Game.Set(menu, "_debuggableOptionSpawnParent", options);
+        Game.Set(menu, "_debuggableOption", option);
+        debug.SetActive(true);
+
+        menu.OpenMenu();
+        PlayerLoopDriver.Tick(1);
+        Assert.Equal(GameStates.Paused, GameState.CurrentState);
+        Assert.Equal(0f, Time.timeScale);
+        UI_DebugMenu_Option[] listed = options.GetComponentsInChildren<UI_DebugMenu_Option>();
+        string[] names = System.Array.ConvertAll(listed, o => ((TMPro.TextMeshProUGUI)Game.Get(o, "_titleText")).text);
+        Assert.Contains("GameplayTweaks", names);
+        Assert.Contains("HitstopManager", names);
+
+        // Down to GameplayTweaks, open it, and select its RevivalAmount: one step up.
+        for (int i = 0; i < System.Array.IndexOf(names, "GameplayTweaks"); i++)
+            Press("MoveVertical", -1f);
+        Press("Jump");
+        Press("Jump");
+        Assert.Equal(revival + 1f, tweaks.RevivalAmount);
+
+        menu.CloseMenu();
+        Assert.Equal(GameStates.Playing, GameState.CurrentState);
+        Assert.Equal(1f, Time.timeScale);
+    }
 }
