@@ -40,6 +40,19 @@ public static class Game
         }
     }
 
+    // A fresh room: the booted game, playing at normal speed with the pad released, in a newly loaded scene
+    // (which destroys what the previous test built, as a single scene load does).
+    public static void Scene(string name)
+    {
+        Boot();
+        Time.timeScale = 1f;
+        GameState.CurrentState = GameStates.Playing;
+        foreach (Rewired.Player pad in Rewired.ReInput.players.Players)
+            pad.ClearInput();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+        PlayerLoopDriver.Tick(1);
+    }
+
     // Sets a serialized field as the scene or prefab would hold it (private [SerializeField] ones included).
     public static T Set<T>(T target, string field, object value)
     {
