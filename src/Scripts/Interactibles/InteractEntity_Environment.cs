@@ -21,7 +21,7 @@ namespace VALLARIA
         [SerializeField] private string _objectToGiveName;
         [SerializeField] private bool _useItemPickupUI;
 
-        private bool _canPickup;
+        private bool _canPickup = true;
         private Data_Item _objectToGive;
 
         public System.Action<EnvironmentInteractTypes> OnEnvironmentInteractedWith;

@@ -368,6 +368,10 @@ public class UI_PortraitDialogSystem : MonoBehaviour
                 {
                     //YES. WE DISABLED THE SKIP ABILITY RIGHT NOW WHILE THE DIALOG IS TYPING OUT
                 }
+                else if (_textDrawTimer >= _textDrawTime)
+                {
+                    _currentState = PortraitStates.WaitForInput;
+                }
             }
 
             if (_currentState == PortraitStates.WaitForInput && PlayerInputs_GetPortraitJump())
@@ -523,6 +527,12 @@ public class UI_PortraitDialogSystem : MonoBehaviour
 
     private bool PlayerInputs_GetPortraitJump()
     {
+        if (_playerInput_0 != null && _playerInput_0.PortraitJump)
+            return true;
+
+        if (_playerInput_1 != null && _playerInput_1.PortraitJump)
+            return true;
+
         return false;
     }
     #endregion

@@ -160,8 +160,8 @@ namespace VALLARIA
 
 		public void InitItem(Data_Item _item, bool _delayedCollect)
         {
-			Data_Item instancedData = ScriptableObject.CreateInstance<Data_Item>();
-			instancedData.Init(_item);
+			Data_Item instancedData = Instantiate(_item);
+			instancedData.name = _item.name;
 
 			this._item = instancedData;
 			_avatarSprite.sprite = _item.Sprite;

@@ -408,7 +408,9 @@ public class PlayerGlobalInventory : MonoBehaviour, IAssetable
 			{
 				if(((_item as Data_QuestItemRequirement)).AssociatedUseable != null)
 				{
-					AddItem(_player, ((_item as Data_QuestItemRequirement)).AssociatedUseable);
+					// The pickup was counted above: hand over its useable without counting it again.
+					PlayerInventories[(int)_player].UseablesInventory.AddItem(((_item as Data_QuestItemRequirement)).AssociatedUseable, true);
+					InventoryChanged();
 				}
 				
 				if(!SeenItems.Contains(_item) && !SeenItems.Contains(((_item as Data_QuestItemRequirement)).AssociatedUseable))
