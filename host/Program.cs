@@ -22,9 +22,9 @@ public static class Boot
     // The prefabs of RequiredAssets: each a GameObject named as the game names it, holding its manager.
     static readonly string[] Managers =
     {
-        "SceneLoader", "PlayerManager", "PlayerDeathManager", "PlayerAttributes", "PlayerUseableEffectManager", "PlayerEquipEffectManager",
+        "SceneLoader", "PlayerManager", "PlayerDeathManager", "InventoryDatabase", "PlayerGlobalInventory", "PlayerAttributes",
         "ActTracker", "UI_Saving", "UI_CorruptSave", "AchievementTracker", "EventManager", "SteamInit", "PlayerMoves",
-        "SessionManager", "PlayerGlobalInventory", "InventoryDatabase", "PS4TrophyManager", "UI_Debug_EnemyDeathMessages",
+        "SessionManager", "PS4TrophyManager", "UI_Debug_EnemyDeathMessages",
         "UI_SceneTransitioner", "HitstopManager", "GameplayTweaks", "RumbleDefs", "BusStopData", "MapDataManager",
         "RCGAnalytics", "AudioBankLoader",
     };
@@ -71,6 +71,13 @@ public static class Boot
         {
             switch (prefab.name)
             {
+                case "PlayerAttributes":
+                    // The effect managers read the attributes beside them on this prefab.
+                    prefab.AddComponent<VALLARIA.PlayerEquipEffectManager>();
+                    prefab.AddComponent<VALLARIA.PlayerUseableEffectManager>();
+                    prefab.AddComponent<TutorialTrigger>();
+                    prefab.GetComponent<VALLARIA.PlayerAttributes>().Players = Array.ConvertAll(new int[4], _ => new VALLARIA.PlayerAttributes.Attributes());
+                    break;
                 case "PlayerMoves":
                     PlayerMovesData moves = ScriptableObject.CreateInstance<PlayerMovesData>();
                     moves.Characters = Array.ConvertAll(new string[4], _ => new PlayerMovesData.CharacterContainer());
