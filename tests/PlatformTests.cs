@@ -14,9 +14,7 @@ public class PlatformTests
     [Fact]
     public void AudioLoadsItsBanksPlaysOneShotsAndMusicSwitchesFadesAndDucks()
     {
-        Game.Boot();
-        SceneManager.LoadScene("World_1_Detention");
-        PlayerLoopDriver.Tick(1);
+        Game.Scene("World_1_Detention");
 
         Assert.True(RCGAudio.instance.initialized);
         Assert.True(RuntimeManager.HasBankLoaded("Master Bank"));
@@ -62,9 +60,10 @@ public class PlatformTests
     [Fact]
     public void AchievementsReachSteamWhenSignedInAndAnalyticsRecordScreensAndEvents()
     {
-        Game.Boot();
+        Game.Scene("World_1_Detention");
         PlayerLoopDriver.Tick(70);
         AchievementTracker tracker = AchievementTracker.Instance;
+        tracker.PreloadAchievements();
 
         Assert.Contains(GoogleAnalyticsV4.Hits, h => h.Type == "screenview");
         RCGAnalytics.instance.Event("BossDefeat", new System.Collections.Generic.Dictionary<string, object> { { "Boss", "Abobo" } });
@@ -109,7 +108,7 @@ public class PlatformTests
     [Fact]
     public void RumblePresetsVibrateThePadOnlyWhileTheSettingIsOn()
     {
-        Game.Boot();
+        Game.Scene("World_1_Detention");
         Rewired.Joystick pad = Rewired.ReInput.controllers.ConnectJoystick();
         int player = OwnerOf(pad);
         RumbleAttachmentData levelUp = new GameObject("UI_Levelup").AddComponent<RumbleAttachmentData>();
@@ -139,7 +138,7 @@ public class PlatformTests
     [Fact]
     public void ConsoleManagersRemoveThemselvesAndTheXboxManagerGivesPlayerOneItsPad()
     {
-        Game.Boot();
+        Game.Scene("World_1_Detention");
         GameObject consoles = new GameObject("Consoles");
         consoles.AddComponent<PS4TrophyManager>();
         GameObject xbox = new GameObject("XboxOneUserManager");
@@ -159,7 +158,7 @@ public class PlatformTests
     [Fact]
     public void AVideoWorldObjectPlaysItsMovieFromStreamingAssetsAndGoesWhenItEnds()
     {
-        Game.Boot();
+        Game.Scene("World_1_Detention");
         GameObject screen = new GameObject("VideoWorldObject");
         screen.SetActive(false);
         VideoWorldObject video = screen.AddComponent<VideoWorldObject>();
@@ -199,9 +198,7 @@ public class PlatformTests
     [Fact]
     public void TheDebugMenuPausesListsTheDebuggablesAndEditsAValueWithThePad()
     {
-        Game.Boot();
-        SceneManager.LoadScene("World_1_Detention");
-        PlayerLoopDriver.Tick(1);
+        Game.Scene("World_1_Detention");
         GameplayTweaks tweaks = GameplayTweaks.instance;
         Game.Set(tweaks, "_debugDataKey", "GameplayTweaks");
         Game.Set(tweaks, "_debugHashKeys", new[] { "RevivalAmount" });
