@@ -29,7 +29,7 @@ namespace DG.Tweening
 
         public static void Kill(this Tween t, bool complete = false)
         {
-            if (!t.active)
+            if (t == null || !t.active)
             {
                 return;
             }

@@ -263,7 +263,10 @@ public class SaveManager_Windows : MonoBehaviour
                 }
                 catch (Exception e)
                 {
-                    throw e;
+                    // An unreadable save: tell the player and start from an empty one.
+                    Debug.LogException(e);
+                    SaveFiles[file] = new Hashtable();
+                    LoadRequiredAssets.GetLoadedComponent<UI_CorruptSave>().Show();
                 }
                 finally
                 {

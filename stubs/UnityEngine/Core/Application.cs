@@ -69,7 +69,15 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
 
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
+        static SystemLanguage s_SystemLanguage = SystemLanguage.English;
+
+        public static SystemLanguage systemLanguage => s_SystemLanguage;
+
+        // The machine's language, as the host or a test sets it.
+        public static void SetSystemLanguage(SystemLanguage language)
+        {
+            s_SystemLanguage = language;
+        }
 
         public static int targetFrameRate { get; set; } = -1;
 

@@ -256,9 +256,10 @@ namespace UnityEngine
             return collision;
         }
 
+        // How far a must move along the axis to get out of b (the nearer way out); <= 0 when they do not overlap.
         private static float Depth(Bounds a, Bounds b, int axis)
         {
-            return Mathf.Min(EngineMath.Get(a.max, axis), EngineMath.Get(b.max, axis)) - Mathf.Max(EngineMath.Get(a.min, axis), EngineMath.Get(b.min, axis));
+            return Mathf.Min(EngineMath.Get(a.max, axis) - EngineMath.Get(b.min, axis), EngineMath.Get(b.max, axis) - EngineMath.Get(a.min, axis));
         }
 
         private static bool Overlap(Bounds a, Bounds b, float margin, int axes)

@@ -82,6 +82,10 @@ public class DamageInfo
     {
         return new DamageInfo(Attacker, DamageAmount, StunAmount)
         {
+            ForceStun = ForceStun,
+            DoNotHurtPlayerInHitState = DoNotHurtPlayerInHitState,
+            _ToRevivePlayer = _ToRevivePlayer,
+            _DamageAmountOverrideIndex = _DamageAmountOverrideIndex,
             DoNotCauseDominoEffect = DoNotCauseDominoEffect,
             StandReaction = StandReaction.Copy(),
             InAirReaction = InAirReaction.Copy(),

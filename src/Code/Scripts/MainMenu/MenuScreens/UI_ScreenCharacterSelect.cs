@@ -155,7 +155,8 @@ public class UI_ScreenCharacterSelect : UI_MenuScreen
             UpdateButtonPrompts();
         }
 
-        _inputSystem.SetPlayerSelectable(0, _startSelectable);
+        // Both pads start on the first girl, where _hoveredCharacterByPlayer puts them.
+        _inputSystem.SetPlayerSelectable(0, _startSelectable, true);
     }
 
     public void OnConfirm(bool _confirm)
