@@ -48,6 +48,7 @@ public static class Boot
         required.MusicManager = Prefab("MusicManager", "MusicManager");
         required.GlobalSettings = Prefab("GlobalSettings", "GlobalSettings");
         required.Localization = Prefab("Localization", "Localizer");
+        Set(required.Localization.GetComponent<Localizer>(), "_database", ScriptableObject.CreateInstance<Data_LocalizationDatabase>());
         required.Assets = Array.ConvertAll(Managers, m => Prefab(m, m));
         FillPrefabData(required.Assets);
 
@@ -76,7 +77,25 @@ public static class Boot
                     prefab.AddComponent<VALLARIA.PlayerEquipEffectManager>();
                     prefab.AddComponent<VALLARIA.PlayerUseableEffectManager>();
                     prefab.AddComponent<TutorialTrigger>();
-                    prefab.GetComponent<VALLARIA.PlayerAttributes>().Players = Array.ConvertAll(new int[4], _ => new VALLARIA.PlayerAttributes.Attributes());
+                    VALLARIA.PlayerAttributes attributes = prefab.GetComponent<VALLARIA.PlayerAttributes>();
+                    attributes.Players = Array.ConvertAll(new int[4], _ => new VALLARIA.PlayerAttributes.Attributes());
+                    attributes.AttributeData = LevelTable();
+                    break;
+                case "PlayerManager":
+                    prefab.AddComponent<TutorialTrigger>();
+                    break;
+                case "SessionManager":
+                    Set(prefab.GetComponent<SessionManager>(), "_mainMenuScene", "MainMenu");
+                    break;
+                case "RumbleDefs":
+                    // One preset per use, each on its own child as the prefab holds them.
+                    foreach (System.Reflection.FieldInfo preset in typeof(RumbleDefs).GetFields())
+                    {
+                        RumbleAttachmentData data = Child<RumbleAttachmentData>(prefab, preset.Name);
+                        data.intensity = 0.5f;
+                        data.duration = 0.25f;
+                        preset.SetValue(prefab.GetComponent<RumbleDefs>(), data);
+                    }
                     break;
                 case "PlayerMoves":
                     PlayerMovesData moves = ScriptableObject.CreateInstance<PlayerMovesData>();
@@ -111,7 +130,7 @@ public static class Boot
                     break;
                 case "SceneLoader":
                     Set(prefab.GetComponent<SceneLoader>(), "_allScenes", new System.Collections.Generic.List<SceneLoader.RCGScene>(
-                        Array.ConvertAll(Scenes, s => new SceneLoader.RCGScene { SceneName = s, IsFrontEnd = s == "MainMenu" })));
+                        Array.ConvertAll(Scenes, s => new SceneLoader.RCGScene { SceneName = s, CinematicName = "", IsFrontEnd = s == "MainMenu" })));
                     break;
                 case "UI_SceneTransitioner":
                     UI_SceneTransitioner transitioner = prefab.GetComponent<UI_SceneTransitioner>();
@@ -154,6 +173,22 @@ public static class Boot
         GameObject pool = PlayerLoopDriver.CreatePrefab("MoneyObjectPool");
         Set(pool.AddComponent<MoneyObjectPool>(), "_PrefabMoneyObject", coin);
         Resources.Register("Prefab/MoneyObjectPool", pool);
+    }
+
+    // The girls' level table: level n needs 10n XP; stamina grows every level, luck every second one.
+    static VALLARIA.PlayerData_Attributes LevelTable()
+    {
+        VALLARIA.PlayerData_Attributes.LoadedPlayerAttribute[] stats = new VALLARIA.PlayerData_Attributes.LoadedPlayerAttribute[30];
+        for (int i = 0; i < stats.Length; i++)
+            stats[i] = new VALLARIA.PlayerData_Attributes.LoadedPlayerAttribute
+            {
+                Level = i + 1, StaminaLevel = i + 1, StaminaValue = 100 + 10 * i, SpecialLevel = 1, SpecialValue = 50,
+                AgilityLevel = 1, AgilityValue = 1f, WeaponsLevel = 1, WeaponsValue = 1f, AttackLevel = 1, AttackValue = 1f,
+                LuckLevel = 1 + i / 2, LuckValue = 1f + (i / 2) * 0.1f, InventorySlots = 4 + i / 5, XPRequired = 10 * (i + 1),
+            };
+        VALLARIA.PlayerData_Attributes table = ScriptableObject.CreateInstance<VALLARIA.PlayerData_Attributes>();
+        Set(table, "_playerAttributes", new VALLARIA.PlayerData_Attributes.LoadedPlayerAttributes { Stats = stats });
+        return table;
     }
 
     static Data_InventoryDatabase Database(InventoryItemTypes type)

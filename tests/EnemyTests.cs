@@ -368,6 +368,7 @@ public class EnemyTests : System.IDisposable
         Room("World_1_Hallway", PlayerCharacters.Kyoko);
         Player player = PlayerManager.Instance.PlayerOne;
         EnemyEnitity thug = Thug(new Vector3(6, 0, 0));
+        thug.EXPToGive = 0; // no XP: the boot holds no level table yet (PlayerAttributes.AttributeData)
         GameObject room = new GameObject("ScreenLock");
         room.SetActive(false);
         ScreenLock screenLock = room.AddComponent<ScreenLock>();

@@ -2,10 +2,21 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
 
 // The engine stand-in is one process-wide world, as the Unity player is: tests run one at a time on the
 // game that the host's own start booted once.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("ByName", "Tests")]
+
+// The classes run in the order of their names, so every run plays the same game.
+public class ByName : ITestCollectionOrderer
+{
+    public System.Collections.Generic.IEnumerable<ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<ITestCollection> collections)
+    {
+        return System.Linq.Enumerable.OrderBy(collections, c => c.DisplayName, StringComparer.Ordinal);
+    }
+}
 
 public static class Game
 {
@@ -40,7 +51,8 @@ public static class Game
         }
     }
 
-    // A fresh room: the booted game, playing at normal speed with the pad released, in a newly loaded scene
+    // A fresh room: the booted game, playing at normal speed with the pad released and the girls at level 1, in a
+    // newly loaded scene
     // (which destroys what the previous test built, as a single scene load does).
     public static void Scene(string name)
     {
@@ -49,6 +61,7 @@ public static class Game
         GameState.CurrentState = GameStates.Playing;
         foreach (Rewired.Player pad in Rewired.ReInput.players.Players)
             pad.ClearInput();
+        VALLARIA.PlayerAttributes.Instance.ClearPlayerStats();
         UnityEngine.SceneManagement.SceneManager.LoadScene(name);
         PlayerLoopDriver.Tick(1);
     }
