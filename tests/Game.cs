@@ -32,6 +32,7 @@ public static class Game
         if (s_booted)
             return;
         s_booted = true;
+        UnityEngine.Random.InitState(1);
         string dataPath = Path.Combine(Path.GetTempPath(), "rcg-tests-" + Environment.ProcessId);
         if (Directory.Exists(dataPath))
             Directory.Delete(dataPath, true);

@@ -1095,20 +1095,14 @@ public static class Menu
         return go;
     }
 
-    public static void Set(object target, string field, object value)
-    {
-        Field(target.GetType(), field).SetValue(target, value);
-    }
+    public static void Set(object target, string field, object value) => Game.Set(target, field, value);
 
     public static void SetStatic(Type type, string field, object value)
     {
         Field(type, field).SetValue(null, value);
     }
 
-    public static object Get(object target, string field)
-    {
-        return Field(target.GetType(), field).GetValue(target);
-    }
+    public static object Get(object target, string field) => Game.Get(target, field);
 
     static FieldInfo Field(Type type, string name)
     {

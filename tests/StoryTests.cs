@@ -13,26 +13,9 @@ using Xunit;
 // Story jobs: quests and events, portrait/ticker dialog and tutorials.
 public class StoryTests
 {
-    // Sets a field (private ones too, on the type or a base type).
-    static void Set(object o, string field, object value)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(o, value); return; }
-        }
-        throw new MissingFieldException(o.GetType().Name, field);
-    }
+    static void Set(object o, string field, object value) => Game.Set(o, field, value);
 
-    static T Get<T>(object o, string field)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(o);
-        }
-        throw new MissingFieldException(o.GetType().Name, field);
-    }
+    static T Get<T>(object o, string field) => (T)Game.Get(o, field);
 
     static void Press(string action)
     {
