@@ -52,7 +52,7 @@ public static class Game
         }
     }
 
-    // A fresh room: the booted game, playing at normal speed with the pad released and the girls at level 1, in a
+    // A fresh room: the booted game, playing at normal speed with the pad released, the girls at level 1 and the dice reseeded, in a
     // newly loaded scene
     // (which destroys what the previous test built, as a single scene load does).
     public static void Scene(string name)
@@ -63,6 +63,7 @@ public static class Game
         foreach (Rewired.Player pad in Rewired.ReInput.players.Players)
             pad.ClearInput();
         VALLARIA.PlayerAttributes.Instance.ClearPlayerStats();
+        UnityEngine.Random.InitState(1);
         UnityEngine.SceneManagement.SceneManager.LoadScene(name);
         PlayerLoopDriver.Tick(1);
     }
