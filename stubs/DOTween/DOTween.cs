@@ -58,7 +58,16 @@ namespace DG.Tweening
         {
             foreach (Tween tween in tweens.ToArray())
             {
-                tween.Advance(tween.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+                // A tween that throws is killed alone, as DOTween does; the others go on.
+                try
+                {
+                    tween.Advance(tween.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogException(e);
+                    Remove(tween);
+                }
             }
         }
 
