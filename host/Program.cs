@@ -158,6 +158,27 @@ public static class Boot
         }
     }
 
+    // Gives each empty component or GameObject reference of a prefab's component a child holding it (its sprite,
+    // its shadow...), as the prefab does.
+    static T Wire<T>(T component) where T : Component
+    {
+        for (Type t = component.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            {
+                bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+                if (!serialized || f.GetValue(component) != null || f.FieldType.IsAbstract)
+                    continue;
+                if (f.FieldType == typeof(GameObject))
+                    f.SetValue(component, Child<Transform>(component.gameObject, f.Name).gameObject);
+                else if (typeof(Component).IsAssignableFrom(f.FieldType))
+                    f.SetValue(component, Child<Transform>(component.gameObject, f.Name).gameObject.AddComponent(f.FieldType));
+            }
+        }
+        return component;
+    }
+
     static T Child<T>(GameObject parent, string name) where T : Component
     {
         GameObject child = new GameObject(name);
@@ -169,7 +190,10 @@ public static class Boot
     static void RegisterResources()
     {
         GameObject coin = PlayerLoopDriver.CreatePrefab("MoneyObject");
-        coin.AddComponent<VALLARIA.InteractEntity_DropV2>();
+        coin.AddComponent<Rigidbody>();
+        VALLARIA.InteractEntity_DropV2 drop = Wire(coin.AddComponent<VALLARIA.InteractEntity_DropV2>());
+        Set(drop, "_autoInteract", true);
+        Set(drop, "ColliderMain", coin.AddComponent<BoxCollider>());
         GameObject pool = PlayerLoopDriver.CreatePrefab("MoneyObjectPool");
         Set(pool.AddComponent<MoneyObjectPool>(), "_PrefabMoneyObject", coin);
         Resources.Register("Prefab/MoneyObjectPool", pool);
