@@ -81,7 +81,7 @@ public class BossTests2 : IDisposable
     }
 
     // An enemy's prefab: a body with animator, collision shape, team, input, nav agent and the entity T.
-    static T Fighter<T>(string className, TeamType team) where T : EnemyEnitity
+    internal static T Fighter<T>(string className, TeamType team) where T : EnemyEnitity
     {
         GameObject prefab = PlayerLoopDriver.CreatePrefab(className);
         prefab.layer = Actors.Body;
