@@ -205,33 +205,13 @@ public class PlatformTests
         Game.Set(tweaks, "_debugProperties", new[] { "RevivalAmount" });
         float revival = tweaks.RevivalAmount;
 
-        GameObject valueHolder = PlayerLoopDriver.CreatePrefab("ValueHolder");
-        UI_DebugMenu_ValueHolder holder = valueHolder.AddComponent<UI_DebugMenu_ValueHolder>();
-        Game.Set(holder, "_valueNameText", Child<TMPro.TextMeshProUGUI>(valueHolder, "Name"));
-        Game.Set(holder, "_incrementHolder", Child<TMPro.TextMeshProUGUI>(valueHolder, "Increment"));
-        valueHolder.AddComponent<UI_DebugMenu_InputSelectable>();
-        GameObject option = PlayerLoopDriver.CreatePrefab("Option");
-        UI_DebugMenu_Option optionComponent = option.AddComponent<UI_DebugMenu_Option>();
-        Game.Set(optionComponent, "_valueHolderSpawnParent", option.transform);
-        Game.Set(optionComponent, "_valueHolder", valueHolder);
-        Game.Set(optionComponent, "_titleText", Child<TMPro.TextMeshProUGUI>(option, "Title"));
-        option.AddComponent<UI_DebugMenu_InputSelectable>();
-
-        GameObject debug = new GameObject("DebugMenu");
-        debug.SetActive(false);
-        UI_DebugMenu_Manager menu = debug.AddComponent<UI_DebugMenu_Manager>();
-        Game.Set(menu, "_menu", new GameObject("Menu"));
-        Game.Set(menu, "_inputSystem", debug.AddComponent<UI_DebugMenu_InputSystem>());
-        RectTransform options = Child<RectTransform>(debug, "Options");
-        Game.Set(menu, "_debuggableOptionSpawnParent", options);
-        Game.Set(menu, "_debuggableOption", option);
-        debug.SetActive(true);
+        UI_DebugMenu_Manager menu = PlatformTests2.DebugMenu(out _);
 
         menu.OpenMenu();
         PlayerLoopDriver.Tick(1);
         Assert.Equal(GameStates.Paused, GameState.CurrentState);
         Assert.Equal(0f, Time.timeScale);
-        UI_DebugMenu_Option[] listed = options.GetComponentsInChildren<UI_DebugMenu_Option>();
+        UI_DebugMenu_Option[] listed = menu.transform.Find("Options").GetComponentsInChildren<UI_DebugMenu_Option>();
         string[] names = System.Array.ConvertAll(listed, o => ((TMPro.TextMeshProUGUI)Game.Get(o, "_titleText")).text);
         Assert.Contains("GameplayTweaks", names);
         Assert.Contains("HitstopManager", names);

@@ -101,8 +101,8 @@ public class PlatformTests2
         return child.GetComponent<T>() ?? child.AddComponent<T>();
     }
 
-    // The debug menu as its canvas holds it, its option and value-holder prefabs (as tests/PlatformTests.cs builds them).
-    static UI_DebugMenu_Manager DebugMenu(out GameObject valueHolder)
+    // The debug menu as its canvas holds it, its option and value-holder prefabs.
+    internal static UI_DebugMenu_Manager DebugMenu(out GameObject valueHolder)
     {
         valueHolder = PlayerLoopDriver.CreatePrefab("ValueHolder");
         UI_DebugMenu_ValueHolder holder = valueHolder.AddComponent<UI_DebugMenu_ValueHolder>();
