@@ -12,7 +12,7 @@ public class EnemyTests : System.IDisposable
     readonly System.Collections.Generic.List<System.Action> _undo = new System.Collections.Generic.List<System.Action>();
 
     // Sets a field of a manager that outlives the test, and puts the old value back when the test ends.
-    void Lend(object target, string field, object value)
+    internal void Lend(object target, string field, object value)
     {
         object held = Game.Get(target, field);
         _undo.Add(() => Game.Set(target, field, held));
@@ -50,7 +50,7 @@ public class EnemyTests : System.IDisposable
         return ui;
     }
 
-    static T Child<T>(GameObject parent, string name) where T : Component
+    internal static T Child<T>(GameObject parent, string name) where T : Component
     {
         GameObject child = new GameObject(name);
         child.transform.SetParent(parent.transform, false);
@@ -101,12 +101,12 @@ public class EnemyTests : System.IDisposable
         return go;
     }
 
-    static GameObject EnemyPrefab(string className, CombatEnitityMainManager.EnemyClassType type)
+    internal static GameObject EnemyPrefab(string className, CombatEnitityMainManager.EnemyClassType type)
     {
         return EnemyPrefab<EnemyEnitity>(className, type);
     }
 
-    static GameObject EnemyPrefab<T>(string className, CombatEnitityMainManager.EnemyClassType type) where T : EnemyEnitity
+    internal static GameObject EnemyPrefab<T>(string className, CombatEnitityMainManager.EnemyClassType type) where T : EnemyEnitity
     {
         GameObject go = Body(className, TeamType.Enemy);
         go.AddComponent<EnemyInput>();
@@ -160,7 +160,7 @@ public class EnemyTests : System.IDisposable
 
     // A room as SceneLoader loads one (the scene, then its OnLoadingSceneFinished), with its floor on the Default layer, the combat
     // manager every room holds and the players' spawn point; PlayerManager spawns the girls from its prefabs.
-    void Room(string scene, params PlayerCharacters[] girls)
+    internal void Room(string scene, params PlayerCharacters[] girls)
     {
         Game.Boot();
         Resources_();
@@ -321,7 +321,7 @@ public class EnemyTests : System.IDisposable
         return states;
     }
 
-    static EnemyEnitity Thug(Vector3 position)
+    internal static EnemyEnitity Thug(Vector3 position)
     {
         EnemyEnitity thug = Object.Instantiate(EnemyPrefab("Thug", CombatEnitityMainManager.EnemyClassType.MaleThug)).GetComponent<EnemyEnitity>();
         thug.transform.position = position;
@@ -427,7 +427,7 @@ public class EnemyTests : System.IDisposable
 
     // A button press; Player reads Recruit (a button-down of Update) in FixedUpdate, so a press on a frame
     // without a physics step is missed, as in the game: the player presses again.
-    static void Press(string button, System.Func<bool> done)
+    internal static void Press(string button, System.Func<bool> done)
     {
         for (int i = 0; i < 3 && !done(); i++)
         {

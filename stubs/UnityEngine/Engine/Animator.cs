@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Animator (Unity engine): parameters, Play by state name, per-layer current state whose normalized time
-// advances each frame (a state lasts as long as the controller's clip of that name, else 1s), speed and layer weights.
+// advances each frame (a state lasts as long as the controller's clip of that name, else 1s), speed and layer weights; with
+// applyRootMotion, the base layer's clip moves the transform by its root motion (the clip's averageSpeed, in local space).
 using System;
 using System.Collections.Generic;
 
@@ -70,6 +71,7 @@ namespace UnityEngine
         [NonSerialized] private readonly List<Layer> m_Layers = new List<Layer>();
 
         public float speed { get; set; } = 1f;
+        public bool applyRootMotion { get; set; }
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public int layerCount => Mathf.Max(1, m_Layers.Count);
@@ -164,6 +166,11 @@ namespace UnityEngine
                 {
                     l.time += deltaTime * speed / StateLength(l.state);
                 }
+            }
+            AnimationClip root = applyRootMotion && m_Layers.Count > 0 && m_Layers[0].state != null ? FindClip(m_Layers[0].state) : null;
+            if (root != null)
+            {
+                transform.position += transform.rotation * (root.averageSpeed * (deltaTime * speed));
             }
         }
 
@@ -305,6 +312,7 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
+        public Vector3 averageSpeed { get; set; }
     }
 
     public class AnimationState
