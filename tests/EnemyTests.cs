@@ -162,6 +162,12 @@ public class EnemyTests : System.IDisposable
     // manager every room holds and the players' spawn point; PlayerManager spawns the girls from its prefabs.
     internal void Room(string scene, params PlayerCharacters[] girls)
     {
+        Room(scene, null, girls);
+    }
+
+    // (scenery: what else the room's scene holds, built before the room starts)
+    internal void Room(string scene, System.Action scenery, params PlayerCharacters[] girls)
+    {
         Game.Boot();
         Resources_();
         Singleton<PlayerDeathManager>.instance.Reset();
@@ -193,6 +199,7 @@ public class EnemyTests : System.IDisposable
         Child<Transform>(spawn, "P2").localPosition = new Vector3(-1, 0, 0);
         spawn.AddComponent<PlayerSpawnPoint>();
         GameplayUI();
+        scenery?.Invoke();
         Singleton<SceneLoader>.instance.OnLoadingSceneFinished();
         PlayerLoopDriver.Tick(1);
     }
@@ -234,7 +241,7 @@ public class EnemyTests : System.IDisposable
         ui.SetActive(true);
     }
 
-    static EnemyDataActStats Stats(string enemy, params int[] staminaPerAct)
+    internal static EnemyDataActStats Stats(string enemy, params int[] staminaPerAct)
     {
         EnemyDataActStats stats = ScriptableObject.CreateInstance<EnemyDataActStats>();
         stats.EnemyName = enemy;
@@ -245,7 +252,7 @@ public class EnemyTests : System.IDisposable
     }
 
     // The room spawns table: for this room, per act, which enemy and how many.
-    void RoomSpawns(string room, EnemyDataActStats stats, params int[] amountPerAct)
+    internal void RoomSpawns(string room, EnemyDataActStats stats, params int[] amountPerAct)
     {
         EnemyDataRoomSpawns spawns = ScriptableObject.CreateInstance<EnemyDataRoomSpawns>();
         spawns.RoomName = room;
