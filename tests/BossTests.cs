@@ -40,7 +40,7 @@ public class BossTests : IDisposable
 
     // The room, Kyoko, and the boss T as its prefab holds it: body, animator, collision shape, team, input,
     // AI settings, its RCG_Event for the defeat and the health marks (percent) of its phase changes.
-    T Fight<T>(string className, int stamina, float[] phaseMarks, Action<GameObject, T> prefabParts = null) where T : BossBaseEntity
+    internal T Fight<T>(string className, int stamina, float[] phaseMarks, Action<GameObject, T> prefabParts = null) where T : BossBaseEntity
     {
         Actors.Room();
         if (Resources.Load<GameObject>("Prefab/RecruitAndAssistManager") == null)
@@ -100,7 +100,7 @@ public class BossTests : IDisposable
         return fighter;
     }
 
-    static GameObject Child(GameObject parent, string name)
+    internal static GameObject Child(GameObject parent, string name)
     {
         GameObject child = new GameObject(name);
         child.transform.SetParent(parent.transform, false);
@@ -109,7 +109,7 @@ public class BossTests : IDisposable
 
     // The boss's CharacterDescription: its idle and walk, from which the AI's Special input leads to the first
     // move and its Heavy input to the second.
-    static void MovesFromIdle(BossBaseEntity boss, params MoveDescription[] moves)
+    internal static void MovesFromIdle(BossBaseEntity boss, params MoveDescription[] moves)
     {
         List<MoveDescription> all = new List<MoveDescription>(moves);
         foreach (string from in new[] { "Idle", "Walk" })
@@ -127,7 +127,7 @@ public class BossTests : IDisposable
         boss.CharacterDescription = Actors.Moves(boss.ClassName, all.ToArray());
     }
 
-    static YamadaSpecialMoveDescription YamadaMove(string name, YamadaSpecialMoveDescription.SpecialMove special)
+    internal static YamadaSpecialMoveDescription YamadaMove(string name, YamadaSpecialMoveDescription.SpecialMove special)
     {
         YamadaSpecialMoveDescription move = ScriptableObject.CreateInstance<YamadaSpecialMoveDescription>();
         move.name = name;
@@ -180,14 +180,14 @@ public class BossTests : IDisposable
     }
 
     // Frames until the condition holds (at most max frames); whether it came.
-    static bool RunUntil(Func<bool> condition, int max = 600)
+    internal static bool RunUntil(Func<bool> condition, int max = 600)
     {
         for (int i = 0; i < max && !condition(); i++)
             PlayerLoopDriver.Tick(1);
         return condition();
     }
 
-    void Done()
+    internal void Done()
     {
         foreach (string e in _errors)
             _out.WriteLine(e);
@@ -202,48 +202,51 @@ public class BossTests : IDisposable
         return kyoko.CurrentMove.DamageInfo.Get(kyoko);
     }
 
+    // Yamada's prefab: the matter crusher, force field, storm and worm chi he holds, and his two specials.
+    internal static void YamadaParts(GameObject prefab, YamadaEntity boss)
+    {
+        GameObject crusher = Child(prefab, "YamadaMatterCrusher");
+        YamadaMatterCrusherController crushers = crusher.AddComponent<YamadaMatterCrusherController>();
+        foreach (YamadaMatterCrusherHandler.eMatterCrusherSide side in new[] { YamadaMatterCrusherHandler.eMatterCrusherSide.Left, YamadaMatterCrusherHandler.eMatterCrusherSide.Right })
+        {
+            GameObject half = PlayerLoopDriver.CreatePrefab("MatterCrusher" + side);
+            YamadaMatterCrusherHandler handler = half.AddComponent<YamadaMatterCrusherHandler>();
+            handler.MatterCrusherSide = side;
+            handler._MatterCrusherPrefab = PlayerLoopDriver.CreatePrefab("MatterCrusherArt");
+            if (side == YamadaMatterCrusherHandler.eMatterCrusherSide.Left)
+                crushers.MatterCrusherLeftPrefab = half;
+            else
+                crushers.MatterCrusherRightPrefab = half;
+        }
+        crushers.MatterCrusherHitPrefab = PlayerLoopDriver.CreatePrefab("MatterCrusherHit");
+        Game.Set(boss, "_yamadaMatterCrusherController", crushers);
+        YamadaForceFieldObjectCircle field = Child(prefab, "ForceField").AddComponent<YamadaForceFieldObjectCircle>();
+        field._Target = prefab.transform;
+        field._TransformOriginPosition = Child(field.gameObject, "Origin").transform;
+        field._TransformToSpin = Child(field._TransformOriginPosition.gameObject, "Spin").transform;
+        Game.Set(boss, "_yamadaForceFieldObjectCircle", field);
+        GameObject storm = Child(prefab, "Storm");
+        storm.AddComponent<Animator>();
+        Game.Set(storm.AddComponent<YamadaStormController>(), "_stormAnimation", new AnimationClip { name = "YamadaStorm" });
+        Game.Set(boss, "_yamadaStormController", storm.GetComponent<YamadaStormController>());
+        boss.mAllAttackToIgnore = new AI_MoveToAttackRange.AttackType[3];
+        // The worm chi: its head (a trail), the detectors it leaves along its path, their explosion.
+        YamadaWormChiController chi = Child(prefab, "WormChi").AddComponent<YamadaWormChiController>();
+        chi.WormChiTrail = PlayerLoopDriver.CreatePrefab("WormChiTrail").AddComponent<YamadaWormChiHandler>();
+        GameObject detector = PlayerLoopDriver.CreatePrefab("WormChiDetector");
+        detector.AddComponent<SphereCollider>().isTrigger = true;
+        chi.WormChiDetector = detector.AddComponent<YamadaWormChiDetector>();
+        chi.WormChiExplosion = PlayerLoopDriver.CreatePrefab("WormChiExplosion");
+        Game.Set(boss, "_yamadaWormChiController", chi);
+        MovesFromIdle(boss,
+            YamadaMove("YamadaMatterCrusher_Start", YamadaSpecialMoveDescription.SpecialMove.MatterCrusher),
+            YamadaMove("YamadaWormChi_Start", YamadaSpecialMoveDescription.SpecialMove.WormChi_Start));
+    }
+
     [Fact]
     public void YamadaCrushesSendsWormChiTauntsBringsTheStormAndIsDefeated()
     {
-        YamadaEntity yamada = Fight<YamadaEntity>("Yamada", 1000, new[] { 66f, 33f }, (prefab, boss) =>
-        {
-            GameObject crusher = Child(prefab, "YamadaMatterCrusher");
-            YamadaMatterCrusherController crushers = crusher.AddComponent<YamadaMatterCrusherController>();
-            foreach (YamadaMatterCrusherHandler.eMatterCrusherSide side in new[] { YamadaMatterCrusherHandler.eMatterCrusherSide.Left, YamadaMatterCrusherHandler.eMatterCrusherSide.Right })
-            {
-                GameObject half = PlayerLoopDriver.CreatePrefab("MatterCrusher" + side);
-                YamadaMatterCrusherHandler handler = half.AddComponent<YamadaMatterCrusherHandler>();
-                handler.MatterCrusherSide = side;
-                handler._MatterCrusherPrefab = PlayerLoopDriver.CreatePrefab("MatterCrusherArt");
-                if (side == YamadaMatterCrusherHandler.eMatterCrusherSide.Left)
-                    crushers.MatterCrusherLeftPrefab = half;
-                else
-                    crushers.MatterCrusherRightPrefab = half;
-            }
-            crushers.MatterCrusherHitPrefab = PlayerLoopDriver.CreatePrefab("MatterCrusherHit");
-            Game.Set(boss, "_yamadaMatterCrusherController", crushers);
-            YamadaForceFieldObjectCircle field = Child(prefab, "ForceField").AddComponent<YamadaForceFieldObjectCircle>();
-            field._Target = prefab.transform;
-            field._TransformOriginPosition = Child(field.gameObject, "Origin").transform;
-            field._TransformToSpin = Child(field._TransformOriginPosition.gameObject, "Spin").transform;
-            Game.Set(boss, "_yamadaForceFieldObjectCircle", field);
-            GameObject storm = Child(prefab, "Storm");
-            storm.AddComponent<Animator>();
-            Game.Set(storm.AddComponent<YamadaStormController>(), "_stormAnimation", new AnimationClip { name = "YamadaStorm" });
-            Game.Set(boss, "_yamadaStormController", storm.GetComponent<YamadaStormController>());
-            boss.mAllAttackToIgnore = new AI_MoveToAttackRange.AttackType[3];
-            // The worm chi: its head (a trail), the detectors it leaves along its path, their explosion.
-            YamadaWormChiController chi = Child(prefab, "WormChi").AddComponent<YamadaWormChiController>();
-            chi.WormChiTrail = PlayerLoopDriver.CreatePrefab("WormChiTrail").AddComponent<YamadaWormChiHandler>();
-            GameObject detector = PlayerLoopDriver.CreatePrefab("WormChiDetector");
-            detector.AddComponent<SphereCollider>().isTrigger = true;
-            chi.WormChiDetector = detector.AddComponent<YamadaWormChiDetector>();
-            chi.WormChiExplosion = PlayerLoopDriver.CreatePrefab("WormChiExplosion");
-            Game.Set(boss, "_yamadaWormChiController", chi);
-            MovesFromIdle(boss,
-                YamadaMove("YamadaMatterCrusher_Start", YamadaSpecialMoveDescription.SpecialMove.MatterCrusher),
-                YamadaMove("YamadaWormChi_Start", YamadaSpecialMoveDescription.SpecialMove.WormChi_Start));
-        });
+        YamadaEntity yamada = Fight<YamadaEntity>("Yamada", 1000, new[] { 66f, 33f }, YamadaParts);
         Run(30);
         Assert.True(yamada.Fsm.IsCurrentState<EnemyIdle>());
 
@@ -397,28 +400,31 @@ public class BossTests : IDisposable
         Done();
     }
 
+    // Abobo's prefab: the room's debris controller, the camera his attacks check, his auto-attack hitbox.
+    internal static void AboboParts(GameObject prefab, AboboEntity boss)
+    {
+        // The room's debris: small rocks fall from the ceiling (away from Abobo) while he breathes in.
+        boss.m_DebrisController = Child(prefab, "Debris").AddComponent<AboboDebrisController>();
+        Game.Set(boss.m_DebrisController, "mTransformToIgnoreDrop", prefab.transform);
+        Game.Set(boss.m_DebrisController, "mWhereNotToDropFarFromPlayer_RoomArea_Min", new Rect(-6f, -5f, 6f, -1f));
+        Data_WeaponItem_OOS rockData = ScriptableObject.CreateInstance<Data_WeaponItem_OOS>();
+        rockData.name = "AboboSmallRock";
+        rockData._DamageInfo = rockData._DamageInfo_Thrown = new DamageInfo(null, 5, 10f);
+        // The small rock is a weapon prefab as CombatTests' Actors builds them.
+        Game.Set(boss.m_DebrisController, "mPrefab_SmallRockThrowObject", typeof(Actors)
+            .GetMethod("WeaponPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .MakeGenericMethod(typeof(AboboStage_SmallRockObject)).Invoke(null, new object[] { "AboboSmallRock", rockData, false }));
+        GameObject camera = new GameObject("Camera");
+        camera.transform.position = new Vector3(3f, -2f, -10f);
+        Game.Set(boss, "mTransform_Camera", camera.transform);
+        Game.Set(boss, "m_AutoAttackHitbox", Child(prefab, "AutoAttack"));
+        boss.mAllAttackToIgnore = new AI_MoveToAttackRange.AttackType[1];
+    }
+
     [Fact]
     public void AboboBreaksTheWorldBreathesInAtHisPhasesAndIsDefeated()
     {
-        AboboEntity abobo = Fight<AboboEntity>("Abobo", 1000, new[] { 66f, 33f }, (prefab, boss) =>
-        {
-            // The room's debris: small rocks fall from the ceiling (away from Abobo) while he breathes in.
-            boss.m_DebrisController = Child(prefab, "Debris").AddComponent<AboboDebrisController>();
-            Game.Set(boss.m_DebrisController, "mTransformToIgnoreDrop", prefab.transform);
-            Game.Set(boss.m_DebrisController, "mWhereNotToDropFarFromPlayer_RoomArea_Min", new Rect(-6f, -5f, 6f, -1f));
-            Data_WeaponItem_OOS rockData = ScriptableObject.CreateInstance<Data_WeaponItem_OOS>();
-            rockData.name = "AboboSmallRock";
-            rockData._DamageInfo = rockData._DamageInfo_Thrown = new DamageInfo(null, 5, 10f);
-            // The small rock is a weapon prefab as CombatTests' Actors builds them.
-            Game.Set(boss.m_DebrisController, "mPrefab_SmallRockThrowObject", typeof(Actors)
-                .GetMethod("WeaponPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .MakeGenericMethod(typeof(AboboStage_SmallRockObject)).Invoke(null, new object[] { "AboboSmallRock", rockData, false }));
-            GameObject camera = new GameObject("Camera");
-            camera.transform.position = new Vector3(3f, -2f, -10f);
-            Game.Set(boss, "mTransform_Camera", camera.transform);
-            Game.Set(boss, "m_AutoAttackHitbox", Child(prefab, "AutoAttack"));
-            boss.mAllAttackToIgnore = new AI_MoveToAttackRange.AttackType[1];
-        });
+        AboboEntity abobo = Fight<AboboEntity>("Abobo", 1000, new[] { 66f, 33f }, AboboParts);
         Run(30);
         Assert.True(abobo.Fsm.IsCurrentState<EnemyIdle>());
 

@@ -196,7 +196,7 @@ public static class Actors
         return Object.Instantiate(WeaponPrefab<T>(name, data, false), position, Quaternion.identity).GetComponent<T>();
     }
 
-    static GameObject WeaponPrefab<T>(string name, Data_WeaponItem data, bool heavy) where T : Weapon
+    internal static GameObject WeaponPrefab<T>(string name, Data_WeaponItem data, bool heavy) where T : Weapon
     {
         GameObject prefab = PlayerLoopDriver.CreatePrefab(name);
         prefab.layer = Body;
@@ -290,7 +290,7 @@ public static class Actors
         return child;
     }
 
-    static BoxCollider Trigger(GameObject go, Vector3 center, Vector3 size)
+    internal static BoxCollider Trigger(GameObject go, Vector3 center, Vector3 size)
     {
         BoxCollider box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;

@@ -47,9 +47,13 @@ namespace UnityEngine
             m_HasTarget = true;
         }
 
-        // Mass is Unity's default of 1 (nothing in the game sets it).
+        // Mass is Unity's default of 1 (nothing in the game sets it). A kinematic body takes no forces.
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
+            if (isKinematic)
+            {
+                return;
+            }
             bool overTime = mode == ForceMode.Force || mode == ForceMode.Acceleration;
             m_Velocity += overTime ? force * Time.fixedDeltaTime : force;
         }
