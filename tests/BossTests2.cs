@@ -18,6 +18,7 @@ public class BossTests2 : IDisposable
     public BossTests2(ITestOutputHelper output)
     {
         _out = output;
+        Application.logMessageReceived += Log;
     }
 
     // The fight's exceptions (coins that earlier fights left, from the boot's plain MoneyObject prefab, aside).
@@ -38,17 +39,16 @@ public class BossTests2 : IDisposable
         Application.logMessageReceived -= Log;
     }
 
-    void NoExceptions()
+    internal void NoExceptions()
     {
         Assert.Empty(_errors);
     }
 
     // The room and Kyoko; then the boss T as its prefab holds it, with its stamina, health marks (percent) and
     // defeat event; parts adds what this boss's prefab holds more.
-    T Boss<T>(string className, int stamina, float[] marks, Action<GameObject, T> parts) where T : BossBaseEntity
+    internal static T Boss<T>(string className, int stamina, float[] marks, Action<GameObject, T> parts) where T : BossBaseEntity
     {
         Actors.Room();
-        Application.logMessageReceived += Log;
         // A fresh run's girls (the attributes outlive scenes: an earlier fight may have levelled Kyoko up).
         for (int i = 0; i < PlayerAttributes.Instance.Players.Length; i++)
             PlayerAttributes.Instance.Players[i] = new PlayerAttributes.Attributes();
@@ -118,13 +118,13 @@ public class BossTests2 : IDisposable
         Game.Set(announcer.AddComponent<UI_BossFightAnnouncer>(), "_vfx_KO", Child(announcer, "KO"));
     }
 
-    static void SetAll(object target, object value, params string[] fields)
+    internal static void SetAll(object target, object value, params string[] fields)
     {
         foreach (string field in fields)
             Game.Set(target, field, value);
     }
 
-    static RCG_Event Event(string name)
+    internal static RCG_Event Event(string name)
     {
         RCG_Event e = ScriptableObject.CreateInstance<RCG_Event>();
         e.EventName = name;
@@ -132,7 +132,7 @@ public class BossTests2 : IDisposable
         return e;
     }
 
-    static GameObject Child(GameObject parent, string name)
+    internal static GameObject Child(GameObject parent, string name)
     {
         GameObject child = new GameObject(name);
         child.transform.SetParent(parent.transform, false);
@@ -150,14 +150,14 @@ public class BossTests2 : IDisposable
         return box;
     }
 
-    static GameObject Prefab<T>(string name) where T : Component
+    internal static GameObject Prefab<T>(string name) where T : Component
     {
         GameObject prefab = PlayerLoopDriver.CreatePrefab(name);
         prefab.AddComponent<T>();
         return prefab;
     }
 
-    static bool RunUntil(Func<bool> condition, int max = 600)
+    internal static bool RunUntil(Func<bool> condition, int max = 600)
     {
         for (int i = 0; i < max && !condition(); i++)
             PlayerLoopDriver.Tick(1);
@@ -165,7 +165,7 @@ public class BossTests2 : IDisposable
     }
 
     // Kyoko's move landing on the boss: what her attack collider hands to the boss's DamageEvent.
-    static DamageInfo Hit(int damage, ReactionType reaction = ReactionType.Normal)
+    internal static DamageInfo Hit(int damage, ReactionType reaction = ReactionType.Normal)
     {
         Player kyoko = PlayerManager.Instance.Players[0];
         kyoko.CurrentMove = Actors.Move("KyokoHeavy", damage, reaction);
@@ -174,7 +174,7 @@ public class BossTests2 : IDisposable
 
     // A NOIZE_State asset: what NOIZE does (kind), for how long, with its animation; an attack state calls
     // the controller's coroutine by name with its argument 0.1 s in.
-    static S Noize<S>(string name, NoizeState kind, float time, bool damageable = true, string call = null, string arg = "") where S : NOIZE_State
+    internal static S Noize<S>(string name, NoizeState kind, float time, bool damageable = true, string call = null, string arg = "") where S : NOIZE_State
     {
         S state = ScriptableObject.CreateInstance<S>();
         state.StateName = name;
@@ -195,7 +195,7 @@ public class BossTests2 : IDisposable
         return state;
     }
 
-    static NOIZE_Controller.NOIZE_StatePhases Phase(int number, int repeatsAt, params NOIZE_State[][] sequences)
+    internal static NOIZE_Controller.NOIZE_StatePhases Phase(int number, int repeatsAt, params NOIZE_State[][] sequences)
     {
         NOIZE_Controller.NOIZE_StatePhases phase = new NOIZE_Controller.NOIZE_StatePhases { PhaseNumber = number, RepeatsAt = repeatsAt };
         phase.Sequence = new List<NOIZE_Controller.NOIZE_State_Sequence>();
@@ -205,7 +205,7 @@ public class BossTests2 : IDisposable
     }
 
     // A scene object built as its prefab holds it: setup fills the component's fields before it awakes.
-    static T Placed<T>(string name, Vector3 position, Action<GameObject, T> setup) where T : Component
+    internal static T Placed<T>(string name, Vector3 position, Action<GameObject, T> setup) where T : Component
     {
         GameObject prefab = PlayerLoopDriver.CreatePrefab(name);
         setup(prefab, prefab.AddComponent<T>());
@@ -214,20 +214,20 @@ public class BossTests2 : IDisposable
         return placed.GetComponent<T>();
     }
 
-    static Transform Point(string name, float x, float y, float z = -4.2f)
+    internal static Transform Point(string name, float x, float y, float z = -4.2f)
     {
         Transform point = new GameObject(name).transform;
         point.position = new Vector3(x, y, z);
         return point;
     }
 
-    static int ActiveBullets(BulletHellController bulletHell)
+    internal static int ActiveBullets(BulletHellController bulletHell)
     {
         return Array.FindAll(bulletHell.GetComponentsInChildren<BulletProjectiles>(), b => b.gameObject.activeSelf).Length;
     }
 
     // A bullet-hell pattern of the controller's list: one group firing the given pattern component.
-    static object Pattern(BulletHellPattern_base shape)
+    internal static object Pattern(BulletHellPattern_base shape)
     {
         Type patternType = typeof(BulletHellController).GetNestedType("BulletHellPattern", System.Reflection.BindingFlags.NonPublic);
         Type groupType = typeof(BulletHellController).GetNestedType("SingleBulletVarGroup", System.Reflection.BindingFlags.NonPublic);
@@ -254,18 +254,17 @@ public class BossTests2 : IDisposable
         return bullet;
     }
 
-    static ProjectileSetting Projectile(int damage)
+    internal static ProjectileSetting Projectile(int damage)
     {
         ProjectileSetting setting = ScriptableObject.CreateInstance<ProjectileSetting>();
         setting.mDamageInfo = new DamageInfo(null, damage, 10f);
         return setting;
     }
 
-    [Fact]
-    public void SeamstressWaitsFiresHerPatternsFallsToHerReflectedNeedleAndIsDefeated()
+    // The Seamstress as her prefab holds her, with the scene's parts: the places she flies to, the bullet hell (its
+    // bullets, patterns and needle hunter), the schoolgirls.
+    internal static SeamstressEnitity Seamstress(GameObject vfx, RCG_Event onDeath)
     {
-        GameObject vfx = PlayerLoopDriver.CreatePrefab("Vfx");
-        RCG_Event onDeath = Event("Seamstress_Dead");
         SeamstressEnitity seamstress = Boss<SeamstressEnitity>("Seamstress", 400, new[] { 50f, 25f }, (prefab, boss) =>
         {
             prefab.AddComponent<SeamstressInput>();
@@ -292,7 +291,6 @@ public class BossTests2 : IDisposable
             Game.Set(boss, "mRCG_EventToCallWhenDead", onDeath);
         });
         SeamstressController seamstressController = seamstress.GetComponent<SeamstressController>();
-        // The scene's parts: the places she flies to, the bullet hell (its bullets, patterns and needle), the schoolgirls.
         seamstressController.m_transfromFlyTowardsLocation_TopLeft = Point("TopLeft", -4f, 5f);
         seamstressController.m_transfromFlyTowardsLocation_TopCenter = Point("TopCenter", 0f, 5f);
         seamstressController.m_transfromFlyTowardsLocation_TopRight = Point("TopRight", 4f, 5f);
@@ -349,6 +347,18 @@ public class BossTests2 : IDisposable
         Game.Set(seamstressController, "m_BulletHellController", bulletHell);
         Game.Set(seamstressController, "m_BulletReflectiveController", needle);
         Game.Set(seamstressController, "_schoolgirlSpawning", schoolgirls);
+        return seamstress;
+    }
+
+    [Fact]
+    public void SeamstressWaitsFiresHerPatternsFallsToHerReflectedNeedleAndIsDefeated()
+    {
+        GameObject vfx = PlayerLoopDriver.CreatePrefab("Vfx");
+        RCG_Event onDeath = Event("Seamstress_Dead");
+        SeamstressEnitity seamstress = Seamstress(vfx, onDeath);
+        SeamstressController seamstressController = seamstress.GetComponent<SeamstressController>();
+        BulletHellController bulletHell = seamstressController.GetBulletHellController();
+        BulletReflectiveController needle = (BulletReflectiveController)Game.Get(seamstressController, "m_BulletReflectiveController");
         Func<int> schoolgirlCount = () => CombatEnitityMainManager.GetInstance().GetListOfCombatEntity(TeamType.Enemy).FindAll(e => e.ClassName == "SchoolGirl").Count;
 
         // She waits two seconds, then flies up and runs her patterns: burst, blast, five seekers.
@@ -395,8 +405,9 @@ public class BossTests2 : IDisposable
         return new QuadraticSplinePoint { _start = start, controlPoint = control };
     }
 
-    [Fact]
-    public void HasabeAndMamiShareTheirHealthTornadoCircusAndRiseAsAnAngel()
+    // Hasabe & Mami as their prefab holds them: the two sisters sharing one health, the ring and places of their
+    // double-team attacks, the angel hidden in the scene, the boss health bar and the announcer.
+    internal static HasabeAndMamiBossEntity Sisters()
     {
         GameObject vfx = PlayerLoopDriver.CreatePrefab("Vfx");
         HasabeAndMamiBossEntity sisters = Boss<HasabeAndMamiBossEntity>("HasabeAndMami", 1000, new[] { 75f, 50f, 25f }, (prefab, boss) =>
@@ -475,6 +486,16 @@ public class BossTests2 : IDisposable
         });
         Announcer();
         MusicManager.instance.SwitchLevelMusic("event:/Music/Boss_HasabeAndMami");
+        return sisters;
+    }
+
+    [Fact]
+    public void HasabeAndMamiShareTheirHealthTornadoCircusAndRiseAsAnAngel()
+    {
+        HasabeAndMamiBossEntity sisters = Sisters();
+        SubBossBaseEntity[] both = (SubBossBaseEntity[])Game.Get(sisters, "_Bosses");
+        HasabeAndMamiAngel angel = (HasabeAndMamiAngel)Game.Get(sisters, "_Angel");
+        UI_HUD_Boss hud = Object.FindObjectOfType<UI_HUD_Boss>();
         PlayerLoopDriver.Tick(5);
         Assert.True(both[0].Fsm.IsCurrentState<EnemyIdle>());
 

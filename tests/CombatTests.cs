@@ -149,7 +149,7 @@ public static class Actors
         return Object.Instantiate(prefab, position, Quaternion.identity).GetComponent<EnemyEnitity>();
     }
 
-    static GameObject Fighter(string className, TeamType team)
+    internal static GameObject Fighter(string className, TeamType team)
     {
         GameObject prefab = PlayerLoopDriver.CreatePrefab(className);
         prefab.layer = Body;
@@ -258,7 +258,7 @@ public static class Actors
         Game.Set(controller, "_interactiveCollider", reachBox);
     }
 
-    static T Finish<T>(GameObject prefab, T entity, string className, CharacterDescription moves) where T : CombatEntity
+    internal static T Finish<T>(GameObject prefab, T entity, string className, CharacterDescription moves) where T : CombatEntity
     {
         entity.ClassName = className;
         entity.CharacterDescription = moves ?? Moves(className);
