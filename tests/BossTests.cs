@@ -456,40 +456,44 @@ public class BossTests : IDisposable
         Done();
     }
 
+    // What Sabuko's prefab holds: her dragon inferno, the top of the door she leaps to, her phases' forms, the fish
+    // stream, and the room's fish rain.
+    internal static void SabukoParts(GameObject prefab, SabukoEntity boss)
+    {
+        boss._DragonInferno_Side = Child(prefab, "DragonInfernoSide").AddComponent<FloatingChasingObjectManager>();
+        boss._DragonInferno_Front = Child(prefab, "DragonInfernoFront").AddComponent<FloatingChasingObjectManager>();
+        GameObject door = new GameObject("TopOfDoor");
+        door.transform.position = new Vector3(0f, 3f, 0f);
+        Game.Set(boss, "_ChangePhase_TopOfDoor", door.transform);
+        boss._ChangePhase_MoveCurveX = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+        boss._ChangePhase_MoveCurveY = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+        boss._ChangePhase_MoveCurveZ = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+        boss.mAllPhaseChangeSetting = new[]
+        {
+            new SabukoEntity.PhaseChangeSettings { mForm = SabukoEntity.Forms.Rabbit },
+            new SabukoEntity.PhaseChangeSettings { mForm = SabukoEntity.Forms.Fish },
+            new SabukoEntity.PhaseChangeSettings { mForm = SabukoEntity.Forms.Dragon },
+        };
+        boss.mAllAttackToIgnore = new AI_MoveToAttackRange.AttackType[4];
+        RCG_Event beaten = ScriptableObject.CreateInstance<RCG_Event>();
+        beaten.EventName = "RCG_Event_BossDefeatFinal";
+        beaten.MaxFires = 1;
+        Game.Set(boss, "_RCGEvent_BossDefeatFinal", beaten);
+        boss._fishStreamController = Child(prefab, "FishStream").AddComponent<FishStreamController>();
+        boss._fishStreamController.m_BodyMaterialToSet = new Material((Shader)null);
+        // The room's fish rain: its pool of fish bullets.
+        FishRainController rain = new GameObject("FishRain").AddComponent<FishRainController>();
+        rain.m_prefab_Bullets = PlayerLoopDriver.CreatePrefab("FishBullet");
+        rain.m_prefab_Bullets.AddComponent<Rigidbody>().useGravity = false;
+        rain.m_prefab_Bullets.AddComponent<BulletProjectiles>();
+        rain.nPoolAmount = 8;
+        rain.m_FireLocation = rain.transform;
+    }
+
     [Fact]
     public void SabukoTeleportsRainsFishChangesFormAtHerPhasesAndIsDefeated()
     {
-        SabukoEntity sabuko = Fight<SabukoEntity>("Sabuko", 1000, new[] { 75f, 50f, 25f }, (prefab, boss) =>
-        {
-            boss._DragonInferno_Side = Child(prefab, "DragonInfernoSide").AddComponent<FloatingChasingObjectManager>();
-            boss._DragonInferno_Front = Child(prefab, "DragonInfernoFront").AddComponent<FloatingChasingObjectManager>();
-            GameObject door = new GameObject("TopOfDoor");
-            door.transform.position = new Vector3(0f, 3f, 0f);
-            Game.Set(boss, "_ChangePhase_TopOfDoor", door.transform);
-            boss._ChangePhase_MoveCurveX = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
-            boss._ChangePhase_MoveCurveY = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
-            boss._ChangePhase_MoveCurveZ = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
-            boss.mAllPhaseChangeSetting = new[]
-            {
-                new SabukoEntity.PhaseChangeSettings { mForm = SabukoEntity.Forms.Rabbit },
-                new SabukoEntity.PhaseChangeSettings { mForm = SabukoEntity.Forms.Fish },
-                new SabukoEntity.PhaseChangeSettings { mForm = SabukoEntity.Forms.Dragon },
-            };
-            boss.mAllAttackToIgnore = new AI_MoveToAttackRange.AttackType[4];
-            RCG_Event beaten = ScriptableObject.CreateInstance<RCG_Event>();
-            beaten.EventName = "RCG_Event_BossDefeatFinal";
-            beaten.MaxFires = 1;
-            Game.Set(boss, "_RCGEvent_BossDefeatFinal", beaten);
-            boss._fishStreamController = Child(prefab, "FishStream").AddComponent<FishStreamController>();
-            boss._fishStreamController.m_BodyMaterialToSet = new Material((Shader)null);
-            // The room's fish rain: its pool of fish bullets.
-            FishRainController rain = new GameObject("FishRain").AddComponent<FishRainController>();
-            rain.m_prefab_Bullets = PlayerLoopDriver.CreatePrefab("FishBullet");
-            rain.m_prefab_Bullets.AddComponent<Rigidbody>().useGravity = false;
-            rain.m_prefab_Bullets.AddComponent<BulletProjectiles>();
-            rain.nPoolAmount = 8;
-            rain.m_FireLocation = rain.transform;
-        });
+        SabukoEntity sabuko = Fight<SabukoEntity>("Sabuko", 1000, new[] { 75f, 50f, 25f }, SabukoParts);
         Run(30);
         Assert.True(sabuko.Fsm.IsCurrentState<EnemyIdle>());
 

@@ -242,13 +242,13 @@ public class BossTests2 : IDisposable
     }
 
     // A bullet's prefab: the projectile on a body, with its damage setting.
-    static GameObject Bullet(GameObject vfx)
+    internal static GameObject Bullet<T>(GameObject vfx) where T : BulletProjectiles
     {
         GameObject bullet = PlayerLoopDriver.CreatePrefab("Bullet");
         bullet.AddComponent<Rigidbody>().useGravity = false;
         bullet.AddComponent<SphereCollider>().isTrigger = true;
         bullet.AddComponent<Team>().TeamType = TeamType.Enemy;
-        BulletProjectiles projectile = bullet.AddComponent<BulletProjectiles>();
+        T projectile = bullet.AddComponent<T>();
         Game.Set(projectile, "mPrefab_VFX_Body", vfx);
         Game.Set(projectile, "mProjectileSetting", Projectile(5));
         return bullet;
@@ -314,7 +314,7 @@ public class BossTests2 : IDisposable
         });
         BulletHellController bulletHell = Placed<BulletHellController>("BulletHell", Vector3.zero, (go, b) =>
         {
-            b.m_prefab_Bullets = Bullet(vfx);
+            b.m_prefab_Bullets = Bullet<BulletProjectiles>(vfx);
             b.nPoolAmount = 40;
             b.mPrefab_MuzzleVFX = vfx;
             b.m_FireLocation = b.m_FireLocation_NeedleHunter = seamstress.transform;
@@ -465,7 +465,7 @@ public class BossTests2 : IDisposable
         foreach (string eye in new[] { "_LaserEyes", "_LaserEyes_RightEye" })
         {
             AboboProjectileController laser = Child(angelPrefab.gameObject, eye).AddComponent<AboboProjectileController>();
-            Game.Set(laser, "m_Prefab_Projectile", Bullet(vfx));
+            Game.Set(laser, "m_Prefab_Projectile", Bullet<BulletProjectiles>(vfx));
             Game.Set(angelPrefab, eye, laser);
         }
         Game.Set(angelPrefab, "_LaserEyes_Speed", 5f);
