@@ -130,40 +130,7 @@ public class EconomyTests
         Data_EquipItem choker = Item<Data_EquipItem>("Choker", InventoryItemTypes.Equip, 5);
         Data_EquipItem earrings = Item<Data_EquipItem>("Earrings", InventoryItemTypes.Equip, 5);
         InventoryDatabase.instance.Equips.ItemList.AddRange(new[] { choker, earrings });
-        Data_Store data = ScriptableObject.CreateInstance<Data_Store>();
-        data.name = "CornerStore";
-        Game.Set(data, "_allItems", PlayerGlobalInventory.instance.AllItems);
-        Game.Set(data, "_itemNames", new[] { "Choker", "Earrings" });
-        foreach (string vo in new[] { "_voOnEnter", "_voOnPurchase", "_voOnExit" })
-            Game.Set(data, vo, new[] { "" });
-
-        // The store screen as the room's UI holds it, its item row, and the shop door.
-        GameObject row = Prefab("StoreItem", typeof(RectTransform), typeof(UI_InputSelectable));
-        Wire(row.AddComponent<UI_StoreItemDisplayV2>());
-        ((UnityEngine.UI.Image)Game.Get(row.GetComponent<UI_StoreItemDisplayV2>(), "_itemImage")).gameObject.AddComponent<UnityEngine.UI.Shadow>();
-        GameObject canvas = Prefab("StoreCanvas");
-        UI_ScreenManager manager = canvas.AddComponent<UI_ScreenManager>();
-        GameObject screen = Child<Transform>(canvas).gameObject;
-        UI_InputSystem input = screen.AddComponent<UI_InputSystem>();
-        UI_StoreScreenV2 store = Wire(screen.AddComponent<UI_StoreScreenV2>());
-        store.StoreDisplayData = data;
-        Game.Set(store, "_storeItemPrefab", row);
-        Game.Set(store, "_characterWalletSprites", new Sprite[4]);
-        Game.Set(store, "_introObjectOrder", new[] { Child<RectTransform>(screen) });
-        Game.Set(store, "_screenManager", manager);
-        Game.Set(input, "_screenManager", manager);
-        Game.Set(manager, "_inputSystem", input);
-        Game.Set(manager, "_screens", new UI_MenuScreen[] { store });
-        Game.Set(manager, "_startDisabled", true);
-        foreach (Transform child in screen.transform)
-            child.gameObject.SetActive(false);
-        store = UnityEngine.Object.Instantiate(canvas).GetComponentInChildren<UI_StoreScreenV2>();
-        new GameObject("LevelMusic").AddComponent<LevelMusic>();
-        GameObject door = new GameObject("StoreDoor");
-        InteractEntity_Store shop = door.AddComponent<InteractEntity_Store>();
-        Game.Set(shop, "_storeToDisplay", data);
-        Game.Set(shop, "_interactCollider", door.AddComponent<BoxCollider>());
-        PlayerLoopDriver.Tick(5);
+        UI_StoreScreenV2 store = Store(out InteractEntity_Store shop, PlayerGlobalInventory.instance.AllItems, StoreTypes.Regular, "Choker", "Earrings");
 
         PlayerFullInventory misako = PlayerGlobalInventory.instance.PlayerInventories[0];
         misako.Money = 7f;
@@ -195,9 +162,50 @@ public class EconomyTests
         Assert.Equal(1f, Time.timeScale);
     }
 
+    // A store selling the named items as the room holds it: its data, the store screen with its item row, and the shop door.
+    internal static UI_StoreScreenV2 Store(out InteractEntity_Store shop, Data_AllInventoryDatabases all, StoreTypes type, params string[] items)
+    {
+        Data_Store data = ScriptableObject.CreateInstance<Data_Store>();
+        data.name = type + "Store";
+        Game.Set(data, "_storeType", type);
+        Game.Set(data, "_allItems", all);
+        Game.Set(data, "_itemNames", items);
+        foreach (string vo in new[] { "_voOnEnter", "_voOnPurchase", "_voOnExit" })
+            Game.Set(data, vo, new[] { "" });
+        GameObject row = Prefab("StoreItem", typeof(RectTransform), typeof(UI_InputSelectable));
+        Wire(row.AddComponent<UI_StoreItemDisplayV2>());
+        ((UnityEngine.UI.Image)Game.Get(row.GetComponent<UI_StoreItemDisplayV2>(), "_itemImage")).gameObject.AddComponent<UnityEngine.UI.Shadow>();
+        GameObject canvas = Prefab("StoreCanvas");
+        UI_ScreenManager manager = canvas.AddComponent<UI_ScreenManager>();
+        GameObject screen = Child<Transform>(canvas).gameObject;
+        UI_InputSystem input = screen.AddComponent<UI_InputSystem>();
+        UI_StoreScreenV2 store = Wire(screen.AddComponent<UI_StoreScreenV2>());
+        store.StoreDisplayData = data;
+        FieldInfo films = typeof(UI_Store_DojoMoveDisplay).GetField("_moveAnimations", BindingFlags.Instance | BindingFlags.NonPublic);
+        films.SetValue(Game.Get(store, "_dojoMoveDisplay"), Activator.CreateInstance(films.FieldType));    // no move films
+        Game.Set(store, "_storeItemPrefab", row);
+        Game.Set(store, "_characterWalletSprites", new Sprite[4]);
+        Game.Set(store, "_introObjectOrder", new[] { Child<RectTransform>(screen) });
+        Game.Set(store, "_screenManager", manager);
+        Game.Set(input, "_screenManager", manager);
+        Game.Set(manager, "_inputSystem", input);
+        Game.Set(manager, "_screens", new UI_MenuScreen[] { store });
+        Game.Set(manager, "_startDisabled", true);
+        foreach (Transform child in screen.transform)
+            child.gameObject.SetActive(false);
+        store = UnityEngine.Object.Instantiate(canvas).GetComponentInChildren<UI_StoreScreenV2>();
+        new GameObject("LevelMusic").AddComponent<LevelMusic>();
+        GameObject door = new GameObject("StoreDoor");
+        shop = door.AddComponent<InteractEntity_Store>();
+        Game.Set(shop, "_storeToDisplay", data);
+        Game.Set(shop, "_interactCollider", door.AddComponent<BoxCollider>());
+        PlayerLoopDriver.Tick(5);
+        return store;
+    }
+
     // The objects a gameplay room holds for these jobs: the persistent managers as their prefabs hold them, one
     // player (Misako) and the level-up UI.
-    sealed class World : IDisposable
+    internal sealed class World : IDisposable
     {
         int _fileSlot;
         LayerMask _groundLayers;
@@ -357,7 +365,7 @@ public class EconomyTests
 
     // Gives each null serialized component or GameObject reference of a prefab's component a child holding it,
     // as the prefab wires them (two levels deep for the game's own components).
-    static T Wire<T>(T c, int depth = 1) where T : Component
+    internal static T Wire<T>(T c, int depth = 1) where T : Component
     {
         for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -365,29 +373,28 @@ public class EconomyTests
                 Type ft = f.FieldType;
                 if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField))) || f.GetValue(c) != null || ft.IsAbstract)
                     continue;
-                if (ft == typeof(GameObject))
-                    f.SetValue(c, Child<Transform>(c.gameObject).gameObject);
-                else if (typeof(Component).IsAssignableFrom(ft))
-                {
-                    GameObject go = new GameObject(f.Name);
-                    go.transform.SetParent(c.transform);
-                    Component child = go.GetComponent(ft) ?? go.AddComponent(ft);
-                    f.SetValue(c, child);
-                    if (depth > 0 && ft.Assembly == typeof(Player).Assembly)
-                        Wire(child, depth - 1);
-                }
+                if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft))
+                    continue;
+                GameObject go = new GameObject(f.Name);
+                go.transform.SetParent(c.transform);
+                if (ft == typeof(GameObject) && c.GetComponent<RectTransform>() != null)
+                    go.AddComponent<RectTransform>();     // a UI part
+                Component part = ft == typeof(GameObject) ? null : go.GetComponent(ft) ?? go.AddComponent(ft);
+                f.SetValue(c, part == null ? go : part);
+                if (part != null && depth > 0 && ft.Assembly == typeof(Player).Assembly)
+                    Wire(part, depth - 1);
             }
         return c;
     }
 
-    static T Child<T>(GameObject parent) where T : Component
+    internal static T Child<T>(GameObject parent) where T : Component
     {
         GameObject go = new GameObject(typeof(T).Name);
         go.transform.SetParent(parent.transform);
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
-    static T Item<T>(string name, InventoryItemTypes type, int price) where T : Data_Item
+    internal static T Item<T>(string name, InventoryItemTypes type, int price) where T : Data_Item
     {
         T item = ScriptableObject.CreateInstance<T>();
         item.name = name;
@@ -407,7 +414,7 @@ public class EconomyTests
     }
 
     // What the store's input system does when the girl presses A on a row.
-    static void PressA(UI_StoreScreenV2 store, UI_InputSelectable row)
+    internal static void PressA(UI_StoreScreenV2 store, UI_InputSelectable row)
     {
         typeof(UI_StoreScreenV2).GetMethod("OnPlayerSelected", BindingFlags.Instance | BindingFlags.NonPublic)
             .Invoke(store, new object[] { 0, row, false });

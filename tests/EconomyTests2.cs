@@ -34,7 +34,7 @@ public class EconomyTests2
             InteractEntity_DropQuestItem quest = prefab.AddComponent<InteractEntity_DropQuestItem>();
             Game.Set(quest, "_itemName", "JanitorKey");
             Game.Set(quest, "_eventOnPickup", found);
-            InteractEntity_Drop drop = Wire(prefab.AddComponent<InteractEntity_Drop>(), 0);
+            InteractEntity_Drop drop = EconomyTests.Wire(prefab.AddComponent<InteractEntity_Drop>(), 0);
             Game.Set(drop, "_autoInteract", true);
             Game.Set(drop, "_onInteractEvents", new RCG_Event[0]);
             PlayerLoopDriver.Tick(5);
@@ -79,48 +79,12 @@ public class EconomyTests2
             dojoMoves.ItemList.Add(kick);
             Data_AllInventoryDatabases all = ScriptableObject.CreateInstance<Data_AllInventoryDatabases>();
             all.Databases = new[] { dojoMoves };
-            Data_Store data = ScriptableObject.CreateInstance<Data_Store>();
-            data.name = "Dojo";
-            Game.Set(data, "_storeType", StoreTypes.Dojo);
-            Game.Set(data, "_allItems", all);
-            Game.Set(data, "_itemNames", new[] { "SpinKick" });
-            foreach (string vo in new[] { "_voOnEnter", "_voOnPurchase", "_voOnExit" })
-                Game.Set(data, vo, new[] { "" });
 
             // The room's HUD, the store screen with its item row, and the dojo's door.
             GameObject hud = PlayerLoopDriver.CreatePrefab("HUD");
-            Game.Set(hud.AddComponent<UI_HUDManager>(), "_playerHUDs", new[] { Wire(Child<UI_HUD_Player>(hud)), Wire(Child<UI_HUD_Player>(hud)) });
+            Game.Set(hud.AddComponent<UI_HUDManager>(), "_playerHUDs", new[] { EconomyTests.Wire(EconomyTests.Child<UI_HUD_Player>(hud)), EconomyTests.Wire(EconomyTests.Child<UI_HUD_Player>(hud)) });
             UnityEngine.Object.Instantiate(hud);
-            GameObject row = PlayerLoopDriver.CreatePrefab("StoreItem");
-            row.AddComponent<RectTransform>();
-            row.AddComponent<UI_InputSelectable>();
-            Wire(row.AddComponent<UI_StoreItemDisplayV2>());
-            ((UnityEngine.UI.Image)Game.Get(row.GetComponent<UI_StoreItemDisplayV2>(), "_itemImage")).gameObject.AddComponent<UnityEngine.UI.Shadow>();
-            GameObject canvas = PlayerLoopDriver.CreatePrefab("StoreCanvas");
-            UI_ScreenManager manager = canvas.AddComponent<UI_ScreenManager>();
-            GameObject screen = Child<Transform>(canvas).gameObject;
-            UI_InputSystem input = screen.AddComponent<UI_InputSystem>();
-            UI_StoreScreenV2 store = Wire(screen.AddComponent<UI_StoreScreenV2>());
-            store.StoreDisplayData = data;
-            FieldInfo films = typeof(UI_Store_DojoMoveDisplay).GetField("_moveAnimations", BindingFlags.Instance | BindingFlags.NonPublic);
-            films.SetValue(Game.Get(store, "_dojoMoveDisplay"), Activator.CreateInstance(films.FieldType));    // no move films
-            Game.Set(store, "_storeItemPrefab", row);
-            Game.Set(store, "_characterWalletSprites", new Sprite[4]);
-            Game.Set(store, "_introObjectOrder", new[] { Child<RectTransform>(screen) });
-            Game.Set(store, "_screenManager", manager);
-            Game.Set(input, "_screenManager", manager);
-            Game.Set(manager, "_inputSystem", input);
-            Game.Set(manager, "_screens", new UI_MenuScreen[] { store });
-            Game.Set(manager, "_startDisabled", true);
-            foreach (Transform child in screen.transform)
-                child.gameObject.SetActive(false);
-            store = UnityEngine.Object.Instantiate(canvas).GetComponentInChildren<UI_StoreScreenV2>();
-            new GameObject("LevelMusic").AddComponent<LevelMusic>();
-            GameObject door = new GameObject("DojoDoor");
-            InteractEntity_Store shop = door.AddComponent<InteractEntity_Store>();
-            Game.Set(shop, "_storeToDisplay", data);
-            Game.Set(shop, "_interactCollider", door.AddComponent<BoxCollider>());
-            PlayerLoopDriver.Tick(5);
+            UI_StoreScreenV2 store = EconomyTests.Store(out InteractEntity_Store shop, all, StoreTypes.Dojo, "SpinKick");
 
             bags.Money = 10f;
             shop.Interact(0, out _);
@@ -128,14 +92,14 @@ public class EconomyTests2
             List<UI_InputSelectable> rows = (List<UI_InputSelectable>)Game.Get(store, "_selectables");
             Assert.Single(rows);
             Assert.False(kick.Acquired);
-            PressA(store, rows[0]);     // "Buy it?"
+            EconomyTests.PressA(store, rows[0]);     // "Buy it?"
             PlayerLoopDriver.Tick(30);
-            PressA(store, rows[0]);     // bought
+            EconomyTests.PressA(store, rows[0]);     // bought
             PlayerLoopDriver.Tick(30);
 
             Assert.True(kick.Acquired);
             Assert.Equal(6f, bags.Money);
-            PressA(store, rows[0]);     // a learnt move is not sold again
+            EconomyTests.PressA(store, rows[0]);     // a learnt move is not sold again
             PlayerLoopDriver.Tick(30);
             Assert.Equal(6f, bags.Money);
             store.LeaveStore();
@@ -170,27 +134,27 @@ public class EconomyTests2
             Game.Set(bags.EquipInventory, "_items", bag);
             PersistentData.Instance.EquippedItems.Set("Misako", new List<string> { "", "" });
             GameObject ui = SaveTests.GameplayUI();
-            Game.Set(UI_HUDManager.Instance, "_playerHUDs", new[] { Wire(Child<UI_HUD_Player>(ui)), Wire(Child<UI_HUD_Player>(ui)) });
+            Game.Set(UI_HUDManager.Instance, "_playerHUDs", new[] { EconomyTests.Wire(EconomyTests.Child<UI_HUD_Player>(ui)), EconomyTests.Wire(EconomyTests.Child<UI_HUD_Player>(ui)) });
 
             // Player one's phone with its outfits screen: eight outfit slots, the two accessory slots.
             GameObject phone = PlayerLoopDriver.CreatePrefab("PhoneP1");
             UI_ScreenManager manager = phone.AddComponent<UI_ScreenManager>();
             phone.AddComponent<PlayerInput>();
-            GameObject go = Child<Transform>(phone).gameObject;
+            GameObject go = EconomyTests.Child<Transform>(phone).gameObject;
             UI_InputSystem input = go.AddComponent<UI_InputSystem>();
             UI_PhoneScreen_OutfitsV2 screen = go.AddComponent<UI_PhoneScreen_OutfitsV2>();
-            UI_OutfitSlot[] slots = Array.ConvertAll(new int[8], _ => Child<UI_OutfitSlot>(go));
+            UI_OutfitSlot[] slots = Array.ConvertAll(new int[8], _ => EconomyTests.Child<UI_OutfitSlot>(go));
             foreach (UI_OutfitSlot slot in slots)
             {
                 slot.gameObject.AddComponent<UI_InputSelectable>();
                 foreach (string part in new[] { "Frame", "Equipped", "Selected", "Item", "Unlock" })     // the slot's children, in order
-                    Child<Transform>(slot.gameObject).name = part;
+                    EconomyTests.Child<Transform>(slot.gameObject).name = part;
                 slot.transform.GetChild(3).gameObject.AddComponent<UnityEngine.UI.Image>();
             }
             Game.Set(screen, "_outfitSlots", slots);
-            Wire(screen, 2);
+            EconomyTests.Wire(screen, 2);
             foreach (string side in new[] { "_equipSlotLeft", "_equipSlotRight" })
-                Wire(((Component)Game.Get(screen, side)).gameObject.AddComponent<UI_OutfitEquipSlot>());
+                EconomyTests.Wire(((Component)Game.Get(screen, side)).gameObject.AddComponent<UI_OutfitEquipSlot>());
             List<UI_InputSelectable> rows = new List<UI_InputSelectable>(Array.ConvertAll(slots, s => s.GetComponent<UI_InputSelectable>()));
             Game.Set(screen, "_selectables", rows);
             Game.Set(screen, "_startSelectable", rows[0]);
@@ -226,43 +190,5 @@ public class EconomyTests2
     {
         screen.GetType().GetMethod("OnPlayerSelected", BindingFlags.Instance | BindingFlags.NonPublic)
             .Invoke(screen, new object[] { 0, row, false });
-    }
-
-    // What the store's input system does when the girl presses A on a row.
-    static void PressA(UI_StoreScreenV2 store, UI_InputSelectable row)
-    {
-        typeof(UI_StoreScreenV2).GetMethod("OnPlayerSelected", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(store, new object[] { 0, row, false });
-    }
-
-    static T Child<T>(GameObject parent) where T : Component
-    {
-        GameObject go = new GameObject(typeof(T).Name);
-        go.transform.SetParent(parent.transform);
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
-    }
-
-    // Gives each null serialized component or GameObject reference of a prefab's component a child holding it,
-    // as the prefab wires them (two levels deep for the game's own components).
-    static T Wire<T>(T c, int depth = 1) where T : Component
-    {
-        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                Type ft = f.FieldType;
-                if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField))) || f.GetValue(c) != null || ft.IsAbstract)
-                    continue;
-                if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft))
-                    continue;
-                GameObject go = new GameObject(f.Name);
-                go.transform.SetParent(c.transform);
-                if (ft == typeof(GameObject) && c.GetComponent<RectTransform>() != null)
-                    go.AddComponent<RectTransform>();     // a UI part
-                Component part = ft == typeof(GameObject) ? null : go.GetComponent(ft) ?? go.AddComponent(ft);
-                f.SetValue(c, part == null ? go : part);
-                if (part != null && depth > 0 && ft.Assembly == typeof(Player).Assembly)
-                    Wire(part, depth - 1);
-            }
-        return c;
     }
 }

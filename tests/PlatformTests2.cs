@@ -161,32 +161,6 @@ public class PlatformTests2
         }
     }
 
-    // Gives each null serialized component or GameObject reference a child holding it, as the prefab wires them
-    // (as tests/EconomyTests.cs does).
-    static T Wire<T>(T c, int depth = 1) where T : Component
-    {
-        const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
-            | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
-        for (System.Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (System.Reflection.FieldInfo f in t.GetFields(all))
-            {
-                System.Type ft = f.FieldType;
-                if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) != null || ft.IsAbstract)
-                    continue;
-                if (ft == typeof(GameObject))
-                    f.SetValue(c, Child<Transform>(c.gameObject, f.Name).gameObject);
-                else if (typeof(Component).IsAssignableFrom(ft))
-                {
-                    GameObject go = Child<Transform>(c.gameObject, f.Name).gameObject;
-                    Component child = go.GetComponent(ft) ?? go.AddComponent(ft);
-                    f.SetValue(c, child);
-                    if (depth > 0 && ft.Assembly == typeof(Player).Assembly)
-                        Wire(child, depth - 1);
-                }
-            }
-        return c;
-    }
-
     [Fact]
     public void TheDebugMenuOpensItsEquipStoreOnTheStoreScreen()
     {
@@ -212,29 +186,8 @@ public class PlatformTests2
             GameObject hud = new GameObject("HUD");
             UI_HUDManager hudManager = hud.AddComponent<UI_HUDManager>();
             Game.Set(hudManager, "_canvasGroup", hud.AddComponent<CanvasGroup>());
-            Game.Set(hudManager, "_playerHUDs", new[] { Wire(Child<UI_HUD_Player>(hud, "P1")), Wire(Child<UI_HUD_Player>(hud, "P2")) });
-            GameObject row = PlayerLoopDriver.CreatePrefab("StoreItem");
-            row.AddComponent<RectTransform>();
-            row.AddComponent<UI_InputSelectable>();
-            Wire(row.AddComponent<UI_StoreItemDisplayV2>());
-            ((UnityEngine.UI.Image)Game.Get(row.GetComponent<UI_StoreItemDisplayV2>(), "_itemImage")).gameObject.AddComponent<UnityEngine.UI.Shadow>();
-            GameObject canvas = PlayerLoopDriver.CreatePrefab("StoreCanvas");
-            UI_ScreenManager manager = canvas.AddComponent<UI_ScreenManager>();
-            GameObject screen = Child<Transform>(canvas, "Store").gameObject;
-            UI_InputSystem input = screen.AddComponent<UI_InputSystem>();
-            UI_StoreScreenV2 store = Wire(screen.AddComponent<UI_StoreScreenV2>());
-            Game.Set(store, "_storeItemPrefab", row);
-            Game.Set(store, "_characterWalletSprites", new Sprite[4]);
-            Game.Set(store, "_introObjectOrder", new[] { Child<RectTransform>(screen, "Intro") });
-            Game.Set(store, "_screenManager", manager);
-            Game.Set(input, "_screenManager", manager);
-            Game.Set(manager, "_inputSystem", input);
-            Game.Set(manager, "_screens", new UI_MenuScreen[] { store });
-            Game.Set(manager, "_startDisabled", true);
-            foreach (Transform child in screen.transform)
-                child.gameObject.SetActive(false);
-            store = Object.Instantiate(canvas).GetComponentInChildren<UI_StoreScreenV2>();
-            new GameObject("LevelMusic").AddComponent<LevelMusic>();
+            Game.Set(hudManager, "_playerHUDs", new[] { EconomyTests.Wire(Child<UI_HUD_Player>(hud, "P1")), EconomyTests.Wire(Child<UI_HUD_Player>(hud, "P2")) });
+            UI_StoreScreenV2 store = EconomyTests.Store(out _, PlayerGlobalInventory.instance.AllItems, StoreTypes.Regular);
 
             UI_DebugMenu_Manager menu = DebugMenu(out GameObject _);
             Game.Set(menu, "_debugEquipStoreData", debugStore);

@@ -56,7 +56,7 @@ public class StoryTests
     }
 
     // Gives the localization database the keys a job shows (English text).
-    static void Words(params string[] keyAndText)
+    internal static void Words(params string[] keyAndText)
     {
         Localizer localizer = Localizer.instance;
         Data_LocalizationDatabase db = Get<Data_LocalizationDatabase>(localizer, "_database");
