@@ -6,7 +6,7 @@ using Xunit.Abstractions;
 using Player = VALLARIA.Player;
 
 // What BossTests leaves of Abobo's and Yamada's fights: Abobo's rock round (debris from the ceiling, a big rock that
-// he super-jumps to, picks up and throws at Kyoko), his super jump out of a corner, and Yamada's force field shots.
+// he super-jumps to, or walks to when near, picks up and throws), his super jump out of a corner, and Yamada's force field shots.
 // The bosses come from BossTests' fight builder and prefab parts.
 public class BossTests3 : IDisposable
 {
@@ -74,11 +74,8 @@ public class BossTests3 : IDisposable
         return rock;
     }
 
-    // The world breaker's slam (its animation calls it) drops debris from the ceiling, which hurts Kyoko; then a big rock
-    // comes down across the room. Abobo super-jumps to it (off the ground, landing beside it), picks a rock up (his
-    // pickup animation attaches it), and throws it (his throw animation lets go): it flies at Kyoko and hurts her.
-    [Fact]
-    public void AboboBringsDownTheCeilingJumpsToTheRockAndThrowsItAtKyoko()
+    // The rock Abobo picks up from a big ceiling rock: a heavy two-handed weapon, thrown fast and hard.
+    static GameObject BigRockForAbobo()
     {
         Data_WeaponItem_OOS bigRock = ScriptableObject.CreateInstance<Data_WeaponItem_OOS>();
         bigRock.name = "AboboBigRock";
@@ -86,7 +83,27 @@ public class BossTests3 : IDisposable
         bigRock.WeaponAnimationNamePrefix = "AboboBigRock";
         bigRock.WeaponVelocity = 12f;
         bigRock._DamageInfo = bigRock._DamageInfo_Thrown = new DamageInfo(null, 50, 10f);
-        GameObject rockForAbobo = Actors.WeaponPrefab<AboboStage_BigRockObject>("AboboBigRock", bigRock, true);
+        return Actors.WeaponPrefab<AboboStage_BigRockObject>("AboboBigRock", bigRock, true);
+    }
+
+    // Abobo's prefab: his reach for what lies in front of him, and where he holds what he picks up.
+    static void AboboHands(GameObject prefab, AboboEntity boss)
+    {
+        boss.PickupAttach = BossTests.Child(prefab, "PickupAttach").transform;
+        boss.PickupAttach.localPosition = new Vector3(0.3f, 1f, 0f);
+        GameObject reach = BossTests.Child(prefab, "InteractableEntityCollider");
+        reach.layer = Actors.Detect;
+        Actors.Trigger(reach, new Vector3(0f, 0.5f, 0f), new Vector3(1f, 1f, 0.6f));
+        Game.Set(reach.AddComponent<InteractableEntityCollider>(), "_playerInput", prefab.GetComponent<EnemyInput>());
+    }
+
+    // The world breaker's slam (its animation calls it) drops debris from the ceiling, which hurts Kyoko; then a big rock
+    // comes down across the room. Abobo super-jumps to it (off the ground, landing beside it), picks a rock up (his
+    // pickup animation attaches it), and throws it (his throw animation lets go): it flies at Kyoko and hurts her.
+    [Fact]
+    public void AboboBringsDownTheCeilingJumpsToTheRockAndThrowsItAtKyoko()
+    {
+        GameObject rockForAbobo = BigRockForAbobo();
         AboboEntity abobo = _fight.Fight<AboboEntity>("Abobo", 1000, new[] { 66f, 33f }, (prefab, boss) =>
         {
             BossTests.AboboParts(prefab, boss);
@@ -95,13 +112,7 @@ public class BossTests3 : IDisposable
             smallRock.GetWeaponData().WeaponVelocity = 12f;
             Game.Set(boss.m_DebrisController, "mWhereNotToDropFarFromPlayer_RoomArea_Min", new Rect(-1f, -2.2f, 1f, -1.8f));
             Game.Set(boss, "m_CameraVFXController", BossTests.Child(prefab, "CameraVFX").AddComponent<CameraVFXController>());
-            // His reach for what lies in front of him, and where he holds what he picks up.
-            boss.PickupAttach = BossTests.Child(prefab, "PickupAttach").transform;
-            boss.PickupAttach.localPosition = new Vector3(0.3f, 1f, 0f);
-            GameObject reach = BossTests.Child(prefab, "InteractableEntityCollider");
-            reach.layer = Actors.Detect;
-            Actors.Trigger(reach, new Vector3(0f, 0.5f, 0f), new Vector3(1f, 1f, 0.6f));
-            Game.Set(reach.AddComponent<InteractableEntityCollider>(), "_playerInput", prefab.GetComponent<EnemyInput>());
+            AboboHands(prefab, boss);
             boss._SuperJumpToRock_CurveY = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
         });
         // The room's ceiling: one place a big rock falls on, far to the left.
@@ -137,6 +148,46 @@ public class BossTests3 : IDisposable
         Assert.True(BossTests.RunUntil(() => kyoko.Stamina < stamina, 120));
         Assert.Equal(stamina - 50, kyoko.Stamina);
         Assert.True(kyoko.Fsm.IsCurrentState<PlayerGetHit>());
+        _fight.Done();
+    }
+
+    // A big rock comes down a short walk from Abobo: he walks to it (no super jump), picks it up (his pickup animation
+    // attaches it), holds it ready to throw and throws it (his throw animation lets go): it leaves his hands.
+    [Fact]
+    public void AboboWalksToANearRockPicksItUpAndThrowsIt()
+    {
+        AboboEntity abobo = _fight.Fight<AboboEntity>("Abobo", 1000, new[] { 66f, 33f }, (prefab, boss) =>
+        {
+            BossTests.AboboParts(prefab, boss);
+            AboboHands(prefab, boss);
+            boss.EntityPhysics.Drag = new Vector3(10f, 0f, 10f); // his body stops when he stops walking
+        });
+        // The room's ceiling: one place a big rock falls on, a few steps to his right.
+        AboboRock rock = CeilingRock(BigRockForAbobo());
+        AboboRockFallLocation place = new GameObject("RockFallLocation").AddComponent<AboboRockFallLocation>();
+        place.transform.position = new Vector3(7.5f, 0f, -2f);
+        abobo.m_DebrisController.m_AllRockToDrop = new[] { rock };
+        abobo.m_DebrisController.m_AllDropLocation = new[] { new AboboDebrisController.ArrayAboboRockFallLocation { m_RockFallLocation = new[] { place } } };
+        PlayerLoopDriver.Tick(30);
+        float start = abobo.transform.position.x;
+
+        abobo.m_DebrisController.Abobo_DropRocks_Version1(); // as his world breaker's slam does once the debris is down
+        Assert.True(BossTests.RunUntil(() => abobo.FsmAIBrain.IsCurrentState<AI_Abobo_GoToRock>()));
+        Assert.True(BossTests.RunUntil(() => abobo.Fsm.IsCurrentState<EnemyWalk>(), 60));
+        bool jumped = false;
+        Assert.True(BossTests.RunUntil(() => (jumped |= abobo.Fsm.IsCurrentState<Abobo_SuperJumpToRock>()) || abobo.Fsm.IsCurrentState<EnemyPickupObject>()));
+        Assert.False(jumped);
+        Assert.InRange(abobo.transform.position.x, start + 2.5f, 7f);
+        Assert.False(rock.IsOn());
+
+        abobo.AttachPickup();
+        Assert.True(BossTests.RunUntil(() => abobo.FsmAIBrain.IsCurrentState<AI_Abobo_HoldingRockReadyToThrow>(), 120));
+        Assert.True(BossTests.RunUntil(() => abobo.Fsm.IsCurrentState<EnemyObjectThrow>(), 120));
+        PickupObject thrown = abobo.PickupObject;
+        abobo.ThrowPickup();
+        Assert.Null(abobo.PickupObject);
+        PlayerLoopDriver.Tick(10);
+        Assert.True(thrown.transform.position.x < abobo.transform.position.x - 1f);
         _fight.Done();
     }
 
