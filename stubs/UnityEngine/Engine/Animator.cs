@@ -58,8 +58,7 @@ namespace UnityEngine
             public float weight;
         }
 
-        private static readonly List<Animator> s_All = new List<Animator>();
-        private static bool s_Hooked;
+        private static readonly EngineSet<Animator> s_All = new EngineSet<Animator>(Advance);
         private static readonly uint[] s_Crc = BuildCrc();
         private static readonly Dictionary<int, string> s_Names = new Dictionary<int, string>();
 
@@ -278,11 +277,6 @@ namespace UnityEngine
 
         internal override void OnAttached()
         {
-            if (!s_Hooked)
-            {
-                s_Hooked = true;
-                PlayerLoopDriver.FrameUpdate += Advance;
-            }
             s_All.Add(this);
         }
 
@@ -293,8 +287,7 @@ namespace UnityEngine
 
         private static void Advance()
         {
-            s_All.RemoveAll(a => a == null);
-            foreach (Animator a in s_All.ToArray())
+            foreach (Animator a in s_All.Live())
             {
                 if (a.isActiveAndEnabled)
                 {

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Camera (Unity engine): settings holder with Camera.main, a simple unrotated orthographic/perspective
 // projection over the Screen size, and Camera.onPreCull called once a frame for each enabled camera.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -18,8 +17,7 @@ namespace UnityEngine
 
         public static CameraCallback onPreCull;
 
-        private static readonly List<Camera> s_All = new List<Camera>();
-        private static bool s_Hooked;
+        private static readonly EngineSet<Camera> s_All = new EngineSet<Camera>(PreCull);
 
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
@@ -57,19 +55,13 @@ namespace UnityEngine
             return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
 
-        private static List<Camera> Enabled()
+        private static Camera[] Enabled()
         {
-            s_All.RemoveAll(c => c == null);
-            return s_All.FindAll(c => c.isActiveAndEnabled);
+            return System.Array.FindAll(s_All.Live(), c => c.isActiveAndEnabled);
         }
 
         internal override void OnAttached()
         {
-            if (!s_Hooked)
-            {
-                s_Hooked = true;
-                PlayerLoopDriver.FrameUpdate += PreCull;
-            }
             s_All.Add(this);
         }
 

@@ -131,8 +131,7 @@ namespace UnityEngine
             public MinMaxGradient colorOverLifetime { get => m_System.m_TrailColor; set => m_System.m_TrailColor = value; }
         }
 
-        private static readonly List<ParticleSystem> s_All = new List<ParticleSystem>();
-        private static bool s_Hooked;
+        private static readonly EngineSet<ParticleSystem> s_All = new EngineSet<ParticleSystem>(Tick);
 
         // Unity's defaults for a new system.
         private float m_Duration = 5f;
@@ -331,11 +330,6 @@ namespace UnityEngine
 
         internal override void OnAttached()
         {
-            if (!s_Hooked)
-            {
-                s_Hooked = true;
-                PlayerLoopDriver.FrameUpdate += Tick;
-            }
             s_All.Add(this);
         }
 
@@ -347,8 +341,7 @@ namespace UnityEngine
         // Activation plays a playOnAwake system, deactivation stops and clears it, as in Unity.
         private static void Tick()
         {
-            s_All.RemoveAll(p => p == null);
-            foreach (ParticleSystem ps in s_All.ToArray())
+            foreach (ParticleSystem ps in s_All.Live())
             {
                 bool active = ps.gameObject.activeInHierarchy;
                 if (active && !ps.m_WasActive && ps.m_PlayOnAwake)

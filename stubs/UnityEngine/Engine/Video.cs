@@ -33,8 +33,7 @@ namespace UnityEngine.Video
         // How long every movie lasts, in seconds (the host or a test may change it).
         public static double movieSeconds = 1.0;
 
-        private static readonly System.Collections.Generic.List<VideoPlayer> s_All = new System.Collections.Generic.List<VideoPlayer>();
-        private static bool s_Hooked;
+        private static readonly EngineSet<VideoPlayer> s_All = new EngineSet<VideoPlayer>(Advance);
 
         // Playback state and listeners are not copied to a clone.
         [System.NonSerialized] private bool m_Preparing;
@@ -100,11 +99,6 @@ namespace UnityEngine.Video
 
         internal override void OnAttached()
         {
-            if (!s_Hooked)
-            {
-                s_Hooked = true;
-                PlayerLoopDriver.FrameUpdate += Advance;
-            }
             s_All.Add(this);
         }
 
@@ -115,8 +109,7 @@ namespace UnityEngine.Video
 
         private static void Advance()
         {
-            s_All.RemoveAll(v => v == null);
-            foreach (VideoPlayer v in s_All.ToArray())
+            foreach (VideoPlayer v in s_All.Live())
             {
                 if (v.isActiveAndEnabled)
                 {
