@@ -91,6 +91,13 @@ Rigidbody.constraints &= ~RigidbodyConstraints.FreezePositionY;
 	Rigidbody.velocity = new Vector3(0, -1, 0);
 }
 
+//In flight its attack collider hits; the weapon itself stays on EntityCollision, as a one-handed one does
+protected override System.Collections.IEnumerator _Throw()
+{
+	yield return base._Throw();
+	gameObject.layer = _LayerEntityCollision;
+}
+
 protected override System.Collections.IEnumerator _Drop() 
 {
 	Rigidbody.isKinematic = false;

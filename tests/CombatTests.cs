@@ -836,6 +836,47 @@ public class CombatTests : System.IDisposable
         Assert.Same(boomerang, kyoko.PickupObject);
     }
 
+    // A trash can (two-handed, overhead) thrown at an enemy hits it in flight; once it lies on the floor it is
+    // harmless to her and she picks it up again.
+    [Fact]
+    public void AThrownCanHitsInFlightThenLiesHarmlessToPickUpAgain()
+    {
+        Actors.Room();
+        Data_WeaponItem_THS data = ScriptableObject.CreateInstance<Data_WeaponItem_THS>();
+        data.WeaponType = WeaponType.TwoHanded;
+        data.WeaponUses = 3;
+        data.WeaponVelocity = 12f;
+        data.WeaponGravityScale = 0.2f;
+        data._DamageInfo = new DamageInfo(null, 40, 10f);
+        data._DamageInfo_Thrown = new DamageInfo(null, 40, 10f);
+        Weapon_TwoHandedOverhead can = Object.Instantiate(Actors.WeaponPrefab<Weapon_TwoHandedOverhead>("TrashCan", data, true),
+            new Vector3(0.3f, 0f, 0f), Quaternion.identity).GetComponent<Weapon_TwoHandedOverhead>();
+        Player kyoko = Actors.Player();
+        EnemyEnitity enemy = Actors.Enemy(position: new Vector3(3f, 0f, 0f));
+        PlayerLoopDriver.Tick(10);
+        PickUp(kyoko);
+        Assert.Same(can, kyoko.PickupObject);
+        int stamina = enemy.Stamina;
+        Press("HeavyAttack");
+        kyoko.ThrowPickup();
+        for (int i = 0; i < 60 && enemy.Stamina == stamina; i++)
+            PlayerLoopDriver.Tick(1);
+        Assert.Equal(stamina - 40, enemy.Stamina);
+        PlayerLoopDriver.Tick(120);
+        Assert.True(can.IsGrounded);
+
+        int mine = kyoko.Stamina;
+        Pad.SetAxis("MoveHorizontal", 1f);
+        for (int i = 0; i < 120 && !kyoko.CombatInput.InInteractRange; i++)
+            PlayerLoopDriver.Tick(1);
+        Pad.SetAxis("MoveHorizontal", 0f);
+        PlayerLoopDriver.Tick(30);
+        Assert.Equal(mine, kyoko.Stamina);
+        Assert.False(kyoko.Fsm.IsCurrentState<PlayerGetHit>());
+        PickUp(kyoko);
+        Assert.Same(can, kyoko.PickupObject);
+    }
+
     // A knocked-down enemy is picked up as a weapon (Weapon_EnemyBody), carried and thrown; another one,
     // held too long, jumps free.
     [Fact]

@@ -34,6 +34,37 @@ public class EconomyTests
         Assert.Equal(level + 1, PersistentData.Instance.Level.Get(0));
     }
 
+    // A quest's reward card levels Misako up: the level-up tutorial card opens inside the reward, the reward ends,
+    // and once she closes the card the game plays on.
+    [Fact]
+    public void ALevelUpInsideARewardPlaysOnAfterTheTutorialCloses()
+    {
+        using World w = World.Build();
+        Data_QuestItem quest = ScriptableObject.CreateInstance<Data_QuestItem>();
+        Game.Set(quest, "_xpReward", PlayerAttributes.Instance.XPLeftToLevel(PlayerCharacters.Misako) + 5);
+        int level = PlayerAttributes.Instance.Players[0].Level;
+        UI_TutorialSlideIn tutorial = StoryTests.TutorialCard();
+        StoryTests.ItemPickupCard().ShowItemPickupMenu(quest);
+        Rewired.Player pad = Rewired.ReInput.players.GetPlayer(0);
+        for (int i = 0; i < 6 && !tutorial.Open; i++)
+        {
+            PlayerLoopDriver.Tick(30);
+            pad.SetButton("Jump", true);
+            PlayerLoopDriver.Tick(1);
+            pad.SetButton("Jump", false);
+        }
+        Assert.True(tutorial.Open);
+        Assert.Equal(level + 1, PlayerAttributes.Instance.Players[0].Level);
+        PlayerLoopDriver.Tick(60);
+        pad.SetButton("Jump", true);
+        PlayerLoopDriver.Tick(1);
+        pad.SetButton("Jump", false);
+        PlayerLoopDriver.Tick(5);
+        Assert.False(tutorial.Open);
+        Assert.Equal(GameStates.Playing, GameState.CurrentState);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
     [Fact]
     public void XpShortOfTheTableKeepsTheLevelAndTheLastLevelTakesNoMore()
     {

@@ -200,7 +200,7 @@ public class StoryTests
     }
 
     // The "you got" card of the canvas.
-    static UI_ItemPickup ItemPickupCard()
+    internal static UI_ItemPickup ItemPickupCard()
     {
         new GameObject("BackgroundDarken_ItemPickup").AddComponent<CanvasGroup>();
         GameObject phone = new GameObject("Phone");
@@ -574,11 +574,9 @@ public class StoryTests
         Assert.Equal("Back to class!", line.text);
     }
 
-    [Fact]
-    public void TutorialTriggerSlidesItsCardInOnce()
+    // The canvas's tutorial card, closed below the screen.
+    internal static UI_TutorialSlideIn TutorialCard()
     {
-        Room(Asset<Data_DialogScriptDatabase>("Scripts"));
-        Words("TUT_PHONE_TITLE", "Your phone", "TUT_PHONE_BODY", "Press Start to open it.");
         GameObject cardGo = new GameObject("TutorialSlideIn", typeof(RectTransform));
         cardGo.SetActive(false);
         UI_TutorialSlideIn card = cardGo.AddComponent<UI_TutorialSlideIn>();
@@ -590,6 +588,16 @@ public class StoryTests
         Set(card, "_closedPosition", new Vector2(0f, -500f));
         Set(card, "_openPosition", Vector2.zero);
         cardGo.SetActive(true);
+        return card;
+    }
+
+    [Fact]
+    public void TutorialTriggerSlidesItsCardInOnce()
+    {
+        Room(Asset<Data_DialogScriptDatabase>("Scripts"));
+        Words("TUT_PHONE_TITLE", "Your phone", "TUT_PHONE_BODY", "Press Start to open it.");
+        UI_TutorialSlideIn card = TutorialCard();
+        RectTransform panel = Get<RectTransform>(card, "_panel");
 
         RCG_Event seen = Event("RCG_Event_Tutorial_Phone", 1);
         GameObject screen = new GameObject("PhoneScreen");

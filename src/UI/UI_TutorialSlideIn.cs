@@ -61,11 +61,15 @@ public class UI_TutorialSlideIn : MonoBehaviour
         _panel.anchoredPosition = _closedPosition;
     }
 
+    // Puts back the time and state it stopped, unless something else (a reward that ended) has set them since.
     private void Close()
     {
         Open = false;
-        Time.timeScale = _previousTimeScale;
-        GameState.CurrentState = _previousState;
+        if (GameState.CurrentState == GameStates.Tutorial)
+        {
+            Time.timeScale = _previousTimeScale;
+            GameState.CurrentState = _previousState;
+        }
     }
 
     private bool AnyPlayerPressedClose()
