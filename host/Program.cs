@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using VALLARIA;
 
 public static class Program
 {
@@ -83,6 +84,7 @@ public static class Boot
                     break;
                 case "PlayerManager":
                     prefab.AddComponent<TutorialTrigger>();
+                    Set(prefab.GetComponent<PlayerManager>(), "_playerPrefabs", Array.ConvertAll(new[] { PlayerCharacters.Misako, PlayerCharacters.Kyoko, PlayerCharacters.Kunio, PlayerCharacters.Riki }, Girl));
                     break;
                 case "SessionManager":
                     Set(prefab.GetComponent<SessionManager>(), "_mainMenuScene", "MainMenu");
@@ -124,7 +126,8 @@ public static class Boot
                             BelongsTo = (PlayerCharacters)i,
                             UseablesInventory = Inventory(holder, InventoryItemTypes.Useable, 4),
                             EquipInventory = Inventory(holder, InventoryItemTypes.Equip, 4),
-                            MoveInventory = Inventory(holder, InventoryItemTypes.Move, 32),
+                            // One slot a move of hers (her moves fill it when the first room loads).
+                            MoveInventory = Inventory(holder, InventoryItemTypes.Move, databases[1].ItemList.FindAll(m => m.name.Contains(((PlayerCharacters)i).ToString())).Count),
                         };
                     }
                     break;
@@ -156,6 +159,135 @@ public static class Boot
                     break;
             }
         }
+    }
+
+    // A girl's prefab as the fight reads it: the fighter, her pad input and recruit, the reach that finds what she
+    // can pick up or interact with, and the moves her states play (idle leads to a quick, heavy and special attack;
+    // a grab's idle and its break).
+    static GameObject Girl(PlayerCharacters girl)
+    {
+        string className = girl.ToString();
+        GameObject prefab = Fighter(className, TeamType.Player);
+        prefab.tag = "Player";
+        PlayerInput input = prefab.AddComponent<PlayerInput>();
+        prefab.AddComponent<PlayerRecruit>();
+        GameObject reach = Child<Transform>(prefab, "InteractableEntityCollider").gameObject;
+        reach.layer = LayerMask.NameToLayer("DetectEntity");
+        Trigger(reach, new Vector3(0f, 0.5f, 0f), new Vector3(1f, 1f, 0.6f));
+        Set(reach.AddComponent<InteractableEntityCollider>(), "_playerInput", input);
+        MoveDescription idle = Move<MoveDescription>(className + "Idle", 0);
+        MoveDescription quick = Move<MoveDescription>(className + "Quick1", 20);
+        MoveDescription heavy = Move<MoveDescription>(className + "Heavy", 40, ReactionType.Knockdown);
+        MoveDescription special = Move<MoveDescription>(className + "Special", 50, ReactionType.Blownback);
+        special.SpecialCost = 25f;
+        Link(idle, quick, ComboInputs.Quick);
+        Link(idle, heavy, ComboInputs.Heavy);
+        Link(idle, special, ComboInputs.Special);
+        Finish(prefab, prefab.AddComponent<Player>(), className, Moves(idle, quick, heavy, special,
+            Move<MoveDescription>(className + "MasterIdle", 0), Move<MoveDescription>(className + "MasterBreak", 10)));
+        return prefab;
+    }
+
+    // A fighter's prefab: the entity's rigidbody body with its animator, collision shape and team, the Avatar/Sprite
+    // child, the shadow, a DefenseCollider, a ThrowCollider (its grab) and an AttackCollider (switched on by the
+    // animation at the hit frame).
+    public static GameObject Fighter(string className, TeamType team)
+    {
+        GameObject prefab = PlayerLoopDriver.CreatePrefab(className);
+        prefab.layer = LayerMask.NameToLayer("EntityCollision");
+        Rigidbody body = prefab.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.constraints = RigidbodyConstraints.FreezeRotation;
+        BoxCollider collider = prefab.AddComponent<BoxCollider>();
+        collider.center = new Vector3(0f, 0.5f, 0f);
+        collider.size = new Vector3(0.5f, 1f, 0.2f);
+        prefab.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
+        prefab.AddComponent<RalleLio.CollisionShape>();
+        prefab.AddComponent<Team>().TeamType = team;
+        Child<RalleLio.SpriteComponent>(Child<Transform>(prefab, "Avatar").gameObject, "Sprite").sprite = new Sprite();
+        Child<RalleLio.SpriteComponent>(prefab, "Shadow").sprite = new Sprite();
+        GameObject defense = Child<Transform>(prefab, "DefenseCollider").gameObject;
+        defense.layer = LayerMask.NameToLayer("DefenseCollision");
+        Trigger(defense, new Vector3(0f, 0.5f, 0f), new Vector3(0.6f, 1f, 0.3f));
+        defense.AddComponent<DefenseCollider>();
+        GameObject grab = Child<Transform>(prefab, "ThrowCollider").gameObject;
+        grab.layer = LayerMask.NameToLayer("Attack");
+        grab.tag = "Throw";
+        Trigger(grab, new Vector3(0.4f, 0.5f, 0f), new Vector3(0.3f, 0.6f, 0.3f));
+        GameObject attack = Child<Transform>(prefab, "AttackCollider").gameObject;
+        attack.layer = LayerMask.NameToLayer("Attack");
+        Trigger(attack, new Vector3(0.6f, 0.5f, 0f), new Vector3(0.6f, 0.4f, 0.3f)).enabled = false;
+        return prefab;
+    }
+
+    // The entity of a fighter's prefab: its class, moves (none given: an empty list), shadow, block spark, the point
+    // where what it picks up is held, its (inactive) AnimMoverTag and its body's physics.
+    public static T Finish<T>(GameObject prefab, T entity, string className, CharacterDescription moves) where T : CombatEntity
+    {
+        entity.ClassName = className;
+        entity.CharacterDescription = Reactions(moves ?? Moves(), className);
+        entity.ShadowObject = prefab.transform.Find("Shadow").gameObject;
+        Set(entity, "VfxBlockPrefab", PlayerLoopDriver.CreatePrefab("BlockSpark"));
+        entity.PickupAttach = Child<Transform>(prefab, "PickupAttach");
+        entity.PickupAttach.localPosition = new Vector3(0.3f, 1f, 0f);
+        GameObject mover = Child<AnimMoverTag>(prefab, "AnimMoverTag").gameObject;
+        mover.SetActive(false);
+        Set(entity, "AnimMoverTag", mover.GetComponent<AnimMoverTag>());
+        entity.EntityPhysics.Gravity = new Vector3(0f, -9.8f, 0f);
+        entity.EntityPhysics.GravityScale = 5f;
+        entity.EntityPhysics.Drag = new Vector3(10f, 0f, 10f);
+        return entity;
+    }
+
+    // One reaction a ReactionType, each with its animation clip.
+    public static CharacterDescription Reactions(CharacterDescription moves, string className)
+    {
+        moves.ReactionsList = new System.Collections.Generic.List<ReactionDescription>();
+        foreach (ReactionType type in Enum.GetValues(typeof(ReactionType)))
+        {
+            ReactionDescription reaction = ScriptableObject.CreateInstance<ReactionDescription>();
+            reaction.Animation = new AnimationClip { name = className + "GetHit" + type };
+            moves.ReactionsList.Add(reaction);
+        }
+        return moves;
+    }
+
+    public static BoxCollider Trigger(GameObject go, Vector3 center, Vector3 size)
+    {
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.center = center;
+        box.size = size;
+        return box;
+    }
+
+    // A character's moves asset: the named MoveDescriptions with their damage and combo links.
+    public static CharacterDescription Moves(params MoveDescription[] moves)
+    {
+        CharacterDescription description = ScriptableObject.CreateInstance<CharacterDescription>();
+        description.MovesList.AddRange(moves);
+        description.OnEnable();
+        return description;
+    }
+
+    public static T Move<T>(string name, int damage, ReactionType reaction = ReactionType.Normal) where T : MoveDescription
+    {
+        T move = ScriptableObject.CreateInstance<T>();
+        move.name = name;
+        move.DamageInfo = new DamageInfo(null, damage, 10f);
+        move.DamageInfo.StandReaction.ReactionType = reaction;
+        return move;
+    }
+
+    // A combo link: from this move, the input leads to the next move (ComboMove with an InputCondition).
+    public static ComboMove Link(MoveDescription from, MoveDescription to, ComboInputs input)
+    {
+        InputCondition condition = ScriptableObject.CreateInstance<InputCondition>();
+        condition.ComboInputs = input;
+        ComboMove link = new ComboMove { ToMove = to };
+        link.Conditions.Add(condition);
+        from.ComboList.Add(link);
+        return link;
     }
 
     // Gives each empty component or GameObject reference of a prefab's component a child holding it (its sprite,
@@ -193,10 +325,34 @@ public static class Boot
         coin.AddComponent<Rigidbody>();
         VALLARIA.InteractEntity_DropV2 drop = Wire(coin.AddComponent<VALLARIA.InteractEntity_DropV2>());
         Set(drop, "_autoInteract", true);
+        Set(drop, "_hasSpawnAnim", true);
         Set(drop, "ColliderMain", coin.AddComponent<BoxCollider>());
-        GameObject pool = PlayerLoopDriver.CreatePrefab("MoneyObjectPool");
-        Set(pool.AddComponent<MoneyObjectPool>(), "_PrefabMoneyObject", coin);
-        Resources.Register("Prefab/MoneyObjectPool", pool);
+        Resource("MoneyObjectPool", typeof(MoneyObjectPool));
+        Set(Resources.Load<GameObject>("Prefab/MoneyObjectPool").GetComponent<MoneyObjectPool>(), "_PrefabMoneyObject", coin);
+
+        Resource("RecruitAndAssistManager", typeof(RecruitAndAssistManager)).GetComponent<RecruitAndAssistManager>().mAllSummonInfo = new RecruitAndAssistManager.SummonInfo[0];
+        Resource("WeaponSpawnManager", typeof(WeaponSpawnManager));
+        Resource("EnemyDataRoomSpawnsManager", typeof(EnemyDataRoomSpawns_Manager));
+        // The text shown above a fighter (its XP, its damage): it floats up and goes after a second.
+        GameObject damageText = Resource("DamageText", typeof(DamageText), typeof(UI2DFloatyText));
+        Set(damageText.GetComponent<DamageText>(), "_textMesh", Child<TMPro.TextMeshProUGUI>(damageText, "Text"));
+        // The debug overlay: its panel and one text a test (death, XP, distance, money, time), all hidden.
+        GameObject testBed = Resource("TestBedCanvas", typeof(UI_TestBed));
+        Set(testBed.GetComponent<UI_TestBed>(), "mMainPanel", Child<RectTransform>(testBed, "MainPanel").gameObject);
+        Set(testBed.GetComponent<UI_TestBed>(), "allTMP", Array.ConvertAll(new int[5], _ => Child<TMPro.TextMeshProUGUI>(testBed, "Text")));
+        // The icons shown above an enemy that begs or can be recruited.
+        Resource("BeggingIcon", typeof(RalleLio.SpriteComponent)).GetComponent<RalleLio.SpriteComponent>().sprite = new Sprite();
+        Resource("CanRecruitIcon", typeof(RalleLio.SpriteComponent)).GetComponent<RalleLio.SpriteComponent>().sprite = new Sprite();
+    }
+
+    // Registers Resources "Prefab/<name>": a prefab holding the components given.
+    static GameObject Resource(string name, params Type[] components)
+    {
+        GameObject prefab = PlayerLoopDriver.CreatePrefab(name);
+        foreach (Type component in components)
+            prefab.AddComponent(component);
+        Resources.Register("Prefab/" + name, prefab);
+        return prefab;
     }
 
     // The girls' level table: level n needs 10n XP; stamina grows every level, luck every second one.
@@ -260,11 +416,6 @@ public static class Boot
     {
         Type type = typeof(RequiredAssets).Assembly.GetType(typeName) ?? typeof(PlayerLoopDriver).Assembly.GetType(typeName)
             ?? typeof(RequiredAssets).Assembly.GetType("VALLARIA." + typeName);
-        if (type == null)
-        {
-            Debug.LogWarning("Host: " + typeName + " is not in the build yet");
-            return null;
-        }
         GameObject prefab = PlayerLoopDriver.CreatePrefab(name);
         prefab.AddComponent(type);
         return prefab;

@@ -161,8 +161,8 @@ public class BossTests6 : IDisposable
         NOIZE_DashPoint[] points = { Point("DashLeft", -4f, 0f, -2f).gameObject.AddComponent<NOIZE_DashPoint>(), Point("DashRight", 4f, 0f, -2f).gameObject.AddComponent<NOIZE_DashPoint>() };
         SetAll(points[0], new[] { points[1] }, "_adjacentDashPointsRandom", "_adjacentDashPointAxeGrind");
         SetAll(points[1], new[] { points[0] }, "_adjacentDashPointsRandom", "_adjacentDashPointAxeGrind");
-        GameObject fanPrefab = Actors.Fighter("Fan", TeamType.Enemy);
-        Actors.Finish(fanPrefab, fanPrefab.AddComponent<FloatingChasingEntity>(), "Fan", null).mSpeed = new Vector3(2f, 0f, 0f);
+        GameObject fanPrefab = Boot.Fighter("Fan", TeamType.Enemy);
+        Boot.Finish(fanPrefab, fanPrefab.AddComponent<FloatingChasingEntity>(), "Fan", null).mSpeed = new Vector3(2f, 0f, 0f);
         FloatingChasingObjectManager fans = Placed<FloatingChasingObjectManager>("Fans", Vector3.zero, (go, manager) =>
         {
             Game.Set(manager, "_spawnableObjects", new[] { fanPrefab });

@@ -4,8 +4,8 @@ using Player = VALLARIA.Player;
 using VALLARIA;
 using Xunit;
 
-// Builds the fighters as their prefabs hold them: the entity on a rigidbody body with its animator, team, input,
-// the Avatar/Sprite child, a DefenseCollider child and an AttackCollider child (enabled by the animation at the hit frame).
+// Builds a room and the fighters as their prefabs hold them: the girls are the boot's (host/Program.cs), an enemy is
+// built on the same fighter's body (Boot.Fighter), a weapon as its prefab holds it.
 public static class Actors
 {
     public static readonly int Body = LayerMask.NameToLayer("EntityCollision");
@@ -17,7 +17,7 @@ public static class Actors
     public static readonly int Passive = LayerMask.NameToLayer("Passive");
 
     // A room to fight in: the scene loaded, the project's layer matrix, the boot's managers and assets the fight
-    // reads (where the boot does not hold them yet), a floor at y = 0.
+    // reads, a floor at y = 0.
     public static void Room(string scene = "World_1_Detention")
     {
         Game.Scene(scene);
@@ -33,29 +33,6 @@ public static class Actors
         Game.Set(GlobalSettings.instance, "_groundLayers", (LayerMask)(GlobalSettings.instance.groundLayers | 1 << Ground));
         // The scene's own managers and the boot assets that the fight reads.
         new GameObject("CombatEnitityMainManager").AddComponent<CombatEnitityMainManager>();
-        if (Resources.Load<GameObject>("Prefab/EnemyDataRoomSpawnsManager") == null)
-        {
-            GameObject spawns = PlayerLoopDriver.CreatePrefab("EnemyDataRoomSpawnsManager");
-            spawns.AddComponent<EnemyDataRoomSpawns_Manager>();
-            Resources.Register("Prefab/EnemyDataRoomSpawnsManager", spawns);
-        }
-        if (Resources.Load<GameObject>("Prefab/WeaponSpawnManager") == null)
-        {
-            GameObject weapons = PlayerLoopDriver.CreatePrefab("WeaponSpawnManager");
-            weapons.AddComponent<WeaponSpawnManager>();
-            Resources.Register("Prefab/WeaponSpawnManager", weapons);
-        }
-        if (Resources.Load<GameObject>("Prefab/TestBedCanvas") == null)
-        {
-            GameObject testBed = PlayerLoopDriver.CreatePrefab("TestBedCanvas");
-            UI_TestBed bed = testBed.AddComponent<UI_TestBed>();
-            Game.Set(bed, "mMainPanel", Child(testBed, "Panel"));
-            TMPro.TextMeshProUGUI[] texts = new TMPro.TextMeshProUGUI[5];
-            for (int i = 0; i < texts.Length; i++)
-                texts[i] = Child(testBed, "Text" + i).AddComponent<TMPro.TextMeshProUGUI>();
-            Game.Set(bed, "allTMP", texts);
-            Resources.Register("Prefab/TestBedCanvas", testBed);
-        }
         // The rumble presets the boot's RumbleDefs holds (a pad with vibration may be plugged in).
         RumbleDefs rumble = Singleton<RumbleDefs>.instance;
         if (rumble.PlayerBlock == null)
@@ -120,17 +97,14 @@ public static class Actors
                     || a == Detect && b == Interactables || a == Interactables && b == Detect));
     }
 
+    // A girl from the boot's PlayerManager prefabs, placed in the room; moves given replace her own.
     public static Player Player(string className = "Kyoko", Vector3 position = default, CharacterDescription moves = null)
     {
-        GameObject prefab = Fighter(className, TeamType.Player);
-        PlayerInput input = prefab.AddComponent<PlayerInput>();
-        prefab.AddComponent<PlayerRecruit>();
-        GameObject reach = Child(prefab, "InteractableEntityCollider");
-        reach.layer = Detect;
-        Trigger(reach, new Vector3(0f, 0.5f, 0f), new Vector3(1f, 1f, 0.6f));
-        Game.Set(reach.AddComponent<InteractableEntityCollider>(), "_playerInput", input);
-        Finish(prefab, prefab.AddComponent<Player>(), className, moves);
-        Player player = Object.Instantiate(prefab, position, Quaternion.identity).GetComponent<Player>();
+        Player girl = ((GameObject[])Game.Get(PlayerManager.Instance, "_playerPrefabs"))[(int)System.Enum.Parse<PlayerCharacters>(className)].GetComponent<Player>();
+        CharacterDescription own = girl.CharacterDescription;
+        girl.CharacterDescription = moves == null ? own : Boot.Reactions(moves, className);
+        Player player = Object.Instantiate(girl, position, Quaternion.identity);
+        girl.CharacterDescription = own;
         // The player placed in the room is the one the PlayerManager takes (SwapWithDebugPlayers).
         PlayerManager.Instance.Players[0] = player;
         return player;
@@ -138,45 +112,15 @@ public static class Actors
 
     public static EnemyEnitity Enemy(string className = "Cheerleader", Vector3 position = default, CharacterDescription moves = null)
     {
-        GameObject prefab = Fighter(className, TeamType.Enemy);
+        GameObject prefab = Boot.Fighter(className, TeamType.Enemy);
         prefab.AddComponent<EnemyInput>();
         EnemyNavMeshAgent agent = prefab.AddComponent<EnemyNavMeshAgent>();
-        EnemyEnitity enemy = Finish(prefab, prefab.AddComponent<EnemyEnitity>(), className, moves);
+        EnemyEnitity enemy = Boot.Finish(prefab, prefab.AddComponent<EnemyEnitity>(), className, moves);
         enemy.bEnableAIChangeState = false;
         enemy.mNavMeshAgent = agent;
         BodyWeapon(prefab, enemy, className);
         enemy._AISetting = ScriptableObject.CreateInstance<AISetting>();
         return Object.Instantiate(prefab, position, Quaternion.identity).GetComponent<EnemyEnitity>();
-    }
-
-    internal static GameObject Fighter(string className, TeamType team)
-    {
-        GameObject prefab = PlayerLoopDriver.CreatePrefab(className);
-        prefab.layer = Body;
-        Rigidbody body = prefab.AddComponent<Rigidbody>();
-        body.useGravity = false;
-        body.constraints = RigidbodyConstraints.FreezeRotation;
-        BoxCollider collider = prefab.AddComponent<BoxCollider>();
-        collider.center = new Vector3(0f, 0.5f, 0f);
-        collider.size = new Vector3(0.5f, 1f, 0.2f);
-        prefab.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
-        prefab.AddComponent<RalleLio.CollisionShape>();
-        prefab.AddComponent<Team>().TeamType = team;
-        Child(Child(prefab, "Avatar"), "Sprite").AddComponent<RalleLio.SpriteComponent>().sprite = new Sprite();
-        GameObject shadow = Child(prefab, "Shadow");
-        shadow.AddComponent<RalleLio.SpriteComponent>().sprite = new Sprite();
-        GameObject defense = Child(prefab, "DefenseCollider");
-        defense.layer = Defense;
-        Trigger(defense, new Vector3(0f, 0.5f, 0f), new Vector3(0.6f, 1f, 0.3f));
-        defense.AddComponent<DefenseCollider>();
-        GameObject grab = Child(prefab, "ThrowCollider");
-        grab.layer = Attack;
-        grab.tag = "Throw";
-        Trigger(grab, new Vector3(0.4f, 0.5f, 0f), new Vector3(0.3f, 0.6f, 0.3f));
-        GameObject attack = Child(prefab, "AttackCollider");
-        attack.layer = Attack;
-        Trigger(attack, new Vector3(0.6f, 0.5f, 0f), new Vector3(0.6f, 0.4f, 0.3f)).enabled = false;
-        return prefab;
     }
 
     // A weapon lying in the room as its prefab holds it: body, sprite, shadow, an Interactables trigger to be
@@ -258,31 +202,6 @@ public static class Actors
         Game.Set(controller, "_interactiveCollider", reachBox);
     }
 
-    internal static T Finish<T>(GameObject prefab, T entity, string className, CharacterDescription moves) where T : CombatEntity
-    {
-        entity.ClassName = className;
-        entity.CharacterDescription = moves ?? Moves(className);
-        // One reaction a ReactionType, each with its animation clip.
-        entity.CharacterDescription.ReactionsList = new System.Collections.Generic.List<ReactionDescription>();
-        foreach (ReactionType type in System.Enum.GetValues(typeof(ReactionType)))
-        {
-            ReactionDescription reaction = ScriptableObject.CreateInstance<ReactionDescription>();
-            reaction.Animation = new AnimationClip { name = className + "GetHit" + type };
-            entity.CharacterDescription.ReactionsList.Add(reaction);
-        }
-        entity.ShadowObject = prefab.transform.Find("Shadow").gameObject;
-        Game.Set(entity, "VfxBlockPrefab", PlayerLoopDriver.CreatePrefab("BlockSpark"));
-        entity.PickupAttach = Child(prefab, "PickupAttach").transform;
-        entity.PickupAttach.localPosition = new Vector3(0.3f, 1f, 0f);
-        GameObject mover = Child(prefab, "AnimMoverTag");
-        mover.SetActive(false);
-        Game.Set(entity, "AnimMoverTag", mover.AddComponent<AnimMoverTag>());
-        entity.EntityPhysics.Gravity = new Vector3(0f, -9.8f, 0f);
-        entity.EntityPhysics.GravityScale = 5f;
-        entity.EntityPhysics.Drag = new Vector3(10f, 0f, 10f);
-        return entity;
-    }
-
     static GameObject Child(GameObject parent, string name)
     {
         GameObject child = new GameObject(name);
@@ -290,48 +209,16 @@ public static class Actors
         return child;
     }
 
-    internal static BoxCollider Trigger(GameObject go, Vector3 center, Vector3 size)
-    {
-        BoxCollider box = go.AddComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.center = center;
-        box.size = size;
-        return box;
-    }
+    internal static BoxCollider Trigger(GameObject go, Vector3 center, Vector3 size) => Boot.Trigger(go, center, size);
 
     // The character's moves asset: the named MoveDescriptions with their damage and combo links.
-    public static CharacterDescription Moves(string className, params MoveDescription[] moves)
-    {
-        CharacterDescription description = ScriptableObject.CreateInstance<CharacterDescription>();
-        description.MovesList.AddRange(moves);
-        description.OnEnable();
-        return description;
-    }
+    public static CharacterDescription Moves(string className, params MoveDescription[] moves) => Boot.Moves(moves);
 
-    public static MoveDescription Move(string name, int damage, ReactionType reaction = ReactionType.Normal)
-    {
-        return Move<MoveDescription>(name, damage, reaction);
-    }
+    public static MoveDescription Move(string name, int damage, ReactionType reaction = ReactionType.Normal) => Boot.Move<MoveDescription>(name, damage, reaction);
 
-    public static T Move<T>(string name, int damage, ReactionType reaction = ReactionType.Normal) where T : MoveDescription
-    {
-        T move = ScriptableObject.CreateInstance<T>();
-        move.name = name;
-        move.DamageInfo = new DamageInfo(null, damage, 10f);
-        move.DamageInfo.StandReaction.ReactionType = reaction;
-        return move;
-    }
+    public static T Move<T>(string name, int damage, ReactionType reaction = ReactionType.Normal) where T : MoveDescription => Boot.Move<T>(name, damage, reaction);
 
-    // A combo link: from this move, the input leads to the next move (ComboMove with an InputCondition).
-    public static ComboMove Link(MoveDescription from, MoveDescription to, ComboInputs input)
-    {
-        InputCondition condition = ScriptableObject.CreateInstance<InputCondition>();
-        condition.ComboInputs = input;
-        ComboMove link = new ComboMove { ToMove = to };
-        link.Conditions.Add(condition);
-        from.ComboList.Add(link);
-        return link;
-    }
+    public static ComboMove Link(MoveDescription from, MoveDescription to, ComboInputs input) => Boot.Link(from, to, input);
 
     // The attack collider that the animation switches on at the hit frame.
     public static void Hitbox(CombatEntity fighter, bool on)

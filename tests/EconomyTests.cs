@@ -16,7 +16,7 @@ public class EconomyTests
         Data_MovesItem move = ScriptableObject.CreateInstance<Data_MovesItem>();
         Game.Set(move, "_itemType", InventoryItemTypes.Move);
         Game.Set(move, "_autoUnlockLevel", level + 1);
-        PlayerGlobalInventory.instance.PlayerInventories[0].MoveInventory.AddItem(move, false);
+        PlayerGlobalInventory.instance.PlayerInventories[0].MoveInventory.Items.Add(move);     // a slot more for it
         int stamina = w.Player.StartingStamina;
 
         GameObject enemy = new GameObject("Thug");

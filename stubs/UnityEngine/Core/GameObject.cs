@@ -233,8 +233,11 @@ namespace UnityEngine
             return default(T);
         }
 
+        // No name finds nothing (the game falls back when a saved door's name is missing).
         public static GameObject Find(string name)
         {
+            if (name == null)
+                return null;
             string[] path = name.Split('/');
             bool fromRoot = name.StartsWith("/");
             foreach (GameObject go in Loop.Objects.ToArray())
