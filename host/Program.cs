@@ -184,7 +184,8 @@ public static class Boot
         Link(idle, heavy, ComboInputs.Heavy);
         Link(idle, special, ComboInputs.Special);
         Finish(prefab, prefab.AddComponent<Player>(), className, Moves(idle, quick, heavy, special,
-            Move<MoveDescription>(className + "MasterIdle", 0), Move<MoveDescription>(className + "MasterBreak", 10)));
+            Move<MoveDescription>(className + "MasterIdle", 0), Move<MoveDescription>(className + "MasterBreak", 10)))
+            .VfxLevelUp = PlayerLoopDriver.CreatePrefab("VfxLevelUp");
         return prefab;
     }
 

@@ -43,12 +43,6 @@ public class BossTests : IDisposable
     internal T Fight<T>(string className, int stamina, float[] phaseMarks, Action<GameObject, T> prefabParts = null) where T : BossBaseEntity
     {
         Actors.Room();
-        if (Resources.Load<GameObject>("Prefab/RecruitAndAssistManager") == null)
-        {
-            GameObject recruits = PlayerLoopDriver.CreatePrefab("RecruitAndAssistManager");
-            recruits.AddComponent<RecruitAndAssistManager>().mAllSummonInfo = new RecruitAndAssistManager.SummonInfo[0];
-            Resources.Register("Prefab/RecruitAndAssistManager", recruits);
-        }
         Application.logMessageReceived += Log;
         GameplayTweaks.instance.DamageText = GameplayTweaks.instance.DamageText_B = false;
         Player kyoko = _kyoko = Actors.Player("Kyoko", new Vector3(0f, 0f, -2f));

@@ -59,14 +59,6 @@ public class BossTests2 : IDisposable
             if (field.FieldType == typeof(RumbleAttachmentData) && field.GetValue(rumbles) == null)
                 field.SetValue(rumbles, Child(rumbles.gameObject, field.Name).AddComponent<RumbleAttachmentData>());
         }
-        if (Resources.Load<GameObject>("Prefab/EnemyDataRoomSpawnsManager") == null)
-            Resources.Register("Prefab/EnemyDataRoomSpawnsManager", Prefab<EnemyDataRoomSpawns_Manager>("EnemyDataRoomSpawnsManager"));
-        if (Resources.Load<GameObject>("Prefab/RecruitAndAssistManager") == null)
-        {
-            GameObject recruits = Prefab<RecruitAndAssistManager>("RecruitAndAssistManager");
-            recruits.GetComponent<RecruitAndAssistManager>().mAllSummonInfo = new RecruitAndAssistManager.SummonInfo[0];
-            Resources.Register("Prefab/RecruitAndAssistManager", recruits);
-        }
         Player kyoko = Actors.Player("Kyoko", new Vector3(0f, 0f, -2f));
         // The room's camera group: the two players' slots and the bosses'.
         Cinemachine.CinemachineTargetGroup.Target[] targets = new Cinemachine.CinemachineTargetGroup.Target[4];

@@ -22,7 +22,6 @@ public class CameraTests
         Singleton<SceneLoader>.instance.SetActiveRCGScene("World_1_Detention");
         SceneManager.LoadScene("World_1_Detention");
         PlayerLoopDriver.Tick(1);
-        TestBedCanvas();
         if (PlayerAttributes.Instance.Players.Length == 0)
             PlayerAttributes.Instance.Players = System.Array.ConvertAll(new int[4], i => new PlayerAttributes.Attributes());
         GameObject spawn = new GameObject("PlayerSpawnPoint");
@@ -51,21 +50,6 @@ public class CameraTests
         GameplayCamera camera = rig.AddComponent<GameplayCamera>();
         rig.SetActive(true);
         return camera;
-    }
-
-    // Resources "Prefab/TestBedCanvas": the debug overlay a girl wakes (its panel hidden).
-    static void TestBedCanvas()
-    {
-        if (Resources.Load<GameObject>("Prefab/TestBedCanvas") != null)
-            return;
-        GameObject prefab = PlayerLoopDriver.CreatePrefab("TestBedCanvas");
-        UI_TestBed bed = prefab.AddComponent<UI_TestBed>();
-        TMPro.TextMeshProUGUI[] texts = new TMPro.TextMeshProUGUI[6];
-        for (int i = 0; i < texts.Length; i++)
-            texts[i] = Child<TMPro.TextMeshProUGUI>(prefab, "Test" + i);
-        Game.Set(bed, "allTMP", texts);
-        Game.Set(bed, "mMainPanel", Child<Transform>(prefab, "MainPanel").gameObject);
-        Resources.Register("Prefab/TestBedCanvas", prefab);
     }
 
     // A girl placed in the room (her combat body is not driven here): her input, her sprite and the camera target that rides above it.

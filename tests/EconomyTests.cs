@@ -85,17 +85,6 @@ public class EconomyTests
     public void DefeatedEnemyDropsCoinsAndABrokenCrateDropsHealthThatThePlayerPicksUp()
     {
         using World w = World.Build();
-        GameObject coin = Prefab("Coin", typeof(Rigidbody), typeof(BoxCollider));
-        InteractEntity_DropV2 coinDrop = Wire(coin.AddComponent<InteractEntity_DropV2>());
-        Game.Set(coinDrop, "_autoInteract", true);
-        Game.Set(coinDrop, "ColliderMain", coin.GetComponent<BoxCollider>());
-        GameObject pool = Prefab("MoneyObjectPool");
-        MoneyObjectPool moneyPool = pool.AddComponent<MoneyObjectPool>();
-        Game.Set(moneyPool, "_PrefabMoneyObject", coin);
-        Game.Set(moneyPool, "_AmountToPoolStart", 2);
-        Resources.Register("Prefab/MoneyObjectPool", pool);
-        Fresh<MoneyObjectPool>(pool);
-        PlayerLoopDriver.Tick(5);
 
         GameObject enemy = new GameObject("Thug");
         EnemyEnitity thug = enemy.AddComponent<EnemyEnitity>();
@@ -108,6 +97,7 @@ public class EconomyTests
 
         GameObject health = Prefab("HealthDrop", typeof(Rigidbody), typeof(BoxCollider));
         health.GetComponent<Rigidbody>().isKinematic = true;    // the drop moves itself (MovePosition)
+        health.layer = Actors.Interactables;    // a pickup the girls' bodies pass through
         Game.Set(Wire(health.AddComponent<InteractEntity_Drop>()), "_autoInteract", true);
         Game.Set(health.AddComponent<InteractEntity_DropHealth>(), "m_healPercentage", 0.5f);
         DropTable table = ScriptableObject.CreateInstance<DropTable>();
@@ -244,7 +234,6 @@ public class EconomyTests
         PlayerAttributes.Attributes[] _girls;
         float _money;
         List<Data_Item>[] _items;
-        bool _ownRecruits;
 
         public Player Player;
         public TMPro.TextMeshProUGUI LevelUpText;
@@ -254,12 +243,6 @@ public class EconomyTests
             Game.Scene("World_1_Detention");
             World w = new World();
 
-            GameObject testBed = Prefab("TestBedCanvas");
-            Game.Set(testBed.AddComponent<UI_TestBed>(), "allTMP", Array.ConvertAll(new int[5], _ => Child<TMPro.TextMeshProUGUI>(testBed)));
-            Game.Set(testBed.GetComponent<UI_TestBed>(), "mMainPanel", Child<RectTransform>(testBed).gameObject);
-            Resource("Prefab/TestBedCanvas", testBed);
-            Resource("Prefab/DamageText", PlayerLoopDriver.CreatePrefab("DamageText"));
-            w._ownRecruits = Resource("Prefab/RecruitAndAssistManager", Prefab("RecruitAndAssistManager", typeof(RecruitAndAssistManager)));
 
             // The PlayerAttributes prefab's table, the girls' attributes and its tutorial; the two effect managers
             // read the attributes from the object that holds them.
@@ -320,16 +303,8 @@ public class EconomyTests
             floor.size = new Vector3(100, 1, 100);
             floor.transform.position = new Vector3(0, -0.5f, 0);
 
-            GameObject p = Prefab("Misako", typeof(Rigidbody), typeof(Animator), typeof(BoxCollider), typeof(Team),
-                typeof(PlayerInput), typeof(PlayerRecruit));
-            BoxCollider reach = Child<BoxCollider>(p);     // the interact collider that picks up what the girl walks over
-            reach.isTrigger = true;
-            reach.size = new Vector3(4, 4, 4);
-            Game.Set(reach.gameObject.AddComponent<InteractableEntityCollider>(), "_playerInput", p.GetComponent<PlayerInput>());
-            Player player = p.AddComponent<Player>();
-            player.ClassName = "Misako";
-            player.VfxLevelUp = PlayerLoopDriver.CreatePrefab("VfxLevelUp");
-            w.Player = UnityEngine.Object.Instantiate(p).GetComponent<Player>();
+            Actors.Layers(true);
+            w.Player = Actors.Player("Misako");
             Game.Set(PlayerManager.Instance, "m_players", new Player[] { w.Player, null });
             PlayerLoopDriver.Tick(30);      // the girl loads her save
             return w;
@@ -338,6 +313,7 @@ public class EconomyTests
         // Gives the shared managers back what they held before the test.
         public void Dispose()
         {
+            Actors.Layers(false);
             PlayerAttributes.Instance.AttributeData = _table;
             PlayerAttributes.Instance.Players = _girls;
             Game.Set(GlobalSettings.instance, "_groundLayers", _groundLayers);
@@ -346,24 +322,11 @@ public class EconomyTests
             bags.Money = _money;
             for (int i = 0; i < 3; i++)
                 Game.Set(Bags(bags)[i], "_items", _items[i]);
-            if (_ownRecruits)   // a later room may hold recruits of its own
-            {
-                Resources.Register("Prefab/RecruitAndAssistManager", null);
-                UnityEngine.Object.DestroyImmediate(UnityEngine.Object.FindObjectOfType<RecruitAndAssistManager>().gameObject);
-            }
         }
 
         static PlayerInventory[] Bags(PlayerFullInventory girl)
         {
             return new[] { girl.UseablesInventory, girl.EquipInventory, girl.MoveInventory };
-        }
-
-        static bool Resource(string path, GameObject prefab)
-        {
-            if (Resources.Load<GameObject>(path) != null)
-                return false;
-            Resources.Register(path, prefab);
-            return true;
         }
 
         // PlayerData_Attributes: level n needs 10*n XP; stamina grows every level, luck every second one.

@@ -125,27 +125,9 @@ public class EnemyTests : System.IDisposable
         return go;
     }
 
-    // Prefabs the game loads from Resources, as the project holds them, when nothing registered them yet.
-    static void Resource(string path, System.Action<GameObject> build)
-    {
-        if (Resources.Load<GameObject>(path) != null)
-            return;
-        GameObject prefab = PlayerLoopDriver.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
-        build(prefab);
-        Resources.Register(path, prefab);
-    }
-
     void Resources_()
     {
-        Resource("Prefab/TestBedCanvas", p =>
-        {
-            UI_TestBed bed = p.AddComponent<UI_TestBed>();
-            Game.Set(bed, "mMainPanel", Child<RectTransform>(p, "MainPanel").gameObject);
-            Game.Set(bed, "allTMP", System.Array.ConvertAll(new int[5], i => Child<TMPro.TextMeshProUGUI>(p, "Text")));
-        });
-        Resource("Prefab/EnemyDataRoomSpawnsManager", p => p.AddComponent<EnemyDataRoomSpawns_Manager>());
-        Resource("Prefab/RecruitAndAssistManager", p => p.AddComponent<RecruitAndAssistManager>().mAllSummonInfo = new RecruitAndAssistManager.SummonInfo[0]);
-        // The manager's prefab lists every recruitable enemy: the thug's entry, should another prefab lack it.
+        // The recruit manager's prefab lists every recruitable enemy: the thug's entry, should another prefab lack it.
         RecruitAndAssistManager recruits = RecruitAndAssistManager.Instance;
         if (recruits.GetSummonInfo(CombatEnitityMainManager.EnemyClassType.MaleThug) == null)
         {

@@ -819,13 +819,6 @@ public static class Menu
         Fill(UI_DebugMenu_Manager.Instance, "_menu", () => Child(UI_DebugMenu_Manager.Instance.gameObject, "Menu"));
         foreach (SceneLoader.RCGScene scene in SceneLoader.instance.Scenes)
             scene.CinematicName = scene.CinematicName ?? "";
-        FillResource<VALLARIA.UI_TestBed>("Prefab/TestBedCanvas", testBed =>
-        {
-            VALLARIA.UI_TestBed bed = testBed.AddComponent<VALLARIA.UI_TestBed>();
-            Set(bed, "allTMP", Array.ConvertAll(new int[5], i => Text("Text" + i, testBed.transform)));
-            Set(bed, "mMainPanel", Child(testBed, "MainPanel"));
-        });
-        FillResource<VALLARIA.RecruitAndAssistManager>("Prefab/RecruitAndAssistManager", recruits => recruits.AddComponent<VALLARIA.RecruitAndAssistManager>());
 
         Fill(Localizer.instance, "_database", () => ScriptableObject.CreateInstance<Data_LocalizationDatabase>());
         Data_LocalizationDatabase db = (Data_LocalizationDatabase)Get(Localizer.instance, "_database");
@@ -927,23 +920,6 @@ public static class Menu
             return;
         Set(target, field, make());
         s_undo.Add(() => Set(target, field, old));
-    }
-
-    // Registers a Resources prefab the boot lacks; afterwards the copy the game made of it (its singleton) goes too.
-    static void FillResource<T>(string path, Action<GameObject> build) where T : MonoBehaviour
-    {
-        if (Resources.Load<GameObject>(path) != null)
-            return;
-        GameObject prefab = PlayerLoopDriver.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
-        build(prefab);
-        Resources.Register(path, prefab);
-        s_undo.Add(() =>
-        {
-            Resources.Register(path, null);
-            foreach (T made in Object.FindObjectsOfType<T>(true))
-                Object.DestroyImmediate(made.gameObject);
-            SetStatic(typeof(T), "_instance", null);
-        });
     }
 
     // Leaves the game as the job found it for the next one: settings, file slot, game state, time and pads.

@@ -50,16 +50,6 @@ public class PlatformTests2
     public void TheTestBedOverlayLoadsFromResourcesShowsAPanelAndCountsTheMoneyPickedUp()
     {
         Game.Scene("World_1_Detention");
-        const string path = "Prefab/TestBedCanvas";
-        bool registered = Resources.Load<GameObject>(path) == null;
-        if (registered)
-        {
-            GameObject prefab = PlayerLoopDriver.CreatePrefab("TestBedCanvas");
-            UI_TestBed bed = prefab.AddComponent<UI_TestBed>();
-            Game.Set(bed, "mMainPanel", Child<RectTransform>(prefab, "Panel").gameObject);
-            Game.Set(bed, "allTMP", System.Array.ConvertAll(new int[5], i => Child<TMPro.TextMeshProUGUI>(prefab, "Text" + i)));
-            Resources.Register(path, prefab);
-        }
         System.Reflection.FieldInfo instance = typeof(UI_TestBed).GetField("_instance",
             System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
         UI_TestBed old = (UI_TestBed)instance.GetValue(null);
@@ -89,8 +79,6 @@ public class PlatformTests2
         finally
         {
             misako.Money = money;
-            if (registered)
-                Resources.Register(path, null);
         }
     }
 

@@ -73,27 +73,6 @@ public class StoryTests
         }
     }
 
-    // Resources "Prefab/TestBedCanvas": the debug overlay that counts money and kills (panels hidden).
-    static void TestBedCanvas()
-    {
-        if (Resources.Load<GameObject>("Prefab/TestBedCanvas") != null)
-            return;
-        GameObject prefab = PlayerLoopDriver.CreatePrefab("TestBedCanvas");
-        var texts = new List<TextMeshProUGUI>();
-        for (int i = 0; i < 6; i++)
-        {
-            GameObject t = new GameObject("Test" + i, typeof(RectTransform));
-            t.transform.SetParent(prefab.transform);
-            texts.Add(t.AddComponent<TextMeshProUGUI>());
-        }
-        GameObject panel = new GameObject("MainPanel", typeof(RectTransform));
-        panel.transform.SetParent(prefab.transform);
-        UI_TestBed bed = prefab.AddComponent<UI_TestBed>();
-        Set(bed, "allTMP", texts.ToArray());
-        Set(bed, "mMainPanel", panel);
-        Resources.Register("Prefab/TestBedCanvas", prefab);
-    }
-
     // The saving icon that shows while the game saves: its prefab holds a canvas group.
     static void SavingIcon()
     {
@@ -316,7 +295,6 @@ public class StoryTests
         canvas.SetActive(true);
 
         Words();
-        TestBedCanvas();
         SavingIcon();
         Misako();
         GameObject hud = new GameObject("HUD");

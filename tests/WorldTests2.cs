@@ -29,13 +29,6 @@ public class WorldTests2
     static BossBaseEntity Fight(float[] marks, out Player kyoko)
     {
         Actors.Room();
-        // The boot's recruit manager prefab, which Kyoko reads on Start (as BossTests registers it).
-        if (Resources.Load<GameObject>("Prefab/RecruitAndAssistManager") == null)
-        {
-            GameObject recruits = PlayerLoopDriver.CreatePrefab("RecruitAndAssistManager");
-            recruits.AddComponent<RecruitAndAssistManager>().mAllSummonInfo = new RecruitAndAssistManager.SummonInfo[0];
-            Resources.Register("Prefab/RecruitAndAssistManager", recruits);
-        }
         kyoko = Actors.Player("Kyoko", new Vector3(0f, 0f, -2f));
         GameplayTweaks.instance.DamageText = GameplayTweaks.instance.DamageText_B = false;
         BossBaseEntity boss = BossTests2.Fighter<BossBaseEntity>("Boss", TeamType.Enemy);
