@@ -175,6 +175,14 @@ public static class Boot
         reach.layer = LayerMask.NameToLayer("DetectEntity");
         Trigger(reach, new Vector3(0f, 0.5f, 0f), new Vector3(1f, 1f, 0.6f));
         Set(reach.AddComponent<InteractableEntityCollider>(), "_playerInput", input);
+        // The angel that hovers over her while she lies dying, and the effects of dying and reviving.
+        RalleLio.SpriteComponent angel = Child<RalleLio.SpriteComponent>(prefab, "DeathAngel");
+        angel.sprite = new Sprite();
+        angel.gameObject.AddComponent<VfxPlayOnEnableDisable>();
+        // The point the gameplay camera follows, above her sprite.
+        CameraTarget target = Child<CameraTarget>(prefab, "CameraTarget");
+        Set(target, "_targetSprite", prefab.transform.Find("Avatar/Sprite").GetComponent<RalleLio.SpriteComponent>());
+        Set(target, "_heightOffset", 1f);
         MoveDescription idle = Move<MoveDescription>(className + "Idle", 0);
         MoveDescription quick = Move<MoveDescription>(className + "Quick1", 20);
         MoveDescription heavy = Move<MoveDescription>(className + "Heavy", 40, ReactionType.Knockdown);
@@ -186,6 +194,9 @@ public static class Boot
         Finish(prefab, prefab.AddComponent<Player>(), className, Moves(idle, quick, heavy, special,
             Move<MoveDescription>(className + "MasterIdle", 0), Move<MoveDescription>(className + "MasterBreak", 10)))
             .VfxLevelUp = PlayerLoopDriver.CreatePrefab("VfxLevelUp");
+        Set(prefab.GetComponent<Player>(), "_deathAngel", angel);
+        Set(prefab.GetComponent<Player>(), "_PlayerDying_vfx_constance", PlayerLoopDriver.CreatePrefab("VfxDying"));
+        Set(prefab.GetComponent<Player>(), "_PlayerDying_vfx_revive", PlayerLoopDriver.CreatePrefab("VfxRevive"));
         return prefab;
     }
 

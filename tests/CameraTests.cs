@@ -52,22 +52,14 @@ public class CameraTests
         return camera;
     }
 
-    // A girl placed in the room (her combat body is not driven here): her input, her sprite and the camera target that rides above it.
+    // A girl of the boot's prefabs placed in the room, on pad id (her combat body is not driven here).
     static Player Girl(int id)
     {
-        GameObject girl = new GameObject("Girl" + id);
-        girl.SetActive(false);
-        girl.AddComponent<Rigidbody>().isKinematic = true;
-        Game.Set(girl.AddComponent<PlayerInput>(), "_playerId", id);
-        SpriteComponent sprite = Child<SpriteComponent>(girl, "Sprite");
-        sprite.sprite = new Sprite();
-        CameraTarget target = Child<CameraTarget>(girl, "CameraTarget");
-        Game.Set(target, "_targetSprite", sprite);
-        Game.Set(target, "_heightOffset", 1f);
-        Player player = girl.AddComponent<Player>();
-        player.ClassName = id == 0 ? "Kyoko" : "Misako";
+        GameObject[] girls = (GameObject[])Game.Get(PlayerManager.Instance, "_playerPrefabs");
+        Player player = Object.Instantiate(girls[(int)(id == 0 ? PlayerCharacters.Kyoko : PlayerCharacters.Misako)]).GetComponent<Player>();
         player.enabled = false;
-        girl.SetActive(true);
+        player.GetComponent<Rigidbody>().isKinematic = true;
+        Game.Set(player.GetComponent<PlayerInput>(), "_playerId", id);
         return player;
     }
 

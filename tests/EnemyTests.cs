@@ -80,27 +80,6 @@ public class EnemyTests : System.IDisposable
         entity.ShadowObject.GetComponent<RalleLio.SpriteComponent>().sprite = new Sprite();
     }
 
-    static GameObject PlayerPrefab(string className)
-    {
-        GameObject go = Body(className, TeamType.Player);
-        go.AddComponent<PlayerInput>();
-        Player p = go.AddComponent<Player>();
-        p.ClassName = className;
-        Shadow(p);
-        RalleLio.SpriteComponent angel = Child<RalleLio.SpriteComponent>(go, "DeathAngel");
-        angel.sprite = new Sprite();
-        angel.gameObject.AddComponent<VfxPlayOnEnableDisable>();
-        Game.Set(p, "_deathAngel", angel);
-        BoxCollider grab = Child<BoxCollider>(go, "ThrowCollider");
-        grab.isTrigger = true;
-        grab.gameObject.tag = "Throw";
-        grab.center = new Vector3(0.5f, 1, 0);
-        grab.size = new Vector3(0.6f, 1, 0.5f);
-        Game.Set(p, "_PlayerDying_vfx_constance", PlayerLoopDriver.CreatePrefab("VfxDying"));
-        Game.Set(p, "_PlayerDying_vfx_revive", PlayerLoopDriver.CreatePrefab("VfxRevive"));
-        return go;
-    }
-
     internal static GameObject EnemyPrefab(string className, CombatEnitityMainManager.EnemyClassType type)
     {
         return EnemyPrefab<EnemyEnitity>(className, type);
@@ -153,10 +132,6 @@ public class EnemyTests : System.IDisposable
         Game.Boot();
         Resources_();
         Singleton<PlayerDeathManager>.instance.Reset();
-        GameObject[] prefabs = new GameObject[4];
-        for (int i = 0; i < 4; i++)
-            prefabs[i] = PlayerPrefab(((PlayerCharacters)i).ToString());
-        Lend(PlayerManager.Instance, "_playerPrefabs", prefabs);
         // Boot data that the host's prefabs do not hold yet: the ground layers, the localization database,
         // the scenes' (never null) cinematic names.
         if (GlobalSettings.instance.groundLayers.value == 0)

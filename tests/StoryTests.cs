@@ -88,15 +88,9 @@ public class StoryTests
     // The player standing in the room: her pad input runs; her combat body is not driven by these jobs.
     static Player Misako()
     {
-        GameObject go = new GameObject("Misako");
-        go.SetActive(false);
-        go.AddComponent<PlayerInput>();
-        Player player = go.AddComponent<Player>();
-        player.ClassName = "Misako";
+        Player player = Actors.Player("Misako");
         player.enabled = false;
-        go.SetActive(true);
-        go.GetComponent<Rigidbody>().isKinematic = true;
-        PlayerManager.Instance.Players[0] = player;
+        player.GetComponent<Rigidbody>().isKinematic = true;
         return player;
     }
 
