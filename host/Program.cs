@@ -64,8 +64,16 @@ public static class Boot
     {
         Data_InventoryDatabase[] databases = Array.ConvertAll(new[] { InventoryItemTypes.Equip, InventoryItemTypes.Move,
             InventoryItemTypes.QuestItem, InventoryItemTypes.Quest, InventoryItemTypes.Useable }, Database);
+        // Each girl's basic move as the phone's Moves tab shows it: a quick attack (X), no icons or backgrounds.
+        Data_MovesDisplayInfo look = ScriptableObject.CreateInstance<Data_MovesDisplayInfo>();
+        Set(look, "_backgrounds", new Data_MovesDisplayInfo.MoveTypeSprite[0]);
         for (int i = 0; i < 4; i++)
-            databases[1].ItemList.Add(Item<Data_MovesItem>(((PlayerCharacters)i) + "_Move", InventoryItemTypes.Move));
+        {
+            Data_MovesItem move = Item<Data_MovesItem>(((PlayerCharacters)i) + "_Move", InventoryItemTypes.Move);
+            Set(move, "_displayInfo", look);
+            Set(move, "_inputs", new[] { MoveInputs.X });
+            databases[1].ItemList.Add(move);
+        }
         Data_AllInventoryDatabases allItems = ScriptableObject.CreateInstance<Data_AllInventoryDatabases>();
         allItems.Databases = databases;
 

@@ -32,7 +32,7 @@ public class CameraTests
 
     // The GameplayCamera prefab: the output camera with its brain, the virtual camera with its confiner and
     // shake, and the target group with a slot for each girl and one for the boss.
-    static GameplayCamera Rig()
+    internal static GameplayCamera Rig()
     {
         GameObject rig = new GameObject("GameplayCamera");
         rig.SetActive(false);

@@ -164,12 +164,7 @@ public class EnemyTests : System.IDisposable
     // What the GameplayUI scene and the room's camera rig hold: the HUD, the continue menu, the iris, the camera.
     static void GameplayUI()
     {
-        GameObject rig = new GameObject("GameplayCamera");
-        rig.SetActive(false);
-        Child<Camera>(rig, "Main Camera").gameObject.tag = "MainCamera";
-        Child<Cinemachine.CinemachineVirtualCamera>(rig, "VirtualCamera");
-        rig.AddComponent<GameplayCamera>();
-        rig.SetActive(true);
+        CameraTests.Rig();
 
         new GameObject("BackgroundDarken_Portraits").AddComponent<UnityEngine.UI.Image>();
         GameObject dialog = new GameObject("UI_DialogSystem");
@@ -326,13 +321,14 @@ public class EnemyTests : System.IDisposable
         Assert.False(Singleton<SceneLoader>.instance._isSceneLoading);
     }
 
+    // The beaten enemy shows the XP it gives, blinks out and is removed.
     [Fact]
     public void ScreenLockHoldsTheRoomUntilItsEnemiesAreDefeated()
     {
         Room("World_1_Hallway", PlayerCharacters.Kyoko);
         Player player = PlayerManager.Instance.PlayerOne;
         EnemyEnitity thug = Thug(new Vector3(6, 0, 0));
-        thug.EXPToGive = 0; // no XP: the boot holds no level table yet (PlayerAttributes.AttributeData)
+        thug.EXPToGive = 5;
         GameObject room = new GameObject("ScreenLock");
         room.SetActive(false);
         ScreenLock screenLock = room.AddComponent<ScreenLock>();
@@ -354,13 +350,56 @@ public class EnemyTests : System.IDisposable
         Assert.True(wall.activeSelf);
         Assert.Equal(0, spawner.GetSpawnCount());
 
+        Game.Thrown.Clear();
         player.CurrentMove = ScriptableObject.CreateInstance<MoveDescription>();
         thug.DamageEvent(new DamageInfo(player, thug.Stamina));
+        DamageText xp = null;
+        for (int i = 0; i < 300 && xp == null; i++)
+        {
+            PlayerLoopDriver.Tick(1);
+            xp = Object.FindObjectOfType<DamageText>();
+        }
+        Assert.Equal("EXP: 5", xp.GetTextMeshPro().text);
         PlayerLoopDriver.Tick(90);
 
         Assert.Equal(new[] { ScreenLock.State.Running, ScreenLock.State.Unlocked, ScreenLock.State.Finished }, changes);
         Assert.False(wall.activeSelf);
         Assert.Null(ScreenLock.Instance);
+        for (int i = 0; i < 1200 && thug != null; i++)
+            PlayerLoopDriver.Tick(1);
+        Assert.True(thug == null);
+        Assert.Empty(Game.Thrown);
+    }
+
+    // A beaten enemy's coins fall to the floor and Kyoko, walking over them, picks up every one, also when the pool's
+    // coins are used again: here after the last room's coins fell a long way off its floor's edge.
+    [Fact]
+    public void ABeatenEnemysCoinsArePickedUpInFullInEveryRoom()
+    {
+        Room("World_1_Hallway", PlayerCharacters.Kyoko);
+        Thug(new Vector3(60, 0, 0)).SpawnItems();
+        PlayerLoopDriver.Tick(300);
+
+        Room("World_1_Hallway", PlayerCharacters.Kyoko);
+        Player kyoko = PlayerManager.Instance.PlayerOne;
+        PlayerFullInventory bag = PlayerGlobalInventory.instance.PlayerInventories[(int)PlayerCharacters.Kyoko];
+        float money = bag.Money;
+        EnemyEnitity thug = Thug(new Vector3(3, 0, 0));
+        thug._ValueOfCoinsDropped = 4.5f;
+        thug.EXPToGive = 0;     // no level-up (the room holds no level-up HUD)
+        PlayerLoopDriver.Tick(2);
+        thug.FsmAIBrain.enabled = false;
+        kyoko.CurrentMove = ScriptableObject.CreateInstance<MoveDescription>();
+        Game.Thrown.Clear();
+        thug.DamageEvent(new DamageInfo(kyoko, thug.Stamina));
+        PlayerLoopDriver.Tick(120);
+        ReInput.players.GetPlayer(0).SetAxis("MoveHorizontal", 1);
+        PlayerLoopDriver.Tick(90);
+        ReInput.players.GetPlayer(0).SetAxis("MoveHorizontal", 0);
+        PlayerLoopDriver.Tick(30);
+        Assert.True(kyoko.transform.position.x > 4f);
+        Assert.Equal(money + 4.5f, bag.Money);
+        Assert.Empty(Game.Thrown);
     }
 
     [Fact]

@@ -26,12 +26,20 @@ public static class Game
     public static string BootLog { get; private set; }
     public static string BootScene { get; private set; }
 
+    // The exceptions the game has logged since the boot: a job clears it, plays, and finds it empty.
+    public static readonly System.Collections.Generic.List<string> Thrown = new System.Collections.Generic.List<string>();
+
     // Boots the program through the host's own start (once), then runs frames until "MainMenu" is up.
     public static void Boot()
     {
         if (s_booted)
             return;
         s_booted = true;
+        Application.logMessageReceived += (message, stack, type) =>
+        {
+            if (type == LogType.Exception)
+                Thrown.Add(message);
+        };
         UnityEngine.Random.InitState(1);
         string dataPath = Path.Combine(Path.GetTempPath(), "rcg-tests-" + Environment.ProcessId);
         if (Directory.Exists(dataPath))

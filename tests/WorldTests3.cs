@@ -157,6 +157,19 @@ public class WorldTests3 : IDisposable
 
     // The map tab names the room the girl is in and lists her quests, the moves tab lists the moves she has
     // learnt with their buttons, the recruits tab shows which recruits she has unlocked.
+    // Her move inventory as the boot fills it, a slot a move: the Moves tab lists her move.
+    [Fact]
+    public void ThePhonesMovesTabListsHerOwnMove()
+    {
+        StoryTests.Words("Misako_Move", "Misako's move");
+        Play();
+        Game.Thrown.Clear();
+        OpenOn("Moves");
+        UI_MovesItemDisplay[] lines = ((Transform)Game.Get(Screen<UI_PhoneScreen_Moves>(), "_contentParent")).GetComponentsInChildren<UI_MovesItemDisplay>();
+        Assert.Equal(new[] { "Misako's move" }, Array.ConvertAll(lines, l => Text(l, "_textTitle")));
+        Assert.Empty(Game.Thrown);
+    }
+
     [Fact]
     public void ThePhonesTabsListTheRoomAndQuestsTheLearntMovesAndTheRecruits()
     {
