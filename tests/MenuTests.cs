@@ -268,20 +268,47 @@ public class MenuTests : IDisposable
         PlayerLoopDriver.Tick(60);
         Assert.Same(characters, m.Manager.CurrentScreen);
 
-        // Player one takes Misako, player two moves on to Kyoko: the game loads "LoadFromSave".
+        // Player one moves on to Kyoko, player two takes Misako: the game loads "LoadFromSave".
+        Menu.Move("MoveHorizontal", 1);
         Menu.Press("Jump");
-        Menu.Move("MoveHorizontal", 1, 1);
         Menu.Press("Jump", 1);
-        Assert.Equal(PlayerCharacters.Misako, GlobalSettings.instance.Player0Character);
-        Assert.Equal(PlayerCharacters.Kyoko, GlobalSettings.instance.Player1Character);
+        Assert.Equal(PlayerCharacters.Kyoko, GlobalSettings.instance.Player0Character);
+        Assert.Equal(PlayerCharacters.Misako, GlobalSettings.instance.Player1Character);
         PlayerLoopDriver.Tick(60);
         Assert.Equal("LoadFromSave", SceneManager.GetActiveScene().name);
 
-        // That scene's loader goes on to the first scene, the slot being empty.
+        // That scene's loader goes on to the first scene, the slot being empty; the room (its floor and a door) is
+        // up when the scene has loaded, and with no saved door the girls come in at the room's door.
+        Door door = null;
+        UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, LoadSceneMode> room = (scene, mode) =>
+        {
+            door = WorldTests.BuildDoor("DoorToHall", new Vector3(5, 0, 0), "World_1_Hallway", "DoorToDetention");
+            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(40, 1, 4);
+            GameObject.Find("Floor").transform.position = new Vector3(0, -0.5f, 0);
+        };
+        SceneManager.sceneLoaded += room;
+        Game.Set(PersistentData.Instance, "m_SaveDoor", null);     // no door saved, as a first start leaves it
+        Game.Thrown.Clear();
         new GameObject("LoadFromSave").AddComponent<LoadFromSaveScene>();
         PlayerLoopDriver.Tick(150);
+        SceneManager.sceneLoaded -= room;
         Assert.Equal("World_1_Detention", SceneManager.GetActiveScene().name);
         Assert.Equal("World_1_Detention", PersistentData.Instance.SaveScene);
+        Assert.False(SceneLoader.instance._isSceneLoading);
+        VALLARIA.Player kyoko = PlayerManager.Instance.PlayerOne, misako = PlayerManager.Instance.PlayerTwo;
+        Assert.Equal(new[] { "Kyoko", "Misako" }, new[] { kyoko.ClassName, misako.ClassName });
+        Assert.Equal("Kyoko(Clone)", kyoko.name);
+        Vector3 at = door.DoorData.SpawnPoint1.position;
+        Assert.All(new[] { kyoko, misako }, girl => Assert.InRange(Vector3.Distance(girl.transform.position, new Vector3(at.x, 0, at.z)), 0f, 1f));
+
+        // Pad 0's stick walks Kyoko; Misako stays.
+        float x = kyoko.transform.position.x, other = misako.transform.position.x;
+        Rewired.ReInput.players.GetPlayer(0).SetAxis("MoveHorizontal", 1);
+        PlayerLoopDriver.Tick(30);
+        Rewired.ReInput.players.GetPlayer(0).SetAxis("MoveHorizontal", 0);
+        Assert.True(kyoko.transform.position.x > x + 0.5f);
+        Assert.Equal(other, misako.transform.position.x, 1);
+        Assert.Empty(Game.Thrown);
         GlobalSettings.instance.SetToDefaults();
     }
 
@@ -883,9 +910,8 @@ public static class Menu
         return m;
     }
 
-    // Ends what a scene load or an exit to the main menu of an earlier job left running or hooked (the loader's
-    // loads end in the boot's missing player prefabs, PlayerManager.SpawnPlayer throwing, and leave their handlers):
-    // none of it may run into the next job.
+    // Ends what a scene load or an exit to the main menu of an earlier job left running or hooked (a load cut short
+    // by the job's end leaves its handlers): none of it may run into the next job.
     static void Settle()
     {
         SceneLoader loader = SceneLoader.instance;
