@@ -170,8 +170,8 @@ public static class Boot
     }
 
     // A girl's prefab as the fight reads it: the fighter, her pad input and recruit, the reach that finds what she
-    // can pick up or interact with, and the moves her states play (idle leads to a quick, heavy and special attack;
-    // a grab's idle and its break).
+    // can pick up or interact with, the camera's target, her dying and level-up effects, and the moves her states play
+    // (idle leads to a quick, heavy and special attack; a grab's idle and its break).
     static GameObject Girl(PlayerCharacters girl)
     {
         string className = girl.ToString();
@@ -199,12 +199,12 @@ public static class Boot
         Link(idle, quick, ComboInputs.Quick);
         Link(idle, heavy, ComboInputs.Heavy);
         Link(idle, special, ComboInputs.Special);
-        Finish(prefab, prefab.AddComponent<Player>(), className, Moves(idle, quick, heavy, special,
-            Move<MoveDescription>(className + "MasterIdle", 0), Move<MoveDescription>(className + "MasterBreak", 10)))
-            .VfxLevelUp = PlayerLoopDriver.CreatePrefab("VfxLevelUp");
-        Set(prefab.GetComponent<Player>(), "_deathAngel", angel);
-        Set(prefab.GetComponent<Player>(), "_PlayerDying_vfx_constance", PlayerLoopDriver.CreatePrefab("VfxDying"));
-        Set(prefab.GetComponent<Player>(), "_PlayerDying_vfx_revive", PlayerLoopDriver.CreatePrefab("VfxRevive"));
+        Player player = Finish(prefab, prefab.AddComponent<Player>(), className, Moves(idle, quick, heavy, special,
+            Move<MoveDescription>(className + "MasterIdle", 0), Move<MoveDescription>(className + "MasterBreak", 10)));
+        player.VfxLevelUp = PlayerLoopDriver.CreatePrefab("VfxLevelUp");
+        Set(player, "_deathAngel", angel);
+        Set(player, "_PlayerDying_vfx_constance", PlayerLoopDriver.CreatePrefab("VfxDying"));
+        Set(player, "_PlayerDying_vfx_revive", PlayerLoopDriver.CreatePrefab("VfxRevive"));
         return prefab;
     }
 
