@@ -347,8 +347,7 @@ public static class Boot
         Set(drop, "_autoInteract", true);
         Set(drop, "_hasSpawnAnim", true);
         Set(drop, "ColliderMain", coin.AddComponent<BoxCollider>());
-        Resource("MoneyObjectPool", typeof(MoneyObjectPool));
-        Set(Resources.Load<GameObject>("Prefab/MoneyObjectPool").GetComponent<MoneyObjectPool>(), "_PrefabMoneyObject", coin);
+        Set(Resource("MoneyObjectPool", typeof(MoneyObjectPool)).GetComponent<MoneyObjectPool>(), "_PrefabMoneyObject", coin);
 
         Resource("RecruitAndAssistManager", typeof(RecruitAndAssistManager)).GetComponent<RecruitAndAssistManager>().mAllSummonInfo = new RecruitAndAssistManager.SummonInfo[0];
         Resource("WeaponSpawnManager", typeof(WeaponSpawnManager));

@@ -55,8 +55,7 @@ public class CameraTests
     // A girl of the boot's prefabs placed in the room, on pad id (her combat body is not driven here).
     static Player Girl(int id)
     {
-        GameObject[] girls = (GameObject[])Game.Get(PlayerManager.Instance, "_playerPrefabs");
-        Player player = Object.Instantiate(girls[(int)(id == 0 ? PlayerCharacters.Kyoko : PlayerCharacters.Misako)]).GetComponent<Player>();
+        Player player = Object.Instantiate(Actors.Girl(id == 0 ? PlayerCharacters.Kyoko : PlayerCharacters.Misako)).GetComponent<Player>();
         player.enabled = false;
         player.GetComponent<Rigidbody>().isKinematic = true;
         Game.Set(player.GetComponent<PlayerInput>(), "_playerId", id);

@@ -97,14 +97,18 @@ public static class Actors
                     || a == Detect && b == Interactables || a == Interactables && b == Detect));
     }
 
+    // A girl's prefab as the boot's PlayerManager holds it.
+    internal static GameObject Girl(PlayerCharacters girl)
+    {
+        return ((GameObject[])Game.Get(PlayerManager.Instance, "_playerPrefabs"))[(int)girl];
+    }
+
     // A girl from the boot's PlayerManager prefabs, placed in the room; moves given replace her own.
     public static Player Player(string className = "Kyoko", Vector3 position = default, CharacterDescription moves = null)
     {
-        Player girl = ((GameObject[])Game.Get(PlayerManager.Instance, "_playerPrefabs"))[(int)System.Enum.Parse<PlayerCharacters>(className)].GetComponent<Player>();
-        CharacterDescription own = girl.CharacterDescription;
-        girl.CharacterDescription = moves == null ? own : Boot.Reactions(moves, className);
-        Player player = Object.Instantiate(girl, position, Quaternion.identity);
-        girl.CharacterDescription = own;
+        Player player = Object.Instantiate(Girl(System.Enum.Parse<PlayerCharacters>(className)), position, Quaternion.identity).GetComponent<Player>();
+        if (moves != null)
+            player.CharacterDescription = Boot.Reactions(moves, className);
         // The player placed in the room is the one the PlayerManager takes (SwapWithDebugPlayers).
         PlayerManager.Instance.Players[0] = player;
         return player;

@@ -283,8 +283,9 @@ public class MenuTests : IDisposable
         UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, LoadSceneMode> room = (scene, mode) =>
         {
             door = WorldTests.BuildDoor("DoorToHall", new Vector3(5, 0, 0), "World_1_Hallway", "DoorToDetention");
-            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(40, 1, 4);
-            GameObject.Find("Floor").transform.position = new Vector3(0, -0.5f, 0);
+            BoxCollider floor = new GameObject("Floor").AddComponent<BoxCollider>();
+            floor.center = new Vector3(0, -0.5f, 0);
+            floor.size = new Vector3(40, 1, 4);
         };
         SceneManager.sceneLoaded += room;
         Game.Set(PersistentData.Instance, "m_SaveDoor", null);     // no door saved, as a first start leaves it
