@@ -358,7 +358,7 @@ namespace VALLARIA
             _deathAngel.gameObject.SetActive(true);
 
             _PlayerDying_Transform_Angel.localPosition = Vector3.LerpUnclamped(_PlayerDying_Angel_StartPos, _PlayerDying_Angel_EndPos, bPercentage);
-            float fScale = 0;
+            float fScale = Mathf.Clamp01(bPercentage / _PlayerDying_Angle_WhenToMaxScale);
             _PlayerDying_Transform_Angel.localScale = new Vector3(fScale, fScale, fScale);
         }
         private VfxObject _PlayerDying_vfxObject_constance;
