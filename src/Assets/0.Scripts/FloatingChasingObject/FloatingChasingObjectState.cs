@@ -75,7 +75,7 @@ namespace VALLARIA
 
             if(lstPlayer[0] == null)
             {
-                Entity.mTarget = lstPlayer[1].transform;
+                Entity.mTarget = lstPlayer[1] != null ? lstPlayer[1].transform : null;
                 return;
             }
 
