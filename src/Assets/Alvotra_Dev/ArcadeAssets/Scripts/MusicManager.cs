@@ -38,7 +38,7 @@ public class MusicManager : MonoBehaviour, IAssetable
     {
         if(_preMuteVolume == -1f)
         {
-            _preMuteVolume = GetVolume();
+            _preMuteVolume = GlobalSettings.instance.Volumes.Music;
         }
 
         _muted = _mute;
@@ -158,7 +158,10 @@ public class MusicManager : MonoBehaviour, IAssetable
         if (delay <= 0.0f)
         {
             m_previousMusicEvent.release();
-            m_currentMusicEvent.start();
+            if(!m_currentStringEvent.Contains("null"))
+            {
+                m_currentMusicEvent.start();
+            }
         }
         else
         {
@@ -174,7 +177,10 @@ public class MusicManager : MonoBehaviour, IAssetable
             else // stopped 
             {
                 m_previousMusicEvent.release();
-                m_currentMusicEvent.start();
+                if(!m_currentStringEvent.Contains("null"))
+                {
+                    m_currentMusicEvent.start();
+                }
             }
         }
     }
