@@ -25,11 +25,21 @@ public class RCGPlayAudioOnEnableDisable : MonoBehaviour
 
     IEnumerator InitializeOnManagerLoaded()
     {
+        bool waited = false;
         while (!FMODUnity.RuntimeManager.IsInitialized)
         {
+            waited = true;
             yield return null;
         }
         _initialized = true;
+
+        if (waited &&
+            (_PlayMode == PlayMode.OnEnableOneTime ||
+             _PlayMode == PlayMode.OnEnableUntilDisable))
+        {
+            _eventInstance = RCGAudio.instance.CreateEventInstance(_soundToPlay);
+            _eventInstance.start();
+        }
     }
 
     void OnEnable()
