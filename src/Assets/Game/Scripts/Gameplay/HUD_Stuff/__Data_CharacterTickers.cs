@@ -92,6 +92,10 @@ public class Data_CharacterTickers : ScriptableObject
     }
     protected string GetMessageRandom(DialogTypes _type) {
         string[] _dialog = _dialogs.GetDialog(_type);
+        if (_dialog == null || _dialog.Length == 0) {
+            Debug.LogErrorFormat("GetMessageRandom: missing list of dialog from, type = {0}", _type);
+            return "ERROR";
+        }
         return _dialog[Random.Range(0, _dialog.Length)];
     }
 
