@@ -227,16 +227,17 @@ namespace VALLARIA
             pos_Start = Enemy.transform.position;
             List<CombatEntity> listPlayers = CombatEnitityMainManager.GetInstance().GetListOfCombatEntity_Excluding(TeamType.Enemy);
 
-            while (true)
-            {
-                int nRandomPlayer = Random.Range(0, listPlayers.Count);
+            List<CombatEntity> listOnlyPlayers = listPlayers.FindAll(e => e is Player);
 
-                if (listPlayers[nRandomPlayer] is Player)
-                {
-                    pos_End = listPlayers[nRandomPlayer].transform.position;
-                    pos_End.y = 0f;
-                    break;
-                }
+            pos_End = pos_Start;
+            pos_End.y = 0f;
+
+            if (listOnlyPlayers.Count > 0)
+            {
+                int nRandomPlayer = Random.Range(0, listOnlyPlayers.Count);
+
+                pos_End = listOnlyPlayers[nRandomPlayer].transform.position;
+                pos_End.y = 0f;
             }
 
             // facing
