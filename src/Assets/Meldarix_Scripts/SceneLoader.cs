@@ -200,6 +200,7 @@ public class SceneLoader : Singleton<SceneLoader>, IAssetable
 	
 	protected void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 	{
+		SceneManager.sceneLoaded -= OnSceneLoaded;
 		RCGAnalytics.instance.ScreenHit (scene.name);
 		StartCoroutine(CoOnSceneLoaded());
 
@@ -433,7 +434,11 @@ public class SceneLoader : Singleton<SceneLoader>, IAssetable
 		{
 			SceneName = _copy.SceneName;
 			HasIntroCinematic = _copy.HasIntroCinematic;
+			EventRequiredToWatch = _copy.EventRequiredToWatch;
+			SkipCinematicWatchedIfEventIsntFired = _copy.SkipCinematicWatchedIfEventIsntFired;
 			CinematicName = _copy.CinematicName;
+			SkipCinematicIfEventFired = _copy.SkipCinematicIfEventFired;
+			EventOnCinematic = _copy.EventOnCinematic;
 			CinematicWatched = _copy.CinematicWatched;
 			IsFrontEnd = _copy.IsFrontEnd;
 		}
