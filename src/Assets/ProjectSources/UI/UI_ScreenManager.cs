@@ -59,7 +59,7 @@ public class UI_ScreenManager : MonoBehaviour
     {
         get
         {
-            return _isMainMenu;
+            return _isMainMenu || _menuType == MenuTypes.MainMenu;
         }
     }
     #endregion
