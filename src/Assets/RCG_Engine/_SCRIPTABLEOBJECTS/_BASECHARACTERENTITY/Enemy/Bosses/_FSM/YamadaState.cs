@@ -244,7 +244,7 @@ namespace VALLARIA
 
             fTimePassed = 0f;
 
-            fTimePassed = Enemy._SuperHeroLanding_DelayBeforeFalling;
+            fDelayTime = Enemy._SuperHeroLanding_DelayBeforeFalling;
 
             Enemy.ForceAttackOnIdle(AI_MoveToAttackRange.AttackType.None);
 
