@@ -301,7 +301,7 @@ namespace quaveLia
                     if (obj.Vfx == null)
                     {
                         m_returnToPoolList.Add(obj);
-                        break;
+                        goto returnToPool;
                     }
 
                     var properPS = obj.Vfx.GetComponentsInChildren<ParticleSystem>();
@@ -378,7 +378,7 @@ namespace quaveLia
                             }
                             else
                             {
-                                obj.Vfx.transform.position = obj.m_parent.transform.position;
+                                obj.Vfx.transform.position = obj.m_parent.localToWorldMatrix.MultiplyPoint(obj.m_offset);
                             }
 
                             if (IsUpdateRotation( obj.m_flags))
@@ -427,6 +427,7 @@ namespace quaveLia
                         }
                     }
 
+                    returnToPool:
                     for (int k = 0; k < m_returnToPoolList.Count; k++)
                     {
                         var transform = elem.Key;
@@ -709,8 +710,8 @@ namespace quaveLia
             foreach (ParticleSystem ps in m_vfx.GetComponentsInChildren<ParticleSystem>())
             {
                 ParticleSystem.MainModule main = ps.main;
-                main.startSizeMultiplier = newScale / m_lastScale;
-                main.startSpeedMultiplier = newScale / m_lastScale;
+                main.startSizeMultiplier = main.startSizeMultiplier * newScale / m_lastScale;
+                main.startSpeedMultiplier = main.startSpeedMultiplier * newScale / m_lastScale;
 
                 var parts = new ParticleSystem.Particle[ps.particleCount];
                 int numAlive = ps.GetParticles(parts);
@@ -720,6 +721,7 @@ namespace quaveLia
                     part.startSize = part.GetCurrentSize(ps) * newScale / m_lastScale;
                     part.position = part.position * newScale / m_lastScale;
                     part.velocity = part.velocity * newScale / m_lastScale;
+                    parts[i] = part;
                 }
                 ps.SetParticles(parts, numAlive);
             }
