@@ -183,10 +183,10 @@ public class Quest_PlantedExplosive : MonoBehaviour
                 }
             }
 
-            int value = Random.Range(0, 4);
+            int value = Random.Range(0, Mathf.Max(4, _explosives.Length));
             while (_plantOrder.Contains(value))
             {
-                value = Random.Range(0, 4);
+                value = Random.Range(0, Mathf.Max(4, _explosives.Length));
             }
             _plantOrder.Add(value);
         }
