@@ -58,7 +58,8 @@ public class Variations
 
     public void RandomVariation()
     {
-        if (_paletteVariations.Count == 0 || VariationsListAllNull())
+        if (_paletteVariations.Count == 0 || VariationsListAllNull()
+            || _paletteVariations.FindIndex(0, Mathf.Min(4, _paletteVariations.Count), p => p != null) < 0)
         {
             Debug.Log("Attempting to set character random variation but no variations in the list");
             return;
