@@ -24,6 +24,8 @@ public class PortraitSceneTrigger : MonoBehaviour
 
     private Data_DialogScript[] _scripts = new Data_DialogScript[4];
 
+	private bool _triggered = false;
+
     public void PlayDialog()
 	{
 		StartCoroutine(CoDelayDialog());
@@ -33,8 +35,9 @@ public class PortraitSceneTrigger : MonoBehaviour
 	{
 		print("PORTRAIT TRIGGER " + other.name);
 		
-		if(other.GetComponent<VALLARIA.Player>() != null)
+		if(!_triggered && other.GetComponent<VALLARIA.Player>() != null)
 		{
+			_triggered = true;
 			StartCoroutine(CoDelayDialog());
 		}
 	}
