@@ -274,7 +274,7 @@ public class UI_PortraitDialogSystem : MonoBehaviour
         }
         if(state == FMOD.Studio.PLAYBACK_STATE.STOPPING || (state == FMOD.Studio.PLAYBACK_STATE.STOPPED && _voWasPlaying))
         {
-            if (_textDrawTimer >= _textDrawTime)
+            if (_textDrawTimer >= _textDrawTime && _currentState != PortraitStates.IntroPortrait)
             {
                 Skip();
                 return;
@@ -308,7 +308,7 @@ public class UI_PortraitDialogSystem : MonoBehaviour
                 _characterName.text = string.Empty;
                 _playingCinematic = false;
                 _transitionOutTimer = 0.0f;
-                if (!(_currentLine.PortraitSong.Contains("null")))
+                if (!(CurrentScript.DialogLines[0].PortraitSong.Contains("null")))
                 {
                     GameObject.Find("LevelMusic").GetComponent<LevelMusic>().PlayMusic();
                 }
@@ -415,7 +415,7 @@ public class UI_PortraitDialogSystem : MonoBehaviour
                         _dialogSystem.ToggleUpdatingDialog(true);
                         _characterName.text = string.Empty;
                         _playingCinematic = false;
-                        if (!(_currentLine.PortraitSong.Contains("null")))
+                        if (!(CurrentScript.DialogLines[0].PortraitSong.Contains("null")))
                         {
                             GameObject.Find("LevelMusic").GetComponent<LevelMusic>().PlayMusic();
                         }
