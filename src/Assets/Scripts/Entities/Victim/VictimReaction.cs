@@ -528,7 +528,11 @@ public class VictimReaction
         }
 
         AttackReaction attackReaction = damageInfo.StandReaction;
-        if (!_combatEntity.IsGrounded || _combatEntity.InKnockdown)
+        if (_combatEntity.Puppet.IsSlave)
+        {
+            attackReaction = damageInfo.InPuppetReaction;
+        }
+        else if (!_combatEntity.IsGrounded || _combatEntity.InKnockdown)
         {
             attackReaction = damageInfo.InAirReaction;
         }
