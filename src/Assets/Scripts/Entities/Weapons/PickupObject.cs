@@ -204,7 +204,10 @@ public class PickupObject : InteractEntity, IAttacking
 	
 	public virtual void CatchPickup(CombatEntity combatEntity)
     {
-        _attackCollider.enabled = false;
+        if (_attackCollider != null)
+        {
+            _attackCollider.enabled = false;
+        }
 		RCGAudio.instance.PlayOneShot(_onInteractSound);
 		Owner = combatEntity;
 		MarkedForPickup = true;
