@@ -826,6 +826,8 @@ public class NOIZE_Controller : MonoBehaviour
             }
 
             _currentState = hitReactionState;
+            _currentState.TimeInStateTimer = 0;
+            _currentState.PlayingEndAnimation = false;
 
             _entity.PlayAnimation(_currentState.Animation.name);
         }
