@@ -8,16 +8,16 @@ public static class Helper_Level
 
         float z_offset = Mathf.InverseLerp(minMaxZ.x, minMaxZ.y, z);
 
-        float xTopHalfRange = (minMaxTopX.x + minMaxTopX.y) * 0.5f;
+        float xTopHalfRange = (minMaxTopX.y - minMaxTopX.x) * 0.5f;
         float xTopMin = minMaxTopX.y - xTopHalfRange;
 
-        float xBottomHalfRange = (minMaxBottomX.x + minMaxBottomX.y) * 0.5f;
+        float xBottomHalfRange = (minMaxBottomX.y - minMaxBottomX.x) * 0.5f;
         float xBottomMin = minMaxBottomX.y - xBottomHalfRange;
 
         float xRange = Mathf.Lerp(xBottomMin, xTopMin, z_offset);
-        xRange += xBottomHalfRange;
+        float xHalfRange = Mathf.Lerp(xBottomHalfRange, xTopHalfRange, z_offset);
 
-        float x = Mathf.Clamp(inClampFrom.x, -xRange, xRange);
+        float x = Mathf.Clamp(inClampFrom.x, xRange - xHalfRange, xRange + xHalfRange);
 
         inClampFrom.x = x;
         inClampFrom.z = z;
