@@ -89,6 +89,7 @@ public class Data_InventoryItem : Data_Item
     public override void Init(AllItemData _item)
 	{
 		base.Init(_item);
+        _descBonus = _item.DescriptionBonus;
         _itemSpriteUI = _item.Sprite;
 		_staminaRegen = _item.StaminaRegen;
 		_stat_ST = _item.Stat_ST;
