@@ -104,8 +104,10 @@ namespace VALLARIA
 
                 if (QuestManager.instance.CheckQuestCompleted(_quest)) //If Quest completed
                 {
-                    int random = Random.Range(0, _miscMessages.Length);
-                    UI_DialogSystem.instance.AddDialogMessage(_npcName, DialogTypes.Misc, _miscMessages[random]);
+                    if (_miscMessages.Length > 0) {
+                        int random = Random.Range(0, _miscMessages.Length);
+                        UI_DialogSystem.instance.AddDialogMessage(_npcName, DialogTypes.Misc, _miscMessages[random]);
+                    }
                     return;
                 }
                 else if (QuestManager.instance.CheckQuestDone(_quest)) //If quest done
@@ -328,7 +330,9 @@ namespace VALLARIA
             for (int i = 0; i < _scriptStartQuest.Length; i++)
             {
                 _scriptStartQuest[i] = UI_DialogSystem.instance.GetScript(_scriptStartQuestKey[i]);
-                _scriptInProgressQuest[i] = UI_DialogSystem.instance.GetScript(_scriptInProgressQuestKey[i]);
+                if (i < _scriptInProgressQuestKey.Length) {
+                    _scriptInProgressQuest[i] = UI_DialogSystem.instance.GetScript(_scriptInProgressQuestKey[i]);
+                }
                 _scriptCompleteQuest[i] = UI_DialogSystem.instance.GetScript(_scriptCompleteQuesKey[i]);
             }
         }
