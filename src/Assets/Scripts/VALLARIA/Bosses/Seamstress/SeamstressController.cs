@@ -1573,6 +1573,26 @@ namespace VALLARIA
 				StopCoroutine(mCorutine_Spiral);
 				mCorutine_Spiral = null;
 			}
+			if (mCorutine_Blast != null)
+			{
+				StopCoroutine(mCorutine_Blast);
+				mCorutine_Blast = null;
+			}
+			if (mCorutine_NeedlTheading != null)
+			{
+				StopCoroutine(mCorutine_NeedlTheading);
+				mCorutine_NeedlTheading = null;
+			}
+			if (mCorutine_FiveSeaker != null)
+			{
+				StopCoroutine(mCorutine_FiveSeaker);
+				mCorutine_FiveSeaker = null;
+			}
+			if (mCorutine_Snake != null)
+			{
+				StopCoroutine(mCorutine_Snake);
+				mCorutine_Snake = null;
+			}
 		}
 
 		/// <summary>
