@@ -78,7 +78,7 @@ public abstract class CombatEntity : Entity ,IDamageable, IAttacking, IDebuggabl
     {
         if (_value is int || _value is float) //for weird excel bug
         {
-            GetType().GetProperty(_name).SetValue(this, (int)(float)_value, null);
+            GetType().GetProperty(_name).SetValue(this, (int)Convert.ToSingle(_value), null);
         }
         else
         {
@@ -796,6 +796,7 @@ public abstract class CombatEntity : Entity ,IDamageable, IAttacking, IDebuggabl
         }
 
         CoroutineArmorRegen = null;
+        _Co_Invincible = null;
 
         OnDisable_FreezeTimeScale();
     }
@@ -2814,7 +2815,7 @@ public abstract class CombatEntity : Entity ,IDamageable, IAttacking, IDebuggabl
     public void SetToNewPosition(Vector3 newPositionOffset)
     {
         newPositionOffset.x *= Facing.FacingSign;
-        Sweep(AnimMover.TagPostion() - transform.position);
+        Sweep(newPositionOffset);
     }
 
     public void SetToAnimArmorHitPoint(int inArmorHitPoint = int.MaxValue)
@@ -3136,8 +3137,12 @@ public abstract class CombatEntity : Entity ,IDamageable, IAttacking, IDebuggabl
         {
             PlayerEquipEffectManager.Instance.FrillBraEffect(PlayerManager.Instance.Players[player.PlayerID].ClassNameToPlayerCharacter, ref _Invincible_Duration_ToUse);
         }
-        StartCoroutine(Invincible());
+        if (_Co_Invincible == null)
+        {
+            _Co_Invincible = StartCoroutine(Invincible());
+        }
     }
+    private Coroutine _Co_Invincible;
     private float mInvincibleTime;
     [BoxGroup("Invincible")]
     [SerializeField]
@@ -3183,6 +3188,7 @@ public abstract class CombatEntity : Entity ,IDamageable, IAttacking, IDebuggabl
 
         _CanNotGetHit = false;
         SetAllSpriteColor(startColor);
+        _Co_Invincible = null;
     }
 
     void SetAllSpriteColor(Color inColor)
