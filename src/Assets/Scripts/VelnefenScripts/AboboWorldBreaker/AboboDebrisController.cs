@@ -519,11 +519,13 @@ namespace VALLARIA
 				{
 					if (locationReturn.x < mTransformToIgnoreDrop.position.x + mWhereNotToDropNearAbobo.x)
 					{
-						if (locationReturn.y > mTransformToIgnoreDrop.position.z - mWhereNotToDropNearAbobo.y)
+						if (locationReturn.z > mTransformToIgnoreDrop.position.z - mWhereNotToDropNearAbobo.y)
 						{
-							if (locationReturn.y < mTransformToIgnoreDrop.position.z + mWhereNotToDropNearAbobo.y)
+							if (locationReturn.z < mTransformToIgnoreDrop.position.z + mWhereNotToDropNearAbobo.y)
 							{
 								// in the abobo not-drop zone
+								if (--NUMBER_OF_RETRIALS_FOR_POSITION2 < 0)
+									return new Vector3(-99999, -99999, -99999);
 								continue;
 							}
 						}
@@ -563,11 +565,13 @@ namespace VALLARIA
 				{
 					if (locationReturn.x < mTransformToIgnoreDrop.position.x + mWhereNotToDropNearAbobo.x)
 					{
-						if (locationReturn.y > mTransformToIgnoreDrop.position.z - mWhereNotToDropNearAbobo.y)
+						if (locationReturn.z > mTransformToIgnoreDrop.position.z - mWhereNotToDropNearAbobo.y)
 						{
-							if (locationReturn.y < mTransformToIgnoreDrop.position.z + mWhereNotToDropNearAbobo.y)
+							if (locationReturn.z < mTransformToIgnoreDrop.position.z + mWhereNotToDropNearAbobo.y)
 							{
 								// in the abobo not-drop zone
+								if (--NUMBER_OF_RETRIALS_FOR_POSITION < 0)
+									return new Vector3(-99999, -99999, -99999);
 								continue;
 							}
 						}
