@@ -318,6 +318,10 @@ namespace RalleLio
 		void OnDisable()
 		{
 			Camera.onPreCull -= updateRenderer;
+			if(m_renderer)
+			{
+				m_renderer.sprite = null;
+			}
 
 			// Remove the sortable component to render it
 			if(m_sortable != null)
