@@ -88,6 +88,14 @@ namespace VALLARIA
 
 			if (Enemy.IsCarryingPickupObject() == false)
 			{
+				if (Enemy.IsGrounded)
+				{
+					ChangeState<EnemyObjectBreakWeaponAtSwing>(100);
+				}
+				else
+				{
+					ChangeState<EnemyFall>(100);
+				}
 				return;
 			}
 
