@@ -1278,6 +1278,7 @@ namespace VALLARIA
 				{
 					allCollider = GetComponentsInChildren<Collider>();
 					savedColliderState = new bool[allCollider.Length];
+					savedlayer = new int[allCollider.Length];
 				}
 				for (int i = 0; i < savedColliderState.Length; i++)
 				{
