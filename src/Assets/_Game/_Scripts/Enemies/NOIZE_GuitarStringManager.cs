@@ -75,9 +75,12 @@ namespace VALLARIA
 
         public void PlayCrowdIdle(float volume = 1)
         {
-            if (!string.IsNullOrEmpty(_crowdIdleLoop) && !_currentCrowdIdle.hasHandle())
+            if (!string.IsNullOrEmpty(_crowdIdleLoop))
             {
-                _currentCrowdIdle = RCGAudio.instance.CreateEventInstance(_crowdIdleLoop);
+                if (!_currentCrowdIdle.hasHandle())
+                {
+                    _currentCrowdIdle = RCGAudio.instance.CreateEventInstance(_crowdIdleLoop);
+                }
                 _currentCrowdIdle.setParameterValue("noizecrowdidle", volume);
                 _currentCrowdIdle.start();
             }
@@ -449,9 +452,9 @@ namespace VALLARIA
 
             public void ReverseTheGuys()
             {
-                Song0.Reverse();
-                Song1.Reverse();
-                Song2.Reverse();
+                Array.Reverse(Song0);
+                Array.Reverse(Song1);
+                Array.Reverse(Song2);
             }
         }
 
