@@ -405,12 +405,22 @@ namespace VALLARIA
                     pattern.shotNum, fDelayTimeEachProjectile , pattern.delayTime, pattern.bulletspeed, 
                     pattern.m_bFollowTarget, pattern.m_fShowWarning, pattern.m_EndDelay, pattern.m_bTurnOnMuzzleUntilFire));
             }
+
+            if (_Coroutine_FireProjectile != null)
+                _AllCoroutine_FireProjectile.Add(_Coroutine_FireProjectile);
         }
 
+        List<Coroutine> _AllCoroutine_FireProjectile = new List<Coroutine>();
         Coroutine _Coroutine_FireProjectile;
         Coroutine _Coroutine_FireProjectile_FireGroup;
         public void StopCorutine_FireProjectile()
         {
+            for (int i = 0; i < _AllCoroutine_FireProjectile.Count; i++)
+            {
+                if (_AllCoroutine_FireProjectile[i] != null)
+                    StopCoroutine(_AllCoroutine_FireProjectile[i]);
+            }
+            _AllCoroutine_FireProjectile.Clear();
             if(_Coroutine_FireProjectile != null)
             {
                 StopCoroutine(_Coroutine_FireProjectile);
