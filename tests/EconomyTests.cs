@@ -32,6 +32,12 @@ public class EconomyTests
         Assert.Equal("Lvl " + (level + 1), w.LevelUpText.text);
         PersistentData.SetSaveFileName(PersistentData.kSaveFile_Default);    // reads the file back
         Assert.Equal(level + 1, PersistentData.Instance.Level.Get(0));
+
+        // Kyoko, who is not playing, levels up on XP given to her too, and her level is kept.
+        int kyoko = PlayerAttributes.Instance.Players[1].Level;
+        PlayerAttributes.Instance.GainXP(PlayerCharacters.Kyoko, PlayerAttributes.Instance.XPLeftToLevel(PlayerCharacters.Kyoko));
+        PlayerLoopDriver.Tick(20);
+        Assert.Equal(kyoko + 1, PersistentData.Instance.Level.Get(1));
     }
 
     // A quest's reward card levels Misako up: the level-up tutorial card opens inside the reward, the reward ends,

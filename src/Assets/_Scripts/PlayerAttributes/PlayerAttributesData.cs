@@ -228,6 +228,15 @@ namespace VALLARIA
 
             if (playerIndex == -1)
             {
+                PersistentData.Instance.Level.Set(_player.ToString(), Instance.Players[((int)_player)].Level);
+                PlayerGlobalInventory.instance.SetUseableSlotCount(_player);
+                PlayerGlobalInventory.instance.UnlockLevelMoves(_player, Players[((int)_player)].Level);
+
+                if (OnLevelChange != null)
+                {
+                    OnLevelChange(_player, Players[((int)_player)].Level);
+                }
+                PersistentData.Instance.SaveAll();
                 return;
             }
 
