@@ -217,6 +217,8 @@ namespace VALLARIA
                 {
                     bool _success;
                     Interact(_lastPlayerTouched, out _success);
+                    if (_success)
+                        _autoInteracted = false;
                 }
             }
             else
