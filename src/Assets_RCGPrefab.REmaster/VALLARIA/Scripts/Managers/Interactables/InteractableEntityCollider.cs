@@ -345,7 +345,9 @@ public class InteractableEntityCollider : MonoBehaviour
                 }
 
                 _stayIInteractables.RemoveAt(i);
-                _stays.RemoveAt(i);
+                int stayIndex = _stays.FindIndex((c) => c != null && c.GetComponentInParent<IInteractable>() == theGuy);
+                if(stayIndex >= 0)
+                    _stays.RemoveAt(stayIndex);
                 break;
             }
         }
