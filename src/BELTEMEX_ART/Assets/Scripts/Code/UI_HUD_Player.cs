@@ -140,8 +140,8 @@ public class UI_HUD_Player : MonoBehaviour
 
     public void InitValues(int _maxStamina, int _startingStamina, int _maxSpecial, int _startingSpecial)
     {
-        _staminaMeter.InitValues(_startingStamina / _maxStamina);
-        _specialMeter.InitValues(_startingSpecial / _maxSpecial);
+        _staminaMeter.InitValues((float)_startingStamina / _maxStamina);
+        _specialMeter.InitValues((float)_startingSpecial / _maxSpecial);
     }
 
     public void ToggleHUDType(HUDType inHUDType)
