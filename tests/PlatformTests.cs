@@ -82,6 +82,8 @@ public class PlatformTests
             Steamworks.SteamUserStats.GetAchievement("Stylish", out bool stylish);
             Assert.True(stylish);
             Assert.Equal(2f / 32f, tracker.GetAchievementPercentComplete(AchievementTracker.AchievementList.RiverCityHero), 4);
+            tracker.SetAchievementPercentComplete(AchievementTracker.AchievementList.Completionist, 1f);
+            Assert.Equal(3f / 32f, tracker.GetAchievementPercentComplete(AchievementTracker.AchievementList.RiverCityHero), 4);
         }
         finally
         {

@@ -248,7 +248,7 @@ public class AchievementTracker : MonoBehaviour, IAssetable, IDebuggable
         {
             bool isCompleted = true;
             int count = 0;
-            for (int i = 1; i < AllAchievements.Length - 1; i++)
+            for (int i = 1; i < AllAchievements.Length; i++)
             {
                 if (AllAchievements[i].PercentComplete < 1.0f)
                 {
