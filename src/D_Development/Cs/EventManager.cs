@@ -130,11 +130,11 @@ public class EventManager : MonoBehaviour, IAssetable
         }else if(real_call == null)
         {
             var newEvent = _callIt.CreateInstance();
-            if (OnEventCalled != null) { OnEventCalled(_callIt); }
 
             _calledEventList.Add(newEvent);
             _calledEventList[_calledEventList.Count - 1].Init(_callIt);
             _calledEventList[_calledEventList.Count - 1].CallEvent();
+            if (OnEventCalled != null) { OnEventCalled(newEvent); }
             _callIt = newEvent;
         }
 
