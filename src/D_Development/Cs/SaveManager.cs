@@ -241,7 +241,6 @@ public class SaveManager_Windows : MonoBehaviour
             {
                 file_stream.Close();
                 CreateNewFile(file, ref SaveFiles);
-                return;
             }
             // otherwise try to load file
             else
