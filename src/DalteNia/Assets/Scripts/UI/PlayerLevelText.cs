@@ -61,6 +61,12 @@ public class UI_Player_LevelText : MonoBehaviour
         SetLevelText(_playerId, PlayerAttributes.Instance.CurrentLevel((int)_playerId));
     }
 
+    private void OnDisable()
+    {
+        SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
+        PlayerManager.Instance.OnPlayersSpawned -= PlayerManager_OnPlayerSpawned;
+    }
+
     private void OnDestroy()
     {
         SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
