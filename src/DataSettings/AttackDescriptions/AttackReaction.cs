@@ -35,11 +35,13 @@ public class AttackReaction
         return new AttackReaction()
         {
             ReactionType = ReactionType,
+            PushImpulse_CalculateToAttacker = PushImpulse_CalculateToAttacker,
             PushImpulse = PushImpulse,
             HorizontalDrag = HorizontalDrag,
             GravityScale = GravityScale,
             ForceFacing = ForceFacing,
             FlippedFacing = FlippedFacing,
+            FacingTargetObject = FacingTargetObject,
             VFXPlayAtVictim = VFXPlayAtVictim,
             HitSFX = HitSFX
         };
