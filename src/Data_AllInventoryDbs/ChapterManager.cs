@@ -41,8 +41,8 @@ public class ChapterManager : Singleton<ChapterManager>
                             Data_QuestItem questItem = chapterData.quests[j];
                             if (questItem != null)
                             {
-                                Data_QuestItem existingQuestItem = QuestManager.instance.GetQuestItemByName(questItem.ItemName);
-                                if(existingQuestItem != null) {
+                                Data_QuestItem existingQuestItem = QuestManager.instance.GetQuestActual(questItem);
+                                if(existingQuestItem == null) {
 
                                     existingQuestItem = QuestManager.instance.AddQuestToInventoryDirect(questItem);
                                     Debug.Log("Added quest " + questItem.ItemName + " as clone " + existingQuestItem.ItemName);
