@@ -129,11 +129,13 @@ public class NOIZE_RiffOrb : MonoBehaviour, IAttacking
         {
             var spawn = Instantiate(_explodeVFX, Vector3.zero, Quaternion.identity, this.transform);
             spawn.transform.localPosition = Vector3.zero;
+            spawn.transform.SetParent(null);
         }
         else
         {
             var spawn = Instantiate(_dissolveVFX, Vector3.zero, Quaternion.identity, this.transform);
             spawn.transform.localPosition = Vector3.zero;
+            spawn.transform.SetParent(null);
         }
     }
 
@@ -155,8 +157,9 @@ public class NOIZE_RiffOrb : MonoBehaviour, IAttacking
                 _currentAnimation.AnimationTimer += Time.deltaTime;
                 float animDelta = _currentAnimation.AnimationTimer / _currentAnimation.AnimationTime;
 
-                Vector3 targetPosition = (_startPosition + _currentAnimation.TargetPosition);
+                Vector3 targetPosition = _currentAnimation.TargetPosition;
                 targetPosition.x *= _direction;
+                targetPosition += _startPosition;
 
                 transform.position = Vector3.Lerp(_startPosition, targetPosition, _currentAnimation.TargetPositionCurve.Evaluate(animDelta));
             }
