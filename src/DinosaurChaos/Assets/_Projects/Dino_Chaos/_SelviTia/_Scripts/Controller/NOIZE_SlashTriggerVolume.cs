@@ -10,6 +10,7 @@ namespace VALLARIA
         public Transform[] GetPlayersInRange()
         {
             var returnValue = new List<Transform>();
+            _colliders.RemoveAll(c => c == null);
 
             for (int i = 0; i < _colliders.Count; i++)
             {
@@ -28,6 +29,11 @@ namespace VALLARIA
             {
                 _colliders.Add(_other);
             }
+        }
+
+        private void OnTriggerExit(Collider _other)
+        {
+            _colliders.Remove(_other);
         }
     }
 }
