@@ -180,6 +180,9 @@ namespace VALLARIA
 
 		public DamageInfo GetDamageInfo(Transform _victim)
 		{
+			if(_damageInfo == null)
+				return null;
+
 			_damageInfo.Attacker = this;
 	
 			if(_regularInit)
