@@ -582,7 +582,6 @@ public class CombatTests : System.IDisposable
         hit("QuickAttack");
         Assert.Equal(stamina, enemy.Stamina);
         Assert.False(enemy.Fsm.IsCurrentState<EnemyGetHit>());
-        enemy.IsBlocking = false;
         PlayerLoopDriver.Tick(70);
         kyoko.transform.position = enemy.transform.position - new Vector3(0.9f, 0f, 0f);
         PlayerLoopDriver.Tick(5);

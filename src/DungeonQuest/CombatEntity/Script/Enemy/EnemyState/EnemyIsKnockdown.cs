@@ -453,6 +453,10 @@ namespace VALLARIA
 					Enemy.CurrentMove = retailData;
 					ChangeState< EnemyAttack >( 999 );
 				}
+				else
+				{
+					ChangeState< EnemyIdle >();
+				}
 			}
 			else if( Input.Block )
 			{
@@ -469,6 +473,7 @@ namespace VALLARIA
 			base.OnExit ();
 
 			Enemy.antiInfinite.Reset();
+			Enemy.IsBlocking = false;
 
 			// if we're leaving this state to start an attack move, set the retaliation to false
 			// so we know that we've already gone through the blocked hit retaliate once
