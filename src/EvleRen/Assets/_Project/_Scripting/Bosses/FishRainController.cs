@@ -90,9 +90,9 @@ namespace VALLARIA
                 destinationLocRight = _HAM_LocationLeft;
             }
 
-            Vector3 directionForCreate = destinationLocTop.position - fireLocation;
+            Vector3 directionForCreate = Vector3.ProjectOnPlane(destinationLocTop.position - fireLocation, Vector3.up).normalized;
             CreateAndFireProjectile(directionForCreate.x, directionForCreate.z);
-            directionForCreate = destinationLocRight.position - fireLocation;
+            directionForCreate = Vector3.ProjectOnPlane(destinationLocRight.position - fireLocation, Vector3.up).normalized;
             CreateAndFireProjectile(directionForCreate.x, directionForCreate.z);
 
             // play prefab in specific location
