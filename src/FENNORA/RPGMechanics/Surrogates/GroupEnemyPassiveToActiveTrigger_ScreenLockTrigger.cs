@@ -22,7 +22,7 @@ namespace VALLARIA {
 
         void ScreenLockStateListener(ScreenLock.State oldState, ScreenLock.State newState)
         {
-            if (newState != ScreenLock.State.Running)
+            if (newState != _WhichStateToCallItOn)
                 return;
 
             StartCorutine_WaitThenRun();
