@@ -72,12 +72,12 @@ namespace VALLARIA
 
             _jumpMoveDescription = Player.CurrentMove as JumpMoveDescription;
 
-            if (_jumpMoveDescription.AirControl_ZeroVelocity)
+            if (_jumpMoveDescription != null && _jumpMoveDescription.AirControl_ZeroVelocity)
             {
                 Player.SetAirControlLockedVelocity(Vector3.zero);
             }
 
-            if (_jumpMoveDescription.AllowAirControl)
+            if (_jumpMoveDescription != null && _jumpMoveDescription.AllowAirControl)
             {
                 // Do not lock the air control, but allow it.
                 Player.EnableAirControl(false, true);
