@@ -32,7 +32,7 @@ public class Quest_CollectionReward : MonoBehaviour
 
     public void TryGiveReward(bool _skipCheckDone = false)
     {
-        if (_checkEvent != null && EventManager.instance.GetEventTimesFired(_checkEvent) >= _checkEvent.MaxFires && _skipCheckDone == true)
+        if (_checkEvent != null && EventManager.instance.GetEventTimesFired(_checkEvent) >= _checkEvent.MaxFires)
         {
             StartCoroutine(CoGiveReward());
         }
