@@ -90,7 +90,7 @@ namespace VALLARIA
         public void SetPropertyValue(string _name, object _value)
         {
             if (_value is int || _value is float)
-                GetType().GetProperty(_name).SetValue(this, (int)(float)_value, null);
+                GetType().GetProperty(_name).SetValue(this, (int)System.Convert.ToSingle(_value), null);
             else
                 GetType().GetProperty(_name).SetValue(this, _value, null);
         }
