@@ -44,7 +44,7 @@ namespace VALLARIA
 
         public override void OnFixedUpdate()
         {
-            base.OnExit();
+            base.OnFixedUpdate();
         }
 
         public override void OnExit()
