@@ -38,6 +38,7 @@ public static class Boot
         RegisterRequiredAssets();
         RegisterResources();
         PlayerLoopDriver.Boot();
+        UnityEngine.Object.DontDestroyOnLoad(new GameObject("GlobalInput").AddComponent<GlobalInput>().gameObject);
         new GameObject("InitialLoader").AddComponent<InitialLoader>();
     }
 

@@ -798,12 +798,6 @@ public static class Menu
                 s_settings.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(GlobalSettings.instance)));
         s_slot = PersistentData.Instance.CurrentFileSlot;
         s_state = GameState.CurrentState;
-        // The global input reader lives beside Rewired's input manager for the whole run.
-        if (!GlobalInput.HasInstance())
-        {
-            Object.DontDestroyOnLoad(GlobalInput.instance.gameObject);
-            PlayerLoopDriver.Tick(1);
-        }
         // What the boot's prefabs hold for the menus, where the boot has not given it yet (undone after the job).
         PlayerGlobalInventory inventory = PlayerGlobalInventory.instance;
         QuestManager quests = inventory.GetComponent<QuestManager>();

@@ -236,11 +236,6 @@ public class StoryTests
     static UI_PortraitDialogSystem Room(Data_DialogScriptDatabase scripts, Data_CharacterTickerDatabase tickers = null)
     {
         Game.Boot();
-        if (!Singleton<GlobalInput>.HasInstance())
-        {
-            UnityEngine.Object.DontDestroyOnLoad(new GameObject("GlobalInput").AddComponent<GlobalInput>().gameObject);
-            PlayerLoopDriver.Tick(1);
-        }
         SceneManager.LoadScene("World_1_Detention");
         PlayerLoopDriver.Tick(1);
         Time.timeScale = 1f;

@@ -80,6 +80,8 @@ public class GlobalInput : Singleton<GlobalInput>
     //-------------------------------------------------------------------------
     private void Update()
     {
+        HorizontalDir = 0;
+        VerticalDir = 0;
         UpdateInputs(ControllerId.One);
         UpdateInputs(ControllerId.Two);
     }
@@ -105,8 +107,10 @@ public class GlobalInput : Singleton<GlobalInput>
         Rewired.Player player = _players[(int)id];
         if (player != null)
         {
-            HorizontalDir = Mathf.Abs(player.GetAxis("MoveHorizontal")) > 0.3f ? (int)Mathf.Sign(player.GetAxis("MoveHorizontal")) : 0;
-            VerticalDir = Mathf.Abs(player.GetAxis("MoveVertical")) > 0.3f ? (int)Mathf.Sign(player.GetAxis("MoveVertical")) : 0;
+            int horizontal = Mathf.Abs(player.GetAxis("MoveHorizontal")) > 0.3f ? (int)Mathf.Sign(player.GetAxis("MoveHorizontal")) : 0;
+            int vertical = Mathf.Abs(player.GetAxis("MoveVertical")) > 0.3f ? (int)Mathf.Sign(player.GetAxis("MoveVertical")) : 0;
+            if (horizontal != 0) HorizontalDir = horizontal;
+            if (vertical != 0) VerticalDir = vertical;
         }
     }
 
@@ -117,7 +121,7 @@ public class GlobalInput : Singleton<GlobalInput>
         {
             for (int i = 0; i < _players.Length; ++i)
             {
-                if (_players[i].GetButtonDown(_buttonTranslation[button]))
+                if (_players[i] != null && _players[i].GetButtonDown(_buttonTranslation[button]))
                 {
                     return true;
                 }
@@ -142,7 +146,7 @@ public class GlobalInput : Singleton<GlobalInput>
         {
             for (int i = 0; i < _players.Length; ++i)
             {
-                if (_players[i].GetButtonUp(_buttonTranslation[button]))
+                if (_players[i] != null && _players[i].GetButtonUp(_buttonTranslation[button]))
                 {
                     return true;
                 }
@@ -150,7 +154,7 @@ public class GlobalInput : Singleton<GlobalInput>
         }
         else
         {
-            return _players[(int)controllerId].GetButtonUp(_buttonTranslation[button]);
+            return _players[(int)controllerId] != null && _players[(int)controllerId].GetButtonUp(_buttonTranslation[button]);
         }
         return false;
     }
@@ -162,7 +166,7 @@ public class GlobalInput : Singleton<GlobalInput>
         {
             for (int i = 0; i < _players.Length; ++i)
             {
-                if (_players[i].GetButton(_buttonTranslation[button]))
+                if (_players[i] != null && _players[i].GetButton(_buttonTranslation[button]))
                 {
                     return true;
                 }
@@ -170,7 +174,7 @@ public class GlobalInput : Singleton<GlobalInput>
         }
         else
         {
-            return _players[(int)controllerId].GetButton(_buttonTranslation[button]);
+            return _players[(int)controllerId] != null && _players[(int)controllerId].GetButton(_buttonTranslation[button]);
         }
         return false;
     }
