@@ -67,6 +67,14 @@ public class SaveTests : System.IDisposable
         Assert.Equal(0f, fresh.Money.Get("Riki"));
         Assert.Equal(string.Empty, fresh.SaveScene);
         Object.DestroyImmediate(fresh.gameObject);
+
+        // Quitting right after a save writes it at once.
+        data.Money.Set("Riki", 123f);
+        data.SaveAll();
+        data.gameObject.SendMessage("OnApplicationQuit");
+        fresh = Fresh(4);
+        Assert.Equal(123f, fresh.Money.Get("Riki"));
+        Object.DestroyImmediate(fresh.gameObject);
     }
 
     [Fact]

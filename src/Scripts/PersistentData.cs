@@ -584,6 +584,7 @@ public class PersistentData : MonoBehaviour
     public void SetCurrentFileSlot(int _slot)
     {
         m_CurrentFileSlot = _slot;
+        m_IsSaveDeleted = false;
 
         InitRefTypesPlayerSpecificProperties();
         LoadSlotSpecificValues();
@@ -1034,6 +1035,8 @@ public class PersistentData : MonoBehaviour
     void OnApplicationQuit()
     {
         SaveAll();
+        CancelInvoke("WriteOperation");
+        WriteOperation();
     }
 
     void OnApplicationPause()

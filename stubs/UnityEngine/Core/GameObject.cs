@@ -481,6 +481,15 @@ namespace UnityEngine
             Loop.Invokes.Add(new InvokeCall { Owner = this, Method = methodName, Due = Time.s_Time + time });
         }
 
+        public void CancelInvoke(string methodName)
+        {
+            foreach (InvokeCall call in Loop.Invokes)
+            {
+                if (call.Owner == this && call.Method == methodName)
+                    call.Cancelled = true;
+            }
+        }
+
         public static void print(object message)
         {
             Debug.Log(message);
