@@ -28,6 +28,8 @@ public class UI_RectMover : MonoBehaviour
 
     void Update()
     {
+        if (!_canAnimate) return;
+
         _animationTimer += Time.unscaledDeltaTime;
 
         float _timePercent = _animationTimer / _animationTime;
