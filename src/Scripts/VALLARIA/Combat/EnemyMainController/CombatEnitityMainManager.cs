@@ -867,7 +867,7 @@ namespace VALLARIA
                     currEnemy.AI_ChangeState<AI_Idle>();
                 }
                 currEnemy.IsAttackingTarget = false;
-                currEnemy._target = lstDef[nClosestDefenderIndex];
+                currEnemy._target = nClosestDefenderIndex >= 0 ? lstDef[nClosestDefenderIndex] : null;
 
             }
 
@@ -1050,6 +1050,8 @@ namespace VALLARIA
 
                 //Second set the new Primary attacker
                 EnemyEnitity enemyPrimaryAttacker = (EnemyEnitity)lstDef[i].GetTargetByIndex(nIndex);
+                if (enemyPrimaryAttacker == null)
+                    continue;
                 enemyPrimaryAttacker.IsPrimaryAttacker = true;
                 enemyPrimaryAttacker.ChangeState_GoToTarget();
             }
