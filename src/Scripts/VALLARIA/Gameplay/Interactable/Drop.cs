@@ -158,6 +158,11 @@ namespace VALLARIA
 
         private void ShadowPosition()
         {
+            if (m_spawnAnimShadowTransform == null)
+            {
+                return;
+            }
+
             float distanceToRay = 20f;
 
             RaycastHit shadowRay = new RaycastHit();
@@ -249,8 +254,11 @@ namespace VALLARIA
             m_canDoSpawnAnim = true;
             m_spawnAnimTimer = 0;
             m_spawnAnimStartPos = transform.position;
-            m_shadowBasePos = m_spawnAnimShadowTransform.localPosition;
-            m_spawnAnimStartShadowScale = m_spawnAnimShadowTransform.localScale; 
+            if (m_spawnAnimShadowTransform != null)
+            {
+                m_shadowBasePos = m_spawnAnimShadowTransform.localPosition;
+                m_spawnAnimStartShadowScale = m_spawnAnimShadowTransform.localScale; 
+            }
             m_spawnAnimMoveDirection = new Vector3(Random.Range(-m_spawnAnimMoveDirectionRange.x, m_spawnAnimMoveDirectionRange.x),
                                                     CalculateStartingVelocity(),
                                                     Random.Range(-m_spawnAnimMoveDirectionRange.y, m_spawnAnimMoveDirectionRange.y));
