@@ -56,7 +56,7 @@ namespace VALLARIA
 
         public bool UseDoorToBonus
         {
-            get { return bEnableBonusBoss = false; }
+            get { return bEnableBonusBoss; }
             set
             {
                 bEnableBonusBoss = value;
