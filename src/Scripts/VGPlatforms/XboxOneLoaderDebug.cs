@@ -15,6 +15,11 @@ public class XboxOneLoaderDebug : MonoBehaviour
         Application.logMessageReceived += LogCallback;
     }
 
+    private void OnDestroy()
+    {
+        Application.logMessageReceived -= LogCallback;
+    }
+
     private void LogCallback(string text, string stackTrace, LogType type)
     {
         _textQueue.Enqueue(text);
