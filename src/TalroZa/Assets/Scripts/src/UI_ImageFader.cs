@@ -31,6 +31,11 @@ public class UI_ImageFader : MonoBehaviour
 
     private void Update()
     {
+        if (!_canAnimate)
+        {
+            return;
+        }
+
         _animationTimer += Time.unscaledDeltaTime;
 
         float _newTime = _animationTimer / _animationTime;
