@@ -245,6 +245,9 @@ public class UI_PhoneScreen_Recruits : UI_MenuScreen_Phone
 
 		if (type == CharacterVariationTypes.Count) {
 			RecruitAndAssistManager.VariantInfo[] variants = RecruitAndAssistManager.Instance.GetSummonVariants(_enemyType);
+            if (variants == null) {
+                return;
+            }
             type = variants[0].VariantType;
         }
 
