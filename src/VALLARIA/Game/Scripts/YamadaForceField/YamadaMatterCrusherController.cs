@@ -128,7 +128,7 @@ namespace VALLARIA
                         }
                     }
 
-                    m_fSlamSpeed += MatterCrusherSlamSpeed;
+                    m_fSlamSpeed += MatterCrusherSlamSpeed * 60f * Time.deltaTime;
                     break;
             }
 
