@@ -53,12 +53,12 @@ public class PlayerInventory : MonoBehaviour
 
     public void SetDefault(List<Data_Item> _newItems)
     {
-        _defaultItems = _newItems;
+        _defaultItems = _newItems == null ? null : new List<Data_Item>(_newItems);
     }
 
     public void ResetToDefault()
     {
-        _items = _defaultItems;
+        _items = _defaultItems == null ? null : new List<Data_Item>(_defaultItems);
     }
 
     public void Clear()
