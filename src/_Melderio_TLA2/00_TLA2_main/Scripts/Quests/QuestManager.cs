@@ -305,7 +305,10 @@ public class QuestManager : Singleton<QuestManager>
                 }
                 if((QuestInventory.Items[i] as Data_QuestItem).CheckQuestComplete())
                 {
-                    OnQuestGatherCompleted(QuestInventory.Items[i] as Data_QuestItem);
+                    if (OnQuestGatherCompleted != null)
+                    {
+                        OnQuestGatherCompleted(QuestInventory.Items[i] as Data_QuestItem);
+                    }
                 }
                 _complete = true;
             }
