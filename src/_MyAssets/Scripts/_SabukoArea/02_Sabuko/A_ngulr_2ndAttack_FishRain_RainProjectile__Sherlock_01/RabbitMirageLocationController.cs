@@ -135,7 +135,7 @@ namespace VALLARIA
 
 
 
-            if (inSabuko != null)
+            if (inSabuko != null && mSelectedLocation >= 0)
             {
                 Vector3 _Origin = mAllSabukoMirageSingle[mSelectedLocation].GetPosition();
                 if(_Origin.x > 1f)
