@@ -155,7 +155,13 @@ namespace VALLARIA
 
 			if (_canInteract)
 			{
-				_canPickup = PlayerGlobalInventory.instance.ReceiveItem(PlayerManager.Instance.Players[p_player.PlayerID].ClassNameToPlayerCharacter, _item);
+				if (_dropType == DropTypes.Monies)
+				{
+					PlayerGlobalInventory.instance.ReceiveMonies(PlayerManager.Instance.Players[p_player.PlayerID].ClassNameToPlayerCharacter, _moniesValue);
+					_canPickup = true;
+				}
+				else
+					_canPickup = PlayerGlobalInventory.instance.ReceiveItem(PlayerManager.Instance.Players[p_player.PlayerID].ClassNameToPlayerCharacter, _item);
 			}
 
             if (_canPickup)
@@ -215,7 +221,6 @@ namespace VALLARIA
         {
             if (_canDoSpawnAnim && _hasSpawnAnim)
             {
-                _spawnAnimMoveDirection = Vector3.zero;
                 _spawnAnimTimer = Mathf.Min(_spawnAnimTimer + Time.deltaTime, _spawnAnimTime);
                 float p_timeT = _spawnAnimTimer / _spawnAnimTime;
 
@@ -302,7 +307,7 @@ namespace VALLARIA
 			}
 			else
 			{
-				InitMonies(1f);
+				InitMonies(_moniesValue);
 			}
 		}
 
