@@ -214,7 +214,6 @@ namespace VALLARIA
         {
             if (_canDoSpawnAnim && _hasSpawnAnim)
             {
-                _spawnAnimMoveDirection = Vector3.zero;
                 _spawnAnimTimer = Mathf.Min(_spawnAnimTimer + Time.deltaTime, _spawnAnimTime);
                 float p_timeT = _spawnAnimTimer / _spawnAnimTime;
 
@@ -332,7 +331,7 @@ namespace VALLARIA
 			}
 			else
 			{
-				InitMonies(1f);
+				InitMonies(_moniesValue);
 			}
 		}
 
