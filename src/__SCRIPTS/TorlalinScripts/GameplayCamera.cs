@@ -51,7 +51,7 @@ public class GameplayCamera : Singleton<GameplayCamera>
         // Set the follow camera if it has not been set
         if (_virtualCamera && _virtualCamera.Follow == null)
         {
-            CameraTarget cameraTarget = FindObjectOfType<CameraTarget>();
+            CameraTarget cameraTarget = System.Array.Find(FindObjectsOfType<CameraTarget>(), t => t.GetComponentInParent<VALLARIA.Player>() == null);
 
             // If there's a camera target, set the target. 
             // This should catch cases where a UI object is a target. For example, the level 2 vs. Brutus cut-scene
