@@ -126,8 +126,14 @@ public class MenuTests : IDisposable
         m.Start();
         Assert.Equal("World_2_Mall", f.Options[1].SaveScene);
 
-        // Slot B: the right trigger asks to delete it; left to "yes", accept, and its data is gone from the file.
+        // Slot B: the right trigger asks to delete it; "no" closes the question, then left to "yes", accept, and its
+        // data is gone from the file.
         Menu.Move("MoveVertical", -1);
+        Menu.Press("Block");
+        Assert.True(f.Delete.gameObject.activeSelf);
+        Menu.Press("Jump");
+        Assert.False(f.Delete.gameObject.activeSelf);
+        PlayerLoopDriver.Tick(30);
         Menu.Press("Block");
         Assert.True(f.Delete.gameObject.activeSelf);
         Menu.Move("MoveHorizontal", -1);

@@ -95,7 +95,8 @@ public class UI_ScreenFileSelect : UI_MenuScreen
                 }
                 else
                 {
-                    OnPlayerDeselected(_player, _selectable, ref _makeSound);
+                    CloseConfirm();
+                    _makeSound = true;
                 }
             }
             else if (_currentConfirm == _confirmNewGame)
