@@ -102,7 +102,7 @@ namespace RalleLio {
 
 				triIndexList.Add(startIndex);
 				triIndexList.Add(third);
-				triIndexList.Add(third);
+				triIndexList.Add(second);
 			}
 			return triIndexList.ToArray();
 		}
