@@ -22,7 +22,7 @@ public class EntityPhysics
     ///     Constant "downward" acceleration  on this body in units/second. For example, use {0,-1,0} for typical Y-up gravity.
     /// </summary>
     [SerializeField]
-    private Vector3 _gravity = -9.8f * Vector3.down;
+    private Vector3 _gravity = 9.8f * Vector3.down;
 
     /// <summary>
     ///     Terminal: The maximum b2Velocity value (magnitude only, use negative on your own!)
@@ -161,9 +161,9 @@ public class EntityPhysics
         PredragVelocity = _vel;
         Vector3 posDelta = _vel * timeDt + 0.5f * _acc * timeDt * timeDt;
         float dbgMaxSpeedX = _maxSpeedX * timeDt;
-        posDelta.x = Mathf.Clamp(posDelta.x, -dbgMaxSpeedX, dbgMaxSpeedX);
+        if (_maxSpeedX >= 0) posDelta.x = Mathf.Clamp(posDelta.x, -dbgMaxSpeedX, dbgMaxSpeedX);
         float dbgMaxSpeedZ = _maxSpeedZ * timeDt;
-        posDelta.z = Mathf.Clamp(posDelta.z, -dbgMaxSpeedZ, dbgMaxSpeedZ);
+        if (_maxSpeedZ >= 0) posDelta.z = Mathf.Clamp(posDelta.z, -dbgMaxSpeedZ, dbgMaxSpeedZ);
         tmpPos += posDelta;
         _vel += _acc * timeDt;
 
