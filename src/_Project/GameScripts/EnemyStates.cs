@@ -910,7 +910,7 @@ namespace VALLARIA
 
         public override void OnFixedUpdate()
         {
-            base.OnUpdate();
+            base.OnFixedUpdate();
         }
 
         public override void OnExit()
