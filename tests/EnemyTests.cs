@@ -6,7 +6,7 @@ using VALLARIA;
 using ReInput = Rewired.ReInput;
 using Xunit;
 
-// Issue 11: enemy AI and spawning, recruits and assists, death and continue.
+// Enemy AI and spawning, recruits and assists, death and continue.
 public class EnemyTests : System.IDisposable
 {
     readonly System.Collections.Generic.List<System.Action> _undo = new System.Collections.Generic.List<System.Action>();

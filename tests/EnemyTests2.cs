@@ -4,7 +4,7 @@ using VALLARIA;
 using ReInput = Rewired.ReInput;
 using Xunit;
 
-// Issue 11, the gaps EnemyTests leaves: choosing Continue after the last girl dies, and spawns from off screen.
+// What EnemyTests leaves: choosing Continue after the last girl dies, and spawns from off screen.
 // The room, the girls' and the thug's prefabs and the GameplayUI are built by EnemyTests's helpers.
 public class EnemyTests2 : System.IDisposable
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using VALLARIA;
 using Xunit;
 
-// Issue 11, the gaps EnemyTests and EnemyTests2 leave: a summoned assist's attack, and an NPC's walk to its waypoint.
+// What EnemyTests and EnemyTests2 leave: a summoned assist's attack, and an NPC's walk to its waypoint.
 // The room, the girl and the thug's prefab are built as EnemyTests builds them (its helpers), the moves as Actors builds them.
 public class EnemyTests3 : System.IDisposable
 {
