@@ -124,7 +124,7 @@ public class UI_StoreItemDisplay : MonoBehaviour
     this._opened = _open;
     if (!_open)
       return;
-    print((object) "HEY OPEN THE ITEM PURCHASE DIALOG STUPID");
+    print("HEY OPEN THE ITEM PURCHASE DIALOG STUPID");
   }
 
   public OnOff CheckDialogSelection() => this._selectionState;
@@ -159,7 +159,7 @@ public class UI_StoreItemDisplay : MonoBehaviour
       aText = " ";
     this._itemDescription.text = aText;
     this._itemName.text = Singleton<Localizer>.instance.GetTranslatedKey(this._item.ItemName, FontType.KOMTXTB, ref this._itemName);
-    this._itemPrice.text = "$" + (object) this._item.ItemPrice;
+    this._itemPrice.text = "$" + this._item.ItemPrice;
     if (this._item.ItemType != InventoryItemTypes.Useable)
     {
       this._noBackground.gameObject.SetActive(false);

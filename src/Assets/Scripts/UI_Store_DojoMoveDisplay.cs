@@ -45,7 +45,7 @@ public class UI_Store_DojoMoveDisplay : MonoBehaviour
 
   public void DisplayMove(string _moveName)
   {
-    print((object) ("Trying to display " + _moveName));
+    print("Trying to display " + _moveName);
     this._currentFrame = 0;
     for (int index = 0; index < this._moveAnimations.Count; ++index)
     {
