@@ -1,6 +1,6 @@
 // The start: plays the Unity player's part and nothing more. It registers the boot assets that the game's
 // files name (Resources "RequiredAssets"), runs the [RuntimeInitializeOnLoadMethod] methods, creates the
-// first scene's InitialLoader, then drives frames until Application.Quit or the frame count given.
+// pads' reader GlobalInput and the first scene's InitialLoader, then drives frames until Application.Quit or the frame count given.
 using System;
 using System.IO;
 using UnityEngine;
