@@ -99,6 +99,18 @@ public class SaveTests : System.IDisposable
             PlayerLoopDriver.Tick(30);
             Assert.False(dialog.gameObject.activeSelf);
             Assert.Equal(1f, Time.timeScale);
+
+            // A readable file that holds what the game never saves is refused the same way.
+            using (FileStream stream = File.Create(SaveFile))
+            {
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new System.Collections.Hashtable { { "Extra", new System.Version(1, 0) } });
+            }
+            fresh = Fresh(0);
+            Assert.True(dialog.gameObject.activeSelf);
+            Assert.False(SaveManager_Main.HasData("Extra"));
+            Object.DestroyImmediate(fresh.gameObject);
+            dialog.Hide();
+            PlayerLoopDriver.Tick(30);
         }
         finally
         {

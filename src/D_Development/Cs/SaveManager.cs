@@ -234,6 +234,7 @@ public class SaveManager_Windows : MonoBehaviour
             Debug.LogFormat("[SaveManager_Windows::LoadFile] - Attemping to Load: {0}.", file);
 
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveTypeBinder();
             FileStream file_stream = File.Open(FilePath, FileMode.OpenOrCreate);
 
             // file exists but is empty, just makin' a new one son
@@ -367,6 +368,37 @@ public class SaveManager_Windows : MonoBehaviour
         }
 
         Debug.Log("[SaveManager_Windows::SaveFileToDisk] - Disk operation complete!");
+    }
+
+    // Reads back only what the game saves: its own types, strings and numbers, and lists and tables of them.
+    private class SaveTypeBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !IsSaveType(type))
+            {
+                throw new SerializationException("[SaveManager_Windows::LoadFile] - Not a save type: " + typeName);
+            }
+            return type;
+        }
+
+        private static bool IsSaveType(Type type)
+        {
+            if (type.IsGenericType)
+            {
+                foreach (Type argument in type.GetGenericArguments())
+                {
+                    if (!IsSaveType(argument))
+                    {
+                        return false;
+                    }
+                }
+                type = type.GetGenericTypeDefinition();
+            }
+            return type.IsPrimitive || type == typeof(string) || type == typeof(Hashtable) || type == typeof(List<>)
+                || type.Assembly == typeof(SaveManager_Main).Assembly;
+        }
     }
 
 
