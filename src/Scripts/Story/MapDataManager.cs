@@ -207,8 +207,8 @@ public class MapDataManager : MonoBehaviour, IAssetable
         {
             PlayerGlobalInventory.instance.AddSeenScene(_scene.name);
         }
-        UpdateMap();
         _currentSceneName = _scene.name;
+        UpdateMap();
     
     }
 
