@@ -231,6 +231,7 @@ public class BossTests : IDisposable
         detector.AddComponent<SphereCollider>().isTrigger = true;
         chi.WormChiDetector = detector.AddComponent<YamadaWormChiDetector>();
         chi.WormChiExplosion = PlayerLoopDriver.CreatePrefab("WormChiExplosion");
+        Game.Set(chi.WormChiExplosion.AddComponent<Hazard>(), "_damageInfo", new DamageInfo(null, 10));
         Game.Set(boss, "_yamadaWormChiController", chi);
         MovesFromIdle(boss,
             YamadaMove("YamadaMatterCrusher_Start", YamadaSpecialMoveDescription.SpecialMove.MatterCrusher),
@@ -267,6 +268,10 @@ public class BossTests : IDisposable
         Assert.True(RunUntil(() => !chi.IsActive()));
         Assert.True(Vector3.Distance(GameObject.Find("WormChiTrail(Clone)").transform.position, _kyoko.transform.position) < 1.5f);
         Assert.True(RunUntil(() => yamada.Fsm.IsCurrentState<YamadaWormChi_End>()));
+        // Its explosions deal the worm chi's damage, all under one hit.
+        Hazard[] blasts = Array.FindAll(Object.FindObjectsOfType<Hazard>(true), h => h.GetDamageInfo(null).DamageAmount == chi.ExplosionDamageToPlayer);
+        Assert.True(blasts.Length > 1);
+        Assert.All(blasts, h => Assert.Equal(blasts[0].HitId, h.HitId));
         Assert.True(RunUntil(() => yamada.Fsm.IsCurrentState<EnemyIdle>()));
         Assert.Equal(2, yamada.nNumberOfTaunts);
 

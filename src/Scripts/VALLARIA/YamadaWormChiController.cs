@@ -205,6 +205,11 @@ namespace VALLARIA
                                 m_WormChiDetectors[startingIndex].transform.position);
 
                             var haz = vfx.Vfx.GetComponent<Hazard>();
+                            if (haz)
+                            {
+                                haz.GetDamageInfo(null).DamageAmount = ExplosionDamageToPlayer;
+                                haz.HitId = currentHitID;
+                            }
 
                             m_WormChiDetectors[startingIndex].PlayerDetected -= PlayerDetectedHandler;
                             Destroy(m_WormChiDetectors[startingIndex].gameObject);
@@ -229,6 +234,11 @@ namespace VALLARIA
                                     m_WormChiDetectors[next].transform.position);
 
                                 var haz = vfx.Vfx.GetComponent<Hazard>();
+                                if (haz)
+                                {
+                                    haz.GetDamageInfo(null).DamageAmount = ExplosionDamageToPlayer;
+                                    haz.HitId = currentHitID;
+                                }
                             }
 
                             if (m_WormChiDetectors[next] != null)
@@ -248,6 +258,11 @@ namespace VALLARIA
                                     m_WormChiDetectors[prev].transform.position);
 
                                 var haz = vfx.Vfx.GetComponent<Hazard>();
+                                if (haz)
+                                {
+                                    haz.GetDamageInfo(null).DamageAmount = ExplosionDamageToPlayer;
+                                    haz.HitId = currentHitID;
+                                }
                             }
 
                             if (m_WormChiDetectors[prev] != null)
