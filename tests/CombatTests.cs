@@ -726,6 +726,31 @@ public class CombatTests : System.IDisposable
         Assert.Same(boomerang, kyoko.PickupObject);
     }
 
+    // A bullet set to go through what it hits flies on past an enemy that blocks it or that it kills; one set to
+    // stop goes out.
+    [Fact]
+    public void APiercingBulletFliesOnPastAnEnemyThatBlocksItOrDies()
+    {
+        Actors.Room();
+        GameObject prefab = BossTests2.Bullet<BulletProjectiles>(PlayerLoopDriver.CreatePrefab("BulletVfx"));
+        foreach (bool piercing in new[] { true, false })
+        {
+            EnemyEnitity enemy = Actors.Enemy(position: new Vector3(3f, 0f, 0f));
+            PlayerLoopDriver.Tick(10);
+            BulletProjectiles bullet = Object.Instantiate(prefab).GetComponent<BulletProjectiles>();
+            Game.Set(bullet, "mDestroyOnHitEntity", !piercing);
+            enemy.BlockEvent(bullet.GetDamageInfo(enemy.transform));
+            Assert.Equal(piercing, bullet.gameObject.activeSelf);
+
+            bullet = Object.Instantiate(prefab).GetComponent<BulletProjectiles>();
+            Game.Set(bullet, "mDestroyOnHitEntity", !piercing);
+            enemy.Stamina = 1;
+            enemy.DamageEvent(bullet.GetDamageInfo(enemy.transform));
+            Assert.True(enemy.CanDie());
+            Assert.Equal(piercing, bullet.gameObject.activeSelf);
+        }
+    }
+
     // A trash can (two-handed, overhead) thrown at an enemy hits it in flight; once it lies on the floor it is
     // harmless to her and she picks it up again.
     [Fact]

@@ -396,7 +396,6 @@ namespace VALLARIA
                 if (mTrueDestroy) Destroy(gameObject, 10);
             }
 
-            gameObject.SetActive(false);
             RCGAudio.instance.PlayOneShot(mSFX_WhenHitPlayer, transform.position);
 
             if (mPrefab_VFXWhenHitPlayer_Disburst != null)
@@ -431,7 +430,6 @@ namespace VALLARIA
                 if (mTrueDestroy) Destroy(gameObject, 10);
             }
 
-            gameObject.SetActive(false);
             RCGAudio.instance.PlayOneShot(mSFX_WhenHitPlayer, transform.position);
 
             if (mPrefab_VFXWhenHitPlayer_Disburst != null)
