@@ -692,6 +692,7 @@ public class StoryTests
         InteractEntity_QuestNPC npc = Interactable<InteractEntity_QuestNPC>("Godai");
         Set(npc, "_npcName", "Godai");
         Set(npc, "_questName", questName);
+        Set(npc, "_usesPortraitIncomplete", true);
         foreach (string k in CatKeys)
             Set(npc, k == "Start" ? "_scriptStartQuestKey" : k == "Middle" ? "_scriptInProgressQuestKey" : "_scriptCompleteQuesKey",
                 new[] { "Cat_" + k, "Cat_" + k, "Cat_" + k, "Cat_" + k });
@@ -727,6 +728,16 @@ public class StoryTests
         Assert.False(portraits.IsPlaying);
         Assert.Equal(QuestStates.InProgress, quests.GetQuestActual(quest).QuestState);
 
+        // Set to remind in the ticker instead, he says it there.
+        Set(npc, "_usesPortraitIncomplete", false);
+        Set(npc, "_tickerInProgressQuest", "DLG_MIDDLE");
+        npc.ResetInteract();
+        npc.Interact(PlayerManager.Instance.PlayerOne, out ok);
+        PlayerLoopDriver.Tick(30);
+        Assert.False(portraits.IsPlaying);
+        Assert.Equal("Still lost.", Get<TextMeshProUGUI>(UI_DialogSystem.instance, "_dialogText").text);
+        Assert.Equal(2, EventManager.instance.GetEventTimesFired(reminded));
+
         quests.FullCompleteQuest(quest);
         PlayerLoopDriver.Tick(2);
         npc.ResetInteract();
@@ -735,7 +746,7 @@ public class StoryTests
         Assert.False(portraits.IsPlaying);
         Assert.Equal("Godai:", Get<TextMeshProUGUI>(UI_DialogSystem.instance, "_characterText").text);
         Assert.Equal("Nice day.", Get<TextMeshProUGUI>(UI_DialogSystem.instance, "_dialogText").text);
-        Assert.Equal(1, EventManager.instance.GetEventTimesFired(reminded));
+        Assert.Equal(2, EventManager.instance.GetEventTimesFired(reminded));
     }
 
     // A passive scene in the hallway: Godai then the principal speak (voiced) when a player walks in.

@@ -148,8 +148,13 @@ namespace VALLARIA
                 }
                 else //If quest not done nor complete
                 {
-                    _portraitSystem.CurrentScript = _scriptInProgressQuest[(int)GlobalSettings.instance.Player0Character];
-                    _portraitSystem.PlayPortraits(true);
+                    if (_usesPortraitIncomplete) {
+                        _portraitSystem.CurrentScript = _scriptInProgressQuest[(int)GlobalSettings.instance.Player0Character];
+                        _portraitSystem.PlayPortraits(true);
+                    }
+                    else {
+                        UI_DialogSystem.instance.AddDialogMessage(_tickerInProgressQuest, _npcName, DialogCharacterTypes.Quest);
+                    }
                     _successfulInteract = true;
                     EventManager.instance.CallEvents(_middleQuestEvents);
                 }
@@ -225,8 +230,13 @@ namespace VALLARIA
             }
             else //If quest not done nor complete
             {
-                _portraitSystem.CurrentScript = _scriptInProgressQuest[(int)GlobalSettings.instance.Player0Character];
-                _portraitSystem.PlayPortraits(true);
+                if (_usesPortraitIncomplete) {
+                    _portraitSystem.CurrentScript = _scriptInProgressQuest[(int)GlobalSettings.instance.Player0Character];
+                    _portraitSystem.PlayPortraits(true);
+                }
+                else {
+                    UI_DialogSystem.instance.AddDialogMessage(_tickerInProgressQuest, _npcName, DialogCharacterTypes.Quest);
+                }
                 _successfulInteract = true;
 
                 EventManager.instance.CallEvents(_middleQuestEvents);
