@@ -765,9 +765,20 @@ public class MenuTests : IDisposable
         Assert.Equal("Options", label.text);
         Assert.Equal("Rumble", rumbleText.TextField.text);
 
+        // A label that starts before the settings are loaded waits for them, then follows the language too.
+        GlobalSettings settings = GlobalSettings.instance;
+        GlobalSettings.instance = null;
+        TextMeshProUGUI early = Menu.Text("Early", screen.transform);
+        Menu.Set(early.gameObject.AddComponent<LocalizeTextMeshPro>(), "_key", "LBL_OPTIONS");
+        PlayerLoopDriver.Tick(1);
+        GlobalSettings.instance = settings;
+        PlayerLoopDriver.Tick(10);
+        Assert.Equal("Options", early.text);
+
         GlobalSettings.instance.SetSubtitleLanguage(LocalizationLanguages.French);
         GlobalSettings.instance.OnSettingsChanged();
         Assert.Equal("Options FR", label.text);
+        Assert.Equal("Options FR", early.text);
         Assert.Equal("Vibration", rumbleText.TextField.text);
         Assert.Equal("Vibration", Localizer.instance.GetTranslatedKey("LBL_RUMBLE"));
 

@@ -37,8 +37,10 @@ public class LocalizeTextMeshPro : MonoBehaviour
 		_textMeshPro = GetComponent<TextMeshProUGUI>();
 	}
 
-    void Start()
+    IEnumerator Start()
 	{
+		yield return StartCoroutine( CoWaitToLocalize() );
+
 		GlobalSettings.instance.OnSettingsChanged += Localize;
 
 		Localize();
