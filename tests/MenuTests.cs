@@ -43,6 +43,12 @@ public class MenuTests : IDisposable
         Assert.True(i.Title.gameObject.activeSelf);
         Assert.False(i.Screen.gameObject.activeSelf);
         Assert.True(MusicManager.instance.IsPlaying);
+
+        // The global input reads each pad button it names, Back too.
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Back", true);
+        PlayerLoopDriver.Tick(1);
+        Assert.True(GlobalInput.instance.ButtonDown(GlobalInput.Buttons.Back));
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Back", false);
     }
 
     [Fact]

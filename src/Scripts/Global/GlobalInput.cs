@@ -93,6 +93,7 @@ public class GlobalInput : Singleton<GlobalInput>
         _buttonTranslation[Buttons.B] = "SpecialAttack";
         _buttonTranslation[Buttons.X] = "QuickAttack";
         _buttonTranslation[Buttons.Y] = "HeavyAttack";
+        _buttonTranslation[Buttons.Back] = "Back";
         _buttonTranslation[Buttons.Start] = "Start";
         _buttonTranslation[Buttons.ShoulderLeft] = "Recruit";
         _buttonTranslation[Buttons.ShoulderRight] = "Block";
