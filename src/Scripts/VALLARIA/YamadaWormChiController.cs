@@ -173,6 +173,16 @@ namespace VALLARIA
             }
         }
 
+        //Each explosion deals the worm chi's damage, under its one hit
+        void SetExplosionDamage(Hazard haz)
+        {
+            if (haz)
+            {
+                haz.GetDamageInfo(null).DamageAmount = ExplosionDamageToPlayer;
+                haz.HitId = currentHitID;
+            }
+        }
+
         IEnumerator Explode(int startingIndex)
         {
             if (m_bActive)
@@ -205,11 +215,7 @@ namespace VALLARIA
                                 m_WormChiDetectors[startingIndex].transform.position);
 
                             var haz = vfx.Vfx.GetComponent<Hazard>();
-                            if (haz)
-                            {
-                                haz.GetDamageInfo(null).DamageAmount = ExplosionDamageToPlayer;
-                                haz.HitId = currentHitID;
-                            }
+                            SetExplosionDamage(haz);
 
                             m_WormChiDetectors[startingIndex].PlayerDetected -= PlayerDetectedHandler;
                             Destroy(m_WormChiDetectors[startingIndex].gameObject);
@@ -234,11 +240,7 @@ namespace VALLARIA
                                     m_WormChiDetectors[next].transform.position);
 
                                 var haz = vfx.Vfx.GetComponent<Hazard>();
-                                if (haz)
-                                {
-                                    haz.GetDamageInfo(null).DamageAmount = ExplosionDamageToPlayer;
-                                    haz.HitId = currentHitID;
-                                }
+                                SetExplosionDamage(haz);
                             }
 
                             if (m_WormChiDetectors[next] != null)
@@ -258,11 +260,7 @@ namespace VALLARIA
                                     m_WormChiDetectors[prev].transform.position);
 
                                 var haz = vfx.Vfx.GetComponent<Hazard>();
-                                if (haz)
-                                {
-                                    haz.GetDamageInfo(null).DamageAmount = ExplosionDamageToPlayer;
-                                    haz.HitId = currentHitID;
-                                }
+                                SetExplosionDamage(haz);
                             }
 
                             if (m_WormChiDetectors[prev] != null)
